@@ -1,0 +1,25 @@
+namespace Telvozo.MyFamilyTree
+{
+   /// <summary>
+   /// Pairs an existing source with an incoming one; both may be null, because the struct does no
+   /// checks.
+   /// </summary>
+   public struct DuplicateSourcePair
+   {
+     #region Properties
+     public Source OldSource { get; set; }
+     public Source NewSource { get; set; }
+     #endregion
+   }
+
+   /// <summary>
+   /// Same pairing for repositories, with no checks either.
+   /// </summary>
+   public struct DuplicateRepositoryPair
+   {
+     #region Properties
+     public Repository OldRepository { get; set; }
+     public Repository NewRepository { get; set; }
+     #endregion
+   }
+}

@@ -1,0 +1,7 @@
+namespace Telvozo.MyFamilyTree
+{
+  public partial class GedcomImport
+  {
+  }
+
+}
