@@ -78,13 +78,13 @@ namespace Telvozo.MyFamilyTree {
 
                 soundexCode = soundexKeyValuePair.Value;
 
-                // Characters without a code are ignored.
+                // Characters without a code are ignored; a vowel (or Y) between two equal digits
+                // keeps both, while H and W do not, e.g. "Tymczak" gives T522.
                 if (soundexCode == null) {
+                    if ("AEIOUY".IndexOf(text[i]) >= 0) previousCode = string.Empty;
                     continue;
                 }
 
-                // Because previousCode is not reset by skipped letters, equal digits separated by
-                // a vowel also collapse, e.g. "Tymczak" gives T522.
                 if (soundexCode != previousCode) // Check for consecutive occurrences of the same digit. Remove the second digit.
                 {
                     soundexText.Append(soundexCode);
