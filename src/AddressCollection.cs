@@ -15,6 +15,11 @@ namespace Telvozo.MyFamilyTree
 
         private int _index;
 
+        public AddressCollection()
+        {
+            this._addresses = new ObservableCollection<Address>();
+        }
+
         public ObservableCollection<Address> Addresses
         {
             get

@@ -191,6 +191,16 @@ namespace Telvozo.MyFamilyTree
 			UpdateChart();
 			base.OnInitialized(e);
 		}
+		/// <summary>
+		/// Makes a chart draw crisp: its node boxes and lines are snapped to device pixels.
+		/// </summary>
+		/// <param name="element">The chart.</param>
+		internal static void PrepareChartElement(FrameworkElement element)
+		{
+			element.SnapsToDevicePixels = true;
+			element.UseLayoutRounding = true;
+		}
+
 		#region Rendering
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace Telvozo.MyFamilyTree
         protected override Size ArrangeGroups(Boolean arrange)
         {
             Double xmaster = 10.0, x = xmaster, y = xmaster, xwidth = 0.0;
-            GroupCollection.Node parent;
+            Node parent;
             AncestorsNode node;
             Rect r = new Rect();
             Size size = new Size(0.0, 0.0), childSize;
@@ -19,7 +19,7 @@ namespace Telvozo.MyFamilyTree
             // so every entry and group ends up equally wide.
             foreach (Group group in Groups)
             {
-                foreach (GroupCollection.Node n in group.Nodes)
+                foreach (Node n in group.Nodes)
                 {
                     parent = n;
                     childSize = parent.DesiredSize;

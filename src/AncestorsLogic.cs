@@ -7,7 +7,7 @@ namespace Telvozo.MyFamilyTree
     {
         #region Private Properties
 
-        private readonly List<ParentAncestorsConnector> _connections;
+        private readonly List<ParentAncestorsConnector> _connections = new List<ParentAncestorsConnector>();
 
         #endregion Private Properties
 

@@ -82,22 +82,23 @@ namespace Telvozo.MyFamilyTree
         {
             var resourceKey = string.Empty;
             var nodeType = NodeType;
+            var gender = Person.Biology.Gender.ToString().ToLowerInvariant();
 
             if (nodeType == NodeType.SmallRelated)
             {
-                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.small.{0}");
+                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.small.{0}", gender);
             }
             else if (nodeType == NodeType.Primary || nodeType == NodeType.Related)
             {
-                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.large.{1}");
+                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.large.{1}", nodeType.ToString().ToLowerInvariant(), gender);
             }
             else if (nodeType == NodeType.Empty)
             {
-                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.unknown.{0}");
+                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.unknown.{0}", gender);
             }
             else if (nodeType == NodeType.SmallEmpty)
             {
-                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.unknown.small.{0}");
+                resourceKey = string.Format(CultureInfo.InvariantCulture, "template.ancestors.node.unknown.small.{0}", gender);
             }
 
             this.Template = (ControlTemplate)TryFindResource(resourceKey);

@@ -53,7 +53,7 @@ namespace Telvozo.MyFamilyTree
 				_commandSwitch = args.Length >= 1 ? args[0] : string.Empty;
 				_commandArgs = args.Length >= 2 ? args[1] : string.Empty;
 
-				MyFamilyTreeApp app = new MyFamilyTreeApp();
+				App app = new App();
 				app.InitializeComponent(); app.Run();
 
 				SingleInstanceApp.Cleanup();
@@ -195,7 +195,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// check to see whether a new language resource assembly has been discovered
 			string assemblyName = args.LoadedAssembly.FullName;
-			if (assemblyName.StartsWith("MyFamilyTreeLocalization"))
+			if (assemblyName.StartsWith("MyFamilyTreeLocalization."))
 			{
 				Application.Current.Shutdown(4);
 			}
@@ -354,6 +354,7 @@ namespace Telvozo.MyFamilyTree
 			// Set before saving and showing the dialog, so any exception they raise hits the guard
 			// above instead of recursing.
 			ForcedClose = true;
+			Telvozo.ErrorReporting.Alert.UnhandledExceptionReported = true;
 
 			Logger.LogException(e.Exception);
 
@@ -436,13 +437,13 @@ namespace Telvozo.MyFamilyTree
 						Directory.CreateDirectory(folderPath);
 					}
 
-					// For a family file "Smith.mtiz" this gives "Smith.TEMP<encoded
-					// guid>.recovered.mtiz". The new GUID keeps names from repeated crashes from
+					// For a family file "Smith.ftb" this gives "Smith.TEMP<encoded
+					// guid>.recovered.ftb". The new GUID keeps names from repeated crashes from
 					// colliding.
 					fileName = string.Format("{0}.TEMP{1}{2}",
 						baseFileName,
 						GuidEncoder.Encode(Guid.NewGuid()),
-						".recovered.mtiz");
+						".recovered." + AllConstants.ZipFileExtension);
 
 					recoveredFileName = Path.Combine(folderPath, fileName);
 
@@ -453,6 +454,16 @@ namespace Telvozo.MyFamilyTree
 			}
 			catch { }
 		}
+		/// <summary>
+		/// Version of the running program, as saved files carry it
+		/// </summary>
+		internal static string Version { get { return Vers.Instance.Version; } }
+
+		/// <summary>
+		/// Whether language packs beside the built-in language are installed
+		/// </summary>
+		internal static bool Globalization { get { return LocalizationManager.AvailableCultures.Count > 1; } }
+
 		#region Support single instance application
 
 		/// <summary>

@@ -102,7 +102,7 @@ namespace Telvozo.MyFamilyTree
         /// <summary>
         /// The top of this stack is the current view; earlier views stay beneath it.
         /// </summary>
-        private readonly Stack<ApplicationView> _currentView;
+        private readonly Stack<ApplicationView> _currentView = new Stack<ApplicationView>(new[] { ApplicationView.None });
         private ApplicationAction _currentAction;
 
         /// <summary>

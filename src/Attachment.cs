@@ -29,6 +29,24 @@ namespace Telvozo.MyFamilyTree
             // default constructor required for Serialization
         }
 
+        /// <summary>
+        /// Copies the file into the family's Attachments folder.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Attachment(string fileName)
+        {
+            Copy(fileName, AttachmentsFolderName);
+        }
+
+        /// <summary>
+        /// True when the attachment's file is present in the data folder.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsAvailable
+        {
+            get { return File.Exists(FullyQualifiedPath); }
+        }
+
         #endregion constructors
 
         #region methods
@@ -109,13 +127,13 @@ namespace Telvozo.MyFamilyTree
             // Compression runs only when the file on disk is larger than the threshold in
             // kilobytes; for example, a threshold of 500 means files over 512000 bytes, and
             // smaller files are left untouched.
-            if (new FileInfo(this.FullyQualifiedPath).Length > Properties.Settings.Default.PhotoCompressionThreshold * 1024)
+            if (new FileInfo(this.FullyQualifiedPath).Length > MyFamilyTree.Properties.Settings.Default.PhotoCompressionThreshold * 1024)
             {
                 EncoderParameters parameters = new EncoderParameters(1);
 
                 // The quality value comes straight from settings and is cast to long because the
                 // JPEG encoder expects a long quality parameter.
-                parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)Properties.Settings.Default.PhotoCompressionLevel);
+                parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)MyFamilyTree.Properties.Settings.Default.PhotoCompressionLevel);
 
                 ImageCodecInfo encoderInfo = ImageManipulations.GetEncoderInfo("image/jpeg");
 

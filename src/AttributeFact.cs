@@ -6,6 +6,11 @@ namespace Telvozo.MyFamilyTree
     [Serializable()]
     public sealed class AttributeFact : Fact
     {
+        public AttributeFact()
+        {
+            FactType = FactType.Attribute;
+        }
+
         /// <summary>
         /// Only the job-title and nickname attributes report their details as read-only; every
         /// other tag allows editing.

@@ -34,6 +34,24 @@ namespace Telvozo.MyFamilyTree
             // default constructor required for Serialization
         }
 
+        /// <summary>
+        /// Copies the media file into the family's Audio Video folder.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AudioVideo(string fileName)
+        {
+            Copy(fileName, AudioVideoFolderName);
+        }
+
+        /// <summary>
+        /// True when the media file is present in the data folder.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsAvailable
+        {
+            get { return File.Exists(FullyQualifiedPath); }
+        }
+
         #endregion constructors
 
         #region properties

@@ -7,9 +7,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Telvozo.MyFamilyTreeLocalization.Properties;
-using WPFZip.Zip;
-using WPFZip.Zlib;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
+using Ionic.Zip;
+using Ionic.Zlib;
 
 
 namespace Telvozo.MyFamilyTree
@@ -386,8 +386,8 @@ namespace Telvozo.MyFamilyTree
                 return;
             }
 
-            var reportsFolder = Path.Combine(Path.GetDirectoryName(newFileName), Resources.Backup_Reports);
-            htmlfilepath = Path.Combine(reportsFolder, Resources.Backup_WebResourcesFolder);
+            var reportsFolder = Path.Combine(Path.GetDirectoryName(newFileName), Res.Backup_Reports);
+            htmlfilepath = Path.Combine(reportsFolder, Res.Backup_WebResourcesFolder);
 
             Directory.CreateDirectory(reportsFolder);
             Directory.CreateDirectory(htmlfilepath);
@@ -522,7 +522,7 @@ namespace Telvozo.MyFamilyTree
             htmlfilepath = FileManager.ExportFiles(exportPhotos, exportStories, exportAttachments,
                                                    exportAudioVideo,
                                                    Path.GetDirectoryName(newFileName),
-                                                   Resources.Backup_MultimediaFolder);
+                                                   Res.Backup_MultimediaFolder);
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -570,12 +570,12 @@ namespace Telvozo.MyFamilyTree
             }
 
             var backupFamilyXepriDb = Path.GetFileNameWithoutExtension(newFileName);
-            var reportsFolder = Path.Combine(Path.GetDirectoryName(newFileName), Resources.Backup_PlacesFolder);
+            var reportsFolder = Path.Combine(Path.GetDirectoryName(newFileName), Res.Backup_PlacesFolder);
             Directory.CreateDirectory(reportsFolder);
 
             var folderPath = Path.Combine(reportsFolder,
                                           backupFamilyXepriDb + " - " +
-                                          Resources.Backup_PlacesMovements +
+                                          Res.Backup_PlacesMovements +
                                           ".html");
 
             // All four place reports cover every person and go to files that differ only by the
@@ -584,21 +584,21 @@ namespace Telvozo.MyFamilyTree
 
             var folderPath4 = Path.Combine(reportsFolder,
                                           backupFamilyXepriDb + " - " +
-                                          Resources.Backup_PlacesLifetime +
+                                          Res.Backup_PlacesLifetime +
                                           ".html");
 
             PlacesReport.ExportPlaces(Data.Instance.People, folderPath4, PlacesReportType.Lifetimes);
 
             var folderPath3 = Path.Combine(reportsFolder,
                                           backupFamilyXepriDb + " - " +
-                                          Resources.Backup_PlacesTimes +
+                                          Res.Backup_PlacesTimes +
                                           ".html");
 
             PlacesReport.ExportPlaces(Data.Instance.People, folderPath3, PlacesReportType.PlacesWithTimes);
 
             var folderPath2 = Path.Combine(reportsFolder,
                                           backupFamilyXepriDb + " - " +
-                                          Resources.Backup_PlacesAll +
+                                          Res.Backup_PlacesAll +
                                           ".html");
 
             PlacesReport.ExportPlaces(Data.Instance.People, folderPath2, PlacesReportType.Places);

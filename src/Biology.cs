@@ -21,7 +21,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			get => _gender;
 			set
-			{ if (_gender != value) { _gender = value; OnPropertyChanged(nameof(Gender)); } }
+			{ if (_gender != value) { _gender = value; OnPropertyChanged(nameof(Gender)); OnPropertyChanged(nameof(CategoryText)); } }
 		}
 
 		public EyeColor LeftEyeColor
@@ -79,6 +79,24 @@ namespace Telvozo.MyFamilyTree
 			set
 			{ if (_note != value) { _note = value; OnPropertyChanged(nameof(Note)); OnPropertyChanged(nameof(HasBiology)); } }
 		}
+
+		/// <summary>
+		/// The gender as localized text, the category the person is listed under
+		/// </summary>
+		[XmlIgnore]
+		public string CategoryText => _gender.LocalizedValue();
+
+		/// <summary>
+		/// Whether editors offer the gender for change; a view that must keep it fixed clears it.
+		/// </summary>
+		[XmlIgnore]
+		public bool CanChangeGender
+		{
+			get => _canChangeGender;
+			set
+			{ if (_canChangeGender != value) { _canChangeGender = value; OnPropertyChanged(nameof(CanChangeGender)); } }
+		}
+		private bool _canChangeGender = true;
 
 		[XmlIgnore]
 		public bool HasBiology => HaplogroupM != HaplogroupM.Unknown || LeftEyeColor != EyeColor.Unknown || RightEyeColor != EyeColor.Unknown || HairColor != HairColor.Unknown || HaplogroupY != HaplogroupY.Unknown || BloodGroup != BloodGroup.Unknown || !string.IsNullOrWhiteSpace(Note);

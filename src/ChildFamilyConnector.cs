@@ -30,6 +30,20 @@ namespace Telvozo.MyFamilyTree {
         #endregion //Properties
         #endregion //Child/Family specific properties
 
+        #region Constructor
+        /// <summary>
+        /// Joins a parent's node (start) to a child's node (end).
+        /// </summary>
+        public ChildFamilyConnector(NodeContainer startNodeContainer, NodeContainer endNodeContainer, bool isDescendent, double startPosition)
+            : base(startNodeContainer, endNodeContainer) {
+            IsDescendent = isDescendent;
+            StartPosition = startPosition;
+            ChildRelationship relationship = StartNode.Person.GetParentChildRelationship(EndNode.Person);
+            Modifier = relationship == null ? ParentChildModifier.Natural : relationship.ParentChildModifier;
+            CanDraw = CheckCanDraw();
+        }
+        #endregion //Constructor
+
         #region Check Parent/child drawing criteria
         /// <summary>
         /// Checks to assure that the line for parent/child connection (and spouse/child connections) should be drawn.

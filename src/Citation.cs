@@ -34,6 +34,12 @@ namespace Telvozo.MyFamilyTree
 
         #endregion
 
+        public Citation()
+        {
+            _id = Guid.NewGuid().ToString();
+            _date = new CustomDate();
+        }
+
         #region Properties
 
         /// <summary>

@@ -15,6 +15,11 @@ namespace Telvozo.MyFamilyTree
         private ObservableCollection<Citation> _citations;
         private int _index;
 
+        public CitationCollection()
+        {
+            _citations = new ObservableCollection<Citation>();
+        }
+
         public ObservableCollection<Citation> Citations
         {
             get { return _citations; }

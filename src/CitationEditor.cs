@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Telvozo.MyFamilyTree.DataModification;
-using MyFamilyTree;
 
 namespace Telvozo.MyFamilyTree
 {

@@ -11,6 +11,14 @@ namespace Telvozo.MyFamilyTree
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The fade-out storyboard of the window's resources
+        /// </summary>
+        public Storyboard SplashScreenFade
+        {
+            get { return (Storyboard)Resources["SplashScreenFade"]; }
+        }
+
         private void WindowFadeOut_Completed(object sender, EventArgs e)
         {
             // The window closes only after the fade storyboard finishes, so the fade stays

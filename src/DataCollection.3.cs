@@ -1,4 +1,3 @@
-using Syshtem.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -72,7 +71,16 @@ namespace Telvozo.MyFamilyTree
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveFamily(bool privacy)
         {
-            if (PeopleCollection == null || PeopleCollection.Count == 0)
+            SaveFamily(privacy, privacy ? CopyForSave() : this);
+        }
+
+        /// <summary>
+        /// Saves the people of family (this family or a copy of it) into the file of this family.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SaveFamily(bool privacy, DataCollection family)
+        {
+            if (family.PeopleCollection == null || family.PeopleCollection.Count == 0)
             {
                 FullyQualifiedFileName = string.Empty;
                 FileSaved(null, null);
@@ -80,9 +88,9 @@ namespace Telvozo.MyFamilyTree
             }
             if (privacy)
             {
-                RemovePrivateInformation(PeopleCollection);
+                RemovePrivateInformation(family.PeopleCollection);
             }
-            FamilyProperties.CurrentPersonId = PeopleCollection.Current.Id;
+            FamilyProperties.CurrentPersonId = family.PeopleCollection.Current.Id;
             FileProperties.Version = Vers.Instance.Version;
             FileProperties.LastSavedDate = DateTime.Now;
             FileProperties.Revision += 1;
@@ -112,13 +120,38 @@ namespace Telvozo.MyFamilyTree
                         {
                             using (DeflateStream deflateStream = new DeflateStream(cryptoStream, CompressionMode.Compress, false))
                             {
-                                _xml.Serialize(deflateStream, this);
+                                _xml.Serialize(deflateStream, family);
                             }
                         }
                     }
                 }
             }
             EngageWorker(SaveFileDoWork, SaveFileCompleted);
+        }
+
+        /// <summary>
+        /// A copy of this family, relinked, sharing its file and family properties and author; a
+        /// subset or a private save changes the copy and leaves the open family whole.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private DataCollection CopyForSave()
+        {
+            DataCollection family;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                _xml.Serialize(stream, this);
+                stream.Position = 0;
+                family = (DataCollection)_xml.Deserialize(stream);
+            }
+            RebuildRelationships(family.PeopleCollection);
+            if (PeopleCollection.Current != null)
+            {
+                family.PeopleCollection.Current = family.PeopleCollection.Find(PeopleCollection.Current.Id);
+            }
+            family.FileProperties = FileProperties;
+            family.FamilyProperties = FamilyProperties;
+            family.Author = Author;
+            return family;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -159,7 +192,7 @@ namespace Telvozo.MyFamilyTree
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Save(string fullyQualifiedFileName, bool privacy, SecureString password)
         {
-            _password = password;
+            _password = password ?? new SecureString();
             FullyQualifiedFileName = fullyQualifiedFileName;
             SaveFamily(privacy);
         }
@@ -167,9 +200,10 @@ namespace Telvozo.MyFamilyTree
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveDirect(string fullyQualifiedFileName, bool privacy, SecureString password)
         {
-            _password = password;
+            _password = password ?? new SecureString();
             FullyQualifiedFileName = fullyQualifiedFileName;
-            Person current = PeopleCollection.Current;
+            DataCollection family = CopyForSave();
+            Person current = family.PeopleCollection.Current;
             PeopleCollection peopleToKeep = new PeopleCollection();
             PeopleCollection peopleToRemove = new PeopleCollection();
             peopleToKeep.Add(current);
@@ -177,7 +211,7 @@ namespace Telvozo.MyFamilyTree
             peopleToKeep.AddRange(current.Siblings);
             peopleToKeep.AddRange(current.Spouses);
             peopleToKeep.AddRange(current.Children);
-            peopleToRemove.AddRange(PeopleCollection.Where(c => !peopleToKeep.Contains(c)));
+            peopleToRemove.AddRange(family.PeopleCollection.Where(c => !peopleToKeep.Contains(c)));
             foreach (Person person1 in peopleToRemove)
             {
                 foreach (Relationship relationship in person1.Relationships)
@@ -188,21 +222,22 @@ namespace Telvozo.MyFamilyTree
                         break;
                     }
                 }
-                PeopleCollection.Remove(person1);
+                family.PeopleCollection.Remove(person1);
             }
-            SaveFamily(privacy);
+            SaveFamily(privacy, family);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveCurrent(string fullyQualifiedFileName, bool privacy, SecureString password)
         {
-            _password = password;
+            _password = password ?? new SecureString();
             FullyQualifiedFileName = fullyQualifiedFileName;
-            Person current = PeopleCollection.Current;
+            DataCollection family = CopyForSave();
+            Person current = family.PeopleCollection.Current;
             PeopleCollection peopleToKeep = new PeopleCollection();
             PeopleCollection peopleToRemove = new PeopleCollection();
             peopleToKeep.Add(current);
-            peopleToRemove.AddRange(PeopleCollection.Where(c => !peopleToKeep.Contains(c)));
+            peopleToRemove.AddRange(family.PeopleCollection.Where(c => !peopleToKeep.Contains(c)));
             foreach (Person person1 in peopleToRemove)
             {
                 foreach (Relationship relationship in person1.Relationships)
@@ -214,9 +249,9 @@ namespace Telvozo.MyFamilyTree
                     }
                 }
 
-                PeopleCollection.Remove(person1);
+                family.PeopleCollection.Remove(person1);
             }
-            SaveFamily(privacy);
+            SaveFamily(privacy, family);
         }
     }
 }

@@ -14,16 +14,17 @@ namespace Telvozo.MyFamilyTree
 
         /// <summary>
         /// Keeps the current person, their siblings and spouses, plus the requested number of
-        /// ancestor and descendant generations; everyone else is unlinked, removed and has their
-        /// story deleted before the family is saved.
+        /// ancestor and descendant generations; everyone else is unlinked and removed from a copy of
+        /// the family, which is saved. The open family stays whole.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SaveGenerations(string fullyQualifiedFileName, int ancestors, int descendants, bool privacy, SecureString password)
         {
-            this._password = password;
+            this._password = password ?? new SecureString();
             this.FullyQualifiedFileName = fullyQualifiedFileName;
+            DataCollection family = this.CopyForSave();
 
-            Person primaryPerson = this.PeopleCollection.Current;
+            Person primaryPerson = family.PeopleCollection.Current;
             var peopleToKeep = new PeopleCollection();
             var peopleToRemove = new PeopleCollection();
 
@@ -46,26 +47,24 @@ namespace Telvozo.MyFamilyTree
 
             // Collected into a separate list first, because PeopleCollection is modified in the
             // removal loop below.
-            peopleToRemove.AddRange(this.PeopleCollection.Where(p => !peopleToKeep.Contains(p)));
+            peopleToRemove.AddRange(family.PeopleCollection.Where(p => !peopleToKeep.Contains(p)));
 
             // Break every link that still points at a removed person before anyone leaves the
             // collection, so no kept person refers to someone missing from the saved file. Each
-            // inner Where is evaluated lazily over the same list it removes from, so the loop
-            // depends on that enumeration tolerating the removal.
+            // inner Where is taken as a list first, since the loop removes from the same list.
             foreach (Person person in peopleToRemove)
                 foreach (Relationship relationshipsTo in person.Relationships)
-                    foreach (Relationship relationshipsFrom in relationshipsTo.RelationTo.Relationships.Where(p => p.RelationTo == person))
+                    foreach (Relationship relationshipsFrom in relationshipsTo.RelationTo.Relationships.Where(p => p.RelationTo == person).ToList())
                         relationshipsTo.RelationTo.Relationships.Remove(relationshipsFrom);
 
             // Removal runs only after all links are broken, since the link pass still reads each
-            // removed person's relationships.
+            // removed person's relationships. Their stories stay: the open family still uses them.
             foreach (Person person in peopleToRemove)
             {
-                this.PeopleCollection.Remove(person);
-                person.DeleteStory();
+                family.PeopleCollection.Remove(person);
             }
 
-            this.SaveFamily(privacy);
+            this.SaveFamily(privacy, family);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

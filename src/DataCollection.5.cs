@@ -6,22 +6,18 @@ using System.Reflection;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Telvozo.ErrorReporting;
-using Telvozo.MyFamilyTree.Views;
-using MessageBox = WPFMessageBox.WPFMessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using System.Windows;
-using Telvozo.Tasks;
 using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using Microsoft.WindowsAPICodePack.Sensors;
-using Telvozo.ErrorReporting.LogPacker;
-using Logger = Telvozo.ErrorReporting.Logger;
 
 namespace Telvozo.MyFamilyTree
 {
+	using MessageBox = WPFMessageBox.WPFMessageBox;
 	public partial class DataCollection : NotifyPropertyChangedBase, IDisposable
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -70,7 +66,7 @@ namespace Telvozo.MyFamilyTree
         private void ExtractFileDoWork(object sender, DoWorkEventArgs e)
         {
             // Extract the package
-            if (_fn.FileHasExtension("/") || _fn.FileHasExtension(".gedcom"))
+            if (_fn.FileHasExtension("." + AllConstants.ZipFileExtension) || _fn.FileHasExtension("." + AllConstants.FamilyXFileExtension) || _fn.FileHasExtension("." + AllConstants.FamilyFileExtension))
             {
                 OPCUtility.ExtractPackage(_fn, _tempFolder, _password);
             }
@@ -96,10 +92,10 @@ namespace Telvozo.MyFamilyTree
                     }
                     else if (!Directory.Exists(_tempFolder) || (!File.Exists(Path.Combine(_tempFolder, "MyFamilyTree.xml")) && !File.Exists(Path.Combine(_tempFolder, "MyFamilyTree.xml.gzip"))))
                     {
-                        // If no data file appears after extraction of a .mftp file, the likely
+                        // If no data file appears after extraction of a protected file, the likely
                         // cause is a wrong password, so that message is shown instead of the
                         // generic extraction error.
-                        if (_fn.FileHasExtension(".mftp"))
+                        if (_fn.FileHasExtension("." + AllConstants.FamilyXFileExtension))
                         {
                             MessageBox.Show(MyFamilyTreeLocalization.Properties.Resources.DataCollection_IncorrectPassword, MyFamilyTreeLocalization.Properties.Resources.DataCollection_Password, MessageBoxButton.OK, MessageBoxImage.Error);
                         }

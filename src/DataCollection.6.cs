@@ -37,6 +37,9 @@ namespace Telvozo.MyFamilyTree
             _photoCollection = new PhotoCollection();
             _audioVideoCollection = new AudioVideoCollection();
             _attachmentCollection = new AttachmentCollection();
+            _xml = new XmlSerializer(typeof(DataCollection));
+            _password = new SecureString();
+            _tempFolder = FoldersManager.Instance.TemporaryDataFolderPath;
         }
 
         /***************************************************
@@ -160,10 +163,10 @@ namespace Telvozo.MyFamilyTree
 
                 foreach (Person p in Data.Instance.People)
                 {
-                    if (p.Biology.Gender == Person.GenderTypes.Male)
+                    if (p.Biology.Gender == Gender.Male)
                     {
                         IEnumerable<Family> extantFamilies = p.SpouseRelationships.Select(
-                            sr => new Family(sr.Source)
+                            sr => new Family(p, sr)
                         );
 
                         families.AddRange(extantFamilies);
@@ -206,6 +209,15 @@ namespace Telvozo.MyFamilyTree
             get { return AllPhotos.Count() > 0; }
         }
 
+        /// <summary>
+        /// Folder of the photos inside the family data, relative to it
+        /// </summary>
+        [XmlIgnore]
+        public string RelativePhotosPath
+        {
+            get { return Photo.PhotosFolderName; }
+        }
+
         [XmlIgnore]
         public List<String> AllPhotoNames
         {
@@ -215,10 +227,10 @@ namespace Telvozo.MyFamilyTree
                 List<String> names = new List<String>();
 
                 names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.FileName).Distinct());
-                names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.Thumbnail).Distinct());
+                names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.ThumbnailRelativePath).Distinct());
 
                 names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.FileName).Distinct());
-                names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.Thumbnail).Distinct());
+                names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.ThumbnailRelativePath).Distinct());
 
                 return names.Distinct().ToList();
             }

@@ -102,6 +102,15 @@ namespace Telvozo.MyFamilyTree
         /// <param name="doWork">Task to be performed in the background.</param>
         /// <param name="workCompleted">Handler that runs when the background task has completed.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void UpdateProgress(BackgroundWorker worker, string message, int percent)
+        {
+            // Only a worker that is still running and reports progress can pass the message on.
+            if (worker != null && worker.IsBusy && worker.WorkerReportsProgress)
+            {
+                worker.ReportProgress(percent, message);
+            }
+        }
+
         private void EngageWorker(DoWorkEventHandler doWork, RunWorkerCompletedEventHandler workCompleted)
         {
             // Each call replaces _worker with a new BackgroundWorker. Dispose only disposes the

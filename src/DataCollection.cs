@@ -9,11 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
 using System.Xml.Serialization;
-using Telvozo.Maps.Locations;
-using Telvozo.MyFamilyTree.Helpers;
 using Telvozo.MyFamilyTree.Localization;
-using Telvozo.MyFamilyTree.Tasks;
-using Telvozo.MyFamilyTree.UserControls.Dialogs;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -29,7 +25,6 @@ namespace Telvozo.MyFamilyTree
     [XmlInclude(typeof(Relationship))]
     [XmlInclude(typeof(AttributeFact))]
     [XmlInclude(typeof(LDSChildSealingFact))]
-    [XmlInclude(typeof(LDSFact))]
     [XmlInclude(typeof(LDSBaptismFact))]
     [XmlInclude(typeof(ChildRelationship))]
     [XmlInclude(typeof(ParentRelationship))]
@@ -88,6 +83,26 @@ namespace Telvozo.MyFamilyTree
         private string _fn;
         [NonSerialized]
         private SecureString _password;
+        /// <summary>
+        /// Whether a family has been loaded (Loaded).
+        /// </summary>
+        [NonSerialized]
+        private bool cda;
+        /// <summary>
+        /// Handlers of FileLoaded.
+        /// </summary>
+        [NonSerialized]
+        private EventHandler<EventArgs> ccy;
+        /// <summary>
+        /// Handlers of NewFamilyLoaded.
+        /// </summary>
+        [NonSerialized]
+        private EventHandler<DataContentChangedEventArgs> ccz;
+        /// <summary>
+        /// The garbage collection queued by ResetDataCollection, made once.
+        /// </summary>
+        [NonSerialized]
+        private System.Threading.ThreadStart cff;
 
         public event EventHandler<DataContentChangedEventArgs> ContentChanged;
 
@@ -104,12 +119,10 @@ namespace Telvozo.MyFamilyTree
 
             try
             {
-                FullyQualifiedFileName = fileName;
-
                 // Unpack the data into a temp directory.
                 string tempFolder = Path.Combine(FoldersManager.ViewingFolderPath,
                     GuidEncoder.Encode(Guid.NewGuid()));
-                OPCUtility.ExtractPackage(FullyQualifiedFileName, tempFolder);
+                OPCUtility.ExtractPackage(fileName, tempFolder);
 
                 // Remember the current person, to restore the selection later.
                 Person currentPerson = this.PeopleCollection.Current;
@@ -204,7 +217,7 @@ namespace Telvozo.MyFamilyTree
                 this.PeopleCollection.Current = currentPerson;
 
                 // Delete temp folder.
-                FoldersManager.TryDeleteDirectory(tempFolder, recursive: true);
+                FoldersManager.TryDeleteDirectory(tempFolder, isRecursive: true);
 
                 // Successfully read, load data.
                 this.MergeCollection.Success = true;

@@ -236,6 +236,15 @@ namespace Telvozo.MyFamilyTree
         }
     }
 
+    public sealed partial class Descriptors
+    {
+        /// <summary>
+        /// Hook through which another part of the class may add descriptors; with no part
+        /// implementing it, the call is left out.
+        /// </summary>
+        partial void LoadAdditionalDescriptors(Descriptors descriptors);
+    }
+
     /// <summary>
     /// Pairs a descriptor key with its display text, so a pick list can bind to the readable label
     /// while code keeps the key; as a value type each copy holds its own two strings.

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Net.Mail;
 using Microsoft.Win32;
-using MyFamilyTreeLocalization;
+using Telvozo.MyFamilyTreeLocalization;
 
 namespace Telvozo.MyFamilyTree
 {

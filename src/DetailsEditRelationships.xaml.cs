@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Telvozo.MyFamilyTreeLocalization;
-using Resources = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -23,9 +23,9 @@ namespace Telvozo.MyFamilyTree
 
             // The Add buttons start on the first event type, so each combobox needs at least one
             // item or Items[0] throws.
-            FamilyEventAddButton.Content = Resources.PersonDetails_Add + (string)((EnumPair)FamilyEventComboBox.Items[0]).LocalizedDescription;
+            FamilyEventAddButton.Content = Res.PersonDetails_Add + (string)((EnumPair)FamilyEventComboBox.Items[0]).LocalizedDescription;
             FamilyEventAddButton.CommandParameter = (EnumPair)FamilyEventComboBox.Items[0];
-            LDSFamilyEventAddButton.Content = Resources.PersonDetails_Add + (string)((EnumPair)LDSFamilyEventComboBox.Items[0]).LocalizedDescription;
+            LDSFamilyEventAddButton.Content = Res.PersonDetails_Add + (string)((EnumPair)LDSFamilyEventComboBox.Items[0]).LocalizedDescription;
             LDSFamilyEventAddButton.CommandParameter = (EnumPair)LDSFamilyEventComboBox.Items[0];
 
             Data.Instance.People.CurrentChanged += PeopleOnCurrentChanged;
@@ -176,7 +176,7 @@ namespace Telvozo.MyFamilyTree
             if (Data.Instance.People.Current == null)
                 return;
 
-            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Resources.PersonDetails_ConfirmRemoveRelationship, Resources.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Res.PersonDetails_ConfirmRemoveRelationship, Res.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (result != MessageBoxResult.Yes)
                 return;
 
@@ -263,7 +263,7 @@ namespace Telvozo.MyFamilyTree
             if (ChildrenCombobox.SelectedValue == null)
                 return;
 
-            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Resources.PersonDetails_ConfirmRemoveRelationship, Resources.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Res.PersonDetails_ConfirmRemoveRelationship, Res.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (result != MessageBoxResult.Yes)
                 return;
 
@@ -290,7 +290,7 @@ namespace Telvozo.MyFamilyTree
             if (SiblingsCombobox.SelectedValue == null)
                 return;
 
-            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Resources.PersonDetails_ConfirmRemoveRelationship, Resources.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Res.PersonDetails_ConfirmRemoveRelationship, Res.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (result != MessageBoxResult.Yes)
                 return;
 
@@ -342,7 +342,7 @@ namespace Telvozo.MyFamilyTree
             // connecting the XAML elements.
             if (LDSFamilyEventAddButton != null)
             {
-                LDSFamilyEventAddButton.Content = Resources.PersonDetails_Add + (string)((EnumPair)LDSFamilyEventComboBox.SelectedItem).LocalizedDescription;
+                LDSFamilyEventAddButton.Content = Res.PersonDetails_Add + (string)((EnumPair)LDSFamilyEventComboBox.SelectedItem).LocalizedDescription;
                 LDSFamilyEventAddButton.CommandParameter = (EnumPair)LDSFamilyEventComboBox.SelectedItem;
             }
             // Choosing an event type adds it at once. Resetting to -1 lets the same type be chosen
@@ -363,7 +363,7 @@ namespace Telvozo.MyFamilyTree
 
             if (FamilyEventAddButton != null)
             {
-                FamilyEventAddButton.Content = Resources.PersonDetails_Add + (string)((EnumPair)FamilyEventComboBox.SelectedItem).LocalizedDescription;
+                FamilyEventAddButton.Content = Res.PersonDetails_Add + (string)((EnumPair)FamilyEventComboBox.SelectedItem).LocalizedDescription;
                 FamilyEventAddButton.CommandParameter = (EnumPair)FamilyEventComboBox.SelectedItem;
             }
             // Adds the chosen type immediately, then clears the selection so that picking the same
@@ -447,9 +447,9 @@ namespace Telvozo.MyFamilyTree
                 {
                     var c = e2.Current;
                     var tag = (string)c.Tag;
-                    if (tag == ((string)Resources.PersonDetails_DisplayName) ||
-                        tag == ((string)Resources.PersonDetails_ResidentialLocation) ||
-                        tag == ((string)Resources.PersonDetails_RelationshipTermination))
+                    if (tag == ((string)Res.PersonDetails_DisplayName) ||
+                        tag == ((string)Res.PersonDetails_ResidentialLocation) ||
+                        tag == ((string)Res.PersonDetails_RelationshipTermination))
                         continue;
                     SpouseRelationshipDataContext.SpouseDisplayFacts.Add(c);
                 }
@@ -469,13 +469,13 @@ namespace Telvozo.MyFamilyTree
             var tag = (string)fact.Tag;
             // Events are matched by their localized tag text. Removing the relationship entry
             // removes the whole spouse relationship and returns to the relationships view.
-            if (tag == ((string)Resources.PersonDetails_RelationshipInformation))
+            if (tag == ((string)Res.PersonDetails_RelationshipInformation))
             {
                 RemoveSpouse();
                 DetailsViewManager.Instance.CurrentView = DetailsViewManager.DetailsView.EditRelationships;
                 VisibilityAnimation.SetIgnoreFirstTime(Summary, false);
             }
-            else if (tag == ((string)Resources.PersonDetails_DivorceInformation))
+            else if (tag == ((string)Res.PersonDetails_DivorceInformation))
             {
                 // Removing the divorce is done by setting the status back to Current; the status
                 // listbox handler then stores the change and hides the divorce date.
@@ -496,20 +496,20 @@ namespace Telvozo.MyFamilyTree
 
             // Relationship and divorce entries are never added as facts. The divorce entry only
             // switches the status to Former.
-            if (((string)tag) == ((string)Resources.PersonDetails_RelationshipInformation))
+            if (((string)tag) == ((string)Res.PersonDetails_RelationshipInformation))
             {
                 UpdateRelationships();
                 return;
             }
-            if (((string)tag) == ((string)Resources.PersonDetails_DivorceInformation))
+            if (((string)tag) == ((string)Res.PersonDetails_DivorceInformation))
             {
                 SpouseStatusListbox.SelectedItem = SpouseModifier.Former;
                 UpdateRelationships();
                 return;
             }
             // These two tags are stored as facts and also mark the spouse as former.
-            if (((string)tag) == ((string)Resources.PersonDetails_RelationshipTermination) ||
-                ((string)tag) == ((string)Resources.PersonDetails_DisplayName))
+            if (((string)tag) == ((string)Res.PersonDetails_RelationshipTermination) ||
+                ((string)tag) == ((string)Res.PersonDetails_DisplayName))
             {
                 SpouseRelationshipDataContext.SpouseFacts.Add(individualFact);
                 SpouseStatusListbox.SelectedItem = SpouseModifier.Former;
@@ -533,7 +533,7 @@ namespace Telvozo.MyFamilyTree
         private void AddNewLDSEvent()
         {
             var sp2 = new LDSSpouseSealingFact();
-            sp2.Tag = Resources.PersonDetails_SealingInformation;
+            sp2.Tag = Res.PersonDetails_SealingInformation;
             SpouseRelationshipDataContext.SpouseLDSFacts.Add(sp2);
             UpdateRelationships();
         }
@@ -576,7 +576,7 @@ namespace Telvozo.MyFamilyTree
             if (SpousesCombobox.SelectedValue == null)
                 return;
 
-            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Resources.PersonDetails_ConfirmRemoveRelationship, Resources.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            MessageBoxResult result = MessageBox.WPFMessageBox.Show(Res.PersonDetails_ConfirmRemoveRelationship, Res.PersonDetails_Relationship, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             if (result != MessageBoxResult.Yes)
                 return;
 

@@ -6,6 +6,12 @@ namespace Telvozo.MyFamilyTree
    /// </summary>
    public struct DuplicateSourcePair
    {
+     public DuplicateSourcePair(Source newSource, Source oldSource) : this()
+     {
+       NewSource = newSource;
+       OldSource = oldSource;
+     }
+
      #region Properties
      public Source OldSource { get; set; }
      public Source NewSource { get; set; }
@@ -17,6 +23,12 @@ namespace Telvozo.MyFamilyTree
    /// </summary>
    public struct DuplicateRepositoryPair
    {
+     public DuplicateRepositoryPair(Repository newRepository, Repository oldRepository) : this()
+     {
+       NewRepository = newRepository;
+       OldRepository = oldRepository;
+     }
+
      #region Properties
      public Repository OldRepository { get; set; }
      public Repository NewRepository { get; set; }

@@ -29,6 +29,8 @@ namespace Telvozo.MyFamilyTree
             // 5.5.1 and 5.6 default to ASCII (index 0), and 5.5 defaults to UTF-8 (index 1).
             EncodingOptions.SelectedIndex = (Properties.Settings.Default.UseGedcom551
                                               || Properties.Settings.Default.UseGedcom56 ? 0 : 1);
+
+            ExportFiles.IsChecked = Properties.Settings.Default.ExportGedcomFiles;
             
             initializing = false;
         }
@@ -80,18 +82,25 @@ namespace Telvozo.MyFamilyTree
                 return;
             }
 
+            // FileManager.ExportGedcom copies the media files beside the GEDCOM file when this
+            // setting is on.
+            Properties.Settings.Default.ExportGedcomFiles = ExportFiles.IsChecked == true;
+            Properties.Settings.Default.Save();
+
+            // The values are the character set names GedcomExport.Export knows and writes to the
+            // CHAR line. Any index other than 0 or 2, including -1 for no selection, exports as
+            // UTF-8.
             string exportCodePage;
-            // Any index other than 0 or 2, including -1 for no selection, exports as UTF-8.
             switch (EncodingOptions.SelectedIndex)
             {
                 case 0:
-                    exportCodePage = "us-ascii";
+                    exportCodePage = "ASCII";
                     break;
                 case 2:
-                    exportCodePage = "UTF-16";
+                    exportCodePage = "UNICODE";
                     break;
                 default:
-                    exportCodePage = "utf-8";
+                    exportCodePage = "UTF-8";
                     break;
             }
 

@@ -44,6 +44,27 @@ namespace Telvozo.MyFamilyTree
 
 		#endregion
 
+		/// <summary>
+		/// Separates the parts of a note that is added to.
+		/// </summary>
+		public static readonly string NewLine = Environment.NewLine;
+
+		#region Constructors
+
+		/// <summary>
+		/// A new fact with its own id and an empty date, place, address list and citation list.
+		/// </summary>
+		protected Fact()
+		{
+			_id = Guid.NewGuid().ToString();
+			_date = new CustomDate();
+			_placeDetails = new Place();
+			_addressCollection = new AddressCollection();
+			_citations = new CitationCollection();
+		}
+
+		#endregion
+
 		#region Properties
 
 		/// <summary>

@@ -11,6 +11,17 @@ namespace Telvozo.MyFamilyTree
     /// </summary>
     public class Family : NotifyPropertyChangedBase
     {
+        /// <summary>
+        /// The family of a husband and the spouse his relationship points at.
+        /// </summary>
+        public Family(Person husband, SpouseRelationship relationship)
+        {
+            Husband = husband;
+            Wife = relationship.RelationTo;
+            SpouseRelationship = relationship;
+            Id = husband.Id + relationship.PersonId;
+        }
+
         #region Properties
 
         private string _id;

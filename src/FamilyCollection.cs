@@ -162,13 +162,10 @@ namespace Telvozo.MyFamilyTree
             foreach (Family f in this)
             {
                 // Links between families are cut before the list is emptied, so no family keeps
-                // references to people from the cleared data.
-                f.Children.Clear();
-                f.GrandChildren.Clear();
-                f.GreatGrandChildren.Clear();
+                // references to people from the cleared data. The people lists are built at each
+                // read from these three, so nothing else is held.
                 f.Husband = null;
                 f.Wife = null;
-                f.AllPeople.Clear();
                 f.SpouseRelationship = null;
             }
             base.Clear();

@@ -5,7 +5,7 @@ using Microsoft.FamilyShowLib;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 using WPFMessageBox;
-using MyFamilyTreeLocalization;
+using Telvozo.MyFamilyTreeLocalization;
 using System.Windows.Threading;
 
 namespace Telvozo.MyFamilyTree

@@ -1,5 +1,5 @@
 using System;
-using Telvozo.MyFamilyTree.Properties;
+using Settings = Telvozo.MyFamilyTree.Properties.Settings;
 using Telvozo.MyFamilyTreeLocalization.Properties;
 
 namespace Telvozo.MyFamilyTree

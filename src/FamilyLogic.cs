@@ -9,8 +9,8 @@ namespace Telvozo.MyFamilyTree
 	{
 		private static Gender _primaryGender;
 
-		private readonly List<ChildFamilyConnector>    _childConnections;
-		private readonly List<MarriedFamilyConnector>  _marriageConnections;
+		private readonly List<ChildFamilyConnector>    _childConnections = new List<ChildFamilyConnector>();
+		private readonly List<MarriedFamilyConnector>  _marriageConnections = new List<MarriedFamilyConnector>();
 		public List<ChildFamilyConnector> ChildConnections
 		{
 		    get
@@ -405,9 +405,9 @@ namespace Telvozo.MyFamilyTree
 				{
 					Person right = list[j];
 					SpouseRelationship rel = left.GetSpouseRelationship(right);
-					// Only current (None) and former relationships get a connector. Both people
+					// Only current and former relationships get a connector. Both people
 					// must already have nodes.
-					if (rel != null && rel.SpouseModifier == SpouseModifier.None && PersonLookup.ContainsKey(left) && PersonLookup.ContainsKey(right))
+					if (rel != null && rel.SpouseModifier == SpouseModifier.Current && PersonLookup.ContainsKey(left) && PersonLookup.ContainsKey(right))
 						_marriageConnections.Add(new MarriedFamilyConnector(true, PersonLookup[left], PersonLookup[right]));
 					if (rel != null && rel.SpouseModifier == SpouseModifier.Former && PersonLookup.ContainsKey(left) && PersonLookup.ContainsKey(right))
 						_marriageConnections.Add(new MarriedFamilyConnector(false, PersonLookup[left], PersonLookup[right]));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using MyFamilyTreeLocalization;
+using Telvozo.MyFamilyTreeLocalization;
 using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.FamilyShowLib;
@@ -209,7 +209,7 @@ namespace Telvozo.MyFamilyTree
 
               spouse.Marriage.FactDate.StartDate = rel1.MarriageDate;
 
-              if (spouse.SpouseModifier != Telvozo.MyFamilyTree.SpouseModifier.Married)
+              if (spouse.SpouseModifier != Telvozo.MyFamilyTree.SpouseModifier.Current)
                 spouse.Divorce.FactDate.StartDate = rel1.DivorceDate;
 
               person.Relationships.Add(spouse);

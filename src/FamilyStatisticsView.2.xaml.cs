@@ -20,8 +20,8 @@ namespace Telvozo.MyFamilyTree
             // Deaths by month and by decade are drawn first; the living and deceased bars and the
             // earliest and latest death panels follow, each reading its own DeathStatistics
             // values.
-            this.CreateVerticalStackChart(this.DeathsByMonth, DeathStatistics.DeathsByMonth);
-            this.CreateDecadesChart(this.DeathsByDecade, DeathStatistics.DeathsByDecade);
+            CreateVerticalStackChart(this.DeathsByMonth, DeathStatistics.DeathsByMonth);
+            CreateDecadesChart(this.DeathsByDecade, DeathStatistics.DeathsByDecade);
             this.CalculateLivingDeceased();
             this.CalculateOldestDeath();
             this.CalculateMostRecentDeath();
@@ -42,8 +42,8 @@ namespace Telvozo.MyFamilyTree
         {
             // Decade and month charts are drawn before the per-person panels, which each clear and
             // refill their own container.
-            this.CreateDecadesChart(this.MarriagesByDecade, MarriageStatistics.MarriagesByDecadeCount);
-            this.CreateVerticalStackChart(this.MarriagesByMonths, MarriageStatistics.MarriagesByMonthCount);
+            CreateDecadesChart(this.MarriagesByDecade, MarriageStatistics.MarriagesByDecadeCount);
+            CreateVerticalStackChart(this.MarriagesByMonths, MarriageStatistics.MarriagesByMonthCount);
             this.CalculateMarriagesPerPerson();
             this.CalculateMostMarried();
             this.CalculateYoungestWhenMarried();
@@ -76,12 +76,12 @@ namespace Telvozo.MyFamilyTree
         {
             // Every genetic trait uses the same stacked chart, one per distribution, so a new
             // trait needs only another call with its chart and data.
-            this.CreateVerticalStackChart(this.BloodGroups, GeneticStatistics.BloodGroupDistribution);
-            this.CreateVerticalStackChart(this.HaplogroupY, GeneticStatistics.HaplogroupYDistribution);
-            this.CreateVerticalStackChart(this.HaplogroupM, GeneticStatistics.HaplogroupMDistribution);
-            this.CreateVerticalStackChart(this.EyeColors, GeneticStatistics.EyeColorDistribution);
-            this.CreateVerticalStackChart(this.HairColors, GeneticStatistics.HairColorDistribution);
-            this.CreateVerticalStackChart(this.Genders, GeneticStatistics.GenderDistribution);
+            CreateVerticalStackChart(this.BloodGroups, GeneticStatistics.BloodGroupDistribution);
+            CreateVerticalStackChart(this.HaplogroupY, GeneticStatistics.HaplogroupYDistribution);
+            CreateVerticalStackChart(this.HaplogroupM, GeneticStatistics.HaplogroupMDistribution);
+            CreateVerticalStackChart(this.EyeColors, GeneticStatistics.EyeColorDistribution);
+            CreateVerticalStackChart(this.HairColors, GeneticStatistics.HairColorDistribution);
+            CreateVerticalStackChart(this.Genders, GeneticStatistics.GenderDistribution);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -132,12 +132,12 @@ namespace Telvozo.MyFamilyTree
             // Each bar is scaled against the total of its own column: living males and living
             // females both divide by LivingCount. With 30 living males out of 50 living people the
             // male bar gets 30/50 = 0.6 of the living total.
-            this.LivingMales.UpdateBar(DeathStatistics.LivingMales, DeathStatistics.LivingCount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Living, this.MaleBrush);
-            this.DeceasedMales.UpdateBar(DeathStatistics.DeceasedMales, DeathStatistics.DeceasedCount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Deceased, this.MaleBrush);
+            this.LivingMales.UpdateBar(DeathStatistics.LivingMales, DeathStatistics.LivingCount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Living, (System.Windows.Media.Brush)this.FindResource("MaleBrush"));
+            this.DeceasedMales.UpdateBar(DeathStatistics.DeceasedMales, DeathStatistics.DeceasedCount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Deceased, (System.Windows.Media.Brush)this.FindResource("MaleBrush"));
             // Only the male bars carry the Living and Deceased captions; the female bars pass an
             // empty caption so each column is labelled once.
-            this.LivingFemales.UpdateBar(DeathStatistics.LivingFemales, DeathStatistics.LivingCount, 0.5, string.Empty, this.FemaleBrush);
-            this.DeceasedFemales.UpdateBar(DeathStatistics.DeceasedFemales, DeathStatistics.DeceasedCount, 0.5, string.Empty, this.FemaleBrush);
+            this.LivingFemales.UpdateBar(DeathStatistics.LivingFemales, DeathStatistics.LivingCount, 0.5, string.Empty, (System.Windows.Media.Brush)this.FindResource("FemaleBrush"));
+            this.DeceasedFemales.UpdateBar(DeathStatistics.DeceasedFemales, DeathStatistics.DeceasedCount, 0.5, string.Empty, (System.Windows.Media.Brush)this.FindResource("FemaleBrush"));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -45,19 +45,19 @@ namespace Telvozo.MyFamilyTree
 			double m0, m1, m2, m3, mar, f1, f2, f3, f4, fmar;
 			// Each count is a separate pass over all people. The results are kept as doubles so
 			// UpdateBar can work with ratios against a total.
-			m0 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships == null || r.SpouseRelationships.Count == 0); }).Count());
-			m1 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count == 1); }).Count());
-			m2 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count == 2); }).Count());
-			m3 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count == 3); }).Count());
+			m0 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships == null || r.SpouseRelationships.Count() == 0); }).Count());
+			m1 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() == 1); }).Count());
+			m2 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() == 2); }).Count());
+			m3 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() == 3); }).Count());
 			// This counts every man whose relationship list is not null, including empty lists.
 			// Men counted in m0 for an empty list are therefore also counted here.
 			mar = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Male; }).Where(r => { return (r.SpouseRelationships != null); }).Count());
-			f1 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships == null || r.SpouseRelationships.Count == 0); }).Count());
-			f2 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count == 1); }).Count());
-			f3 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count == 2); }).Count());
+			f1 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships == null || r.SpouseRelationships.Count() == 0); }).Count());
+			f2 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() == 1); }).Count());
+			f3 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() == 2); }).Count());
 			// The last female bar counts three or more marriages. The last male bar (m3) counts
 			// exactly three.
-			f4 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count >= 3); }).Count());
+			f4 = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null && r.SpouseRelationships.Count() >= 3); }).Count());
 			fmar = (Data.Instance.People.Where(r => { return r.Biology.Gender == Gender.Female; }).Where(r => { return (r.SpouseRelationships != null); }).Count());
 
 			MarriagesMAverage.Text = GetAverage((double)mar, MarriageStatistics.MarriagesCount);
@@ -70,11 +70,11 @@ namespace Telvozo.MyFamilyTree
 
 			MarriagesFAverage.Text = GetAverage((double)fmar, MarriageStatistics.MarriagesCount);
 			// Female bars pass an empty label and no margin. The category text comes only from the
-			// male row above them.
-			MarriagesF1.UpdateBar(f1, mar, 0.5, String.Empty, Brushes.LightCoral);
-			MarriagesF2.UpdateBar(f2, mar, 0.5, String.Empty, Brushes.LightCoral);
-			MarriagesF3.UpdateBar(f3, mar, 0.5, String.Empty, Brushes.LightCoral);
-			MarriagesF4Plus.UpdateBar(f4, mar, 0.5, String.Empty, Brushes.LightCoral);
+			// male row above them; they are shares of the women.
+			MarriagesF1.UpdateBar(f1, fmar, 0.5, String.Empty, Brushes.LightCoral);
+			MarriagesF2.UpdateBar(f2, fmar, 0.5, String.Empty, Brushes.LightCoral);
+			MarriagesF3.UpdateBar(f3, fmar, 0.5, String.Empty, Brushes.LightCoral);
+			MarriagesF4Plus.UpdateBar(f4, fmar, 0.5, String.Empty, Brushes.LightCoral);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -116,14 +116,14 @@ namespace Telvozo.MyFamilyTree
 			m4050 = GetAgeWhenMarried(Gender.Male, 40d, 50d);
 			m5060 = GetAgeWhenMarried(Gender.Male, 50d, 60d);
 
-			MarriagesAM1.UpdateBar(m1020, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_0_10Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
-			MarriagesAM2.UpdateBar(m2030, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_10_20Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
-			MarriagesAM3.UpdateBar(m3040, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_20_30Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
-			MarriagesAM4.UpdateBar(m4050, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_30_40Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
-			MarriagesAM5.UpdateBar(m5060, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_40_50Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM1.UpdateBar(m1020, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_10_20Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM2.UpdateBar(m2030, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_20_30Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM3.UpdateBar(m3040, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_30_40Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM4.UpdateBar(m4050, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_40_50Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM5.UpdateBar(m5060, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_50_60Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
 			// m61PLUS uses >= 60 while the 50–60 range includes 60. A man who married at 60
 			// therefore appears in both of the last two bars.
-			MarriagesAM6Plus.UpdateBar(m61PLUS, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_50_60Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
+			MarriagesAM6Plus.UpdateBar(m61PLUS, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_60PlusYears, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
 
 			MarriagesAFAverage.Text = GetAverage(fcount, sf);
 

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using Telvozo.WPFTimeline;
-using Telvozo.MyFamilyTree.Converters;
 
 namespace Telvozo.MyFamilyTree
 {

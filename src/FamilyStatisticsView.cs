@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Telvozo.MyFamilyTreeLocalization.Properties;
-using MyFamilyTreeLibrary;
 
 namespace Telvozo.MyFamilyTree
 {

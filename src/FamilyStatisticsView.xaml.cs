@@ -217,6 +217,8 @@ namespace Telvozo.MyFamilyTree
             CalculateMostRecentBirth();
         }
 
+#if FAMILYSTATISTICS_SECOND_COPY
+        // A second copy of the tab loaders; the built copy is FamilyStatisticsView.2.xaml.cs.
         private void CalculateEarliestBirth()
         {
             Person possible1 = BirthStatistics.MostEarlyMalePerson;
@@ -722,5 +724,6 @@ namespace Telvozo.MyFamilyTree
             CreateHorizontalStackChart(HaplogroupY, GeneticsStatistics.HaplogroupYStatistics);
             CreateHorizontalStackChart(HaplogroupM, GeneticsStatistics.HaplogroupMStatistics);
         }
+#endif
     }
 }

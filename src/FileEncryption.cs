@@ -10,6 +10,12 @@ namespace Telvozo.MyFamilyTree {
         static Encoding encoding;
         static int bufferSize;
 
+        static FileEncryption() {
+            salt = Encryption.Salt;
+            encoding = Encoding.UTF8;
+            bufferSize = 4096;
+        }
+
         internal static void EncryptFile(string inputFile, string outputFile, System.Security.SecureString password) {
             using (SecureStringHelper ssh = new SecureStringHelper(password)) {
                 using (RijndaelManaged RMCrypto = new RijndaelManaged()) {

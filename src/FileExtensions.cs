@@ -26,6 +26,9 @@ namespace Telvozo.MyFamilyTree
         public const string TiffExtension = ".tiff";
         public const string TxtExtension = ".txt";
         public const string CsvExtension = ".csv";
+        public const string FileExtensionsWithMetaData = JpgExtension;
+        public const string FileExtensionsWithMetaDataNikon = ".nef";
+        public const string FileExtensionsPhoshop = ".psd";
 
         /// <summary>
         /// A property rather than a const. It joins the video and audio patterns with "; ", giving
@@ -65,7 +68,9 @@ namespace Telvozo.MyFamilyTree
         /// Path.GetExtension keeps the leading dot, so extension must include it. The match ignores
         /// case, so "tree.FAMILYX" matches ".familyx".
         /// </summary>
-        public static bool FileHasExtension(string fileName, string extension) => (string.Equals(Path.GetExtension(fileName), extension, System.StringComparison.OrdinalIgnoreCase));
+        public static bool FileHasExtension(this string fileName, string extension) => (string.Equals(Path.GetExtension(fileName), extension, System.StringComparison.OrdinalIgnoreCase));
+        public static System.DateTime GetFileCreationTime(string fileName) => File.GetCreationTime(fileName);
+        public static System.DateTime GetFileLastWriteTime(string fileName) => File.GetLastWriteTime(fileName);
         /// <summary>
         /// Path.ChangeExtension accepts the extension with or without a dot. Passing null removes
         /// the extension.

@@ -606,7 +606,12 @@ namespace Telvozo.MyFamilyTree
             Status = FileManagerStatus.Backup;
             MessageBoxResult result = PromptToSave(Resources.Backup_SavePrompt);
             // Only Yes keeps the Backup status, so FileSaved can open the backup view after the
-            // save. A family that needs no save returns No, which ends the backup here.
+            // save. Without a save (No) the backup view opens here; Cancel ends the backup.
+            if (result == MessageBoxResult.No)
+            {
+                ApplicationViewManager.Instance.CurrentView = ApplicationViewManager.ApplicationView.Backup;
+                ApplicationViewManager.Instance.CurrentAction = ApplicationViewManager.ApplicationAction.Exporting;
+            }
             if (result != MessageBoxResult.Yes)
             {
                 Status = FileManagerStatus.None;

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
-using Telvozo.MyFamilyTree.Language;
 using System;
-using Telvozo.MyFamilyTree.Utilities;
 using Telvozo.MyFamilyTreeLocalization.Properties;
 
 namespace Telvozo.MyFamilyTree

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -51,7 +52,26 @@ namespace Telvozo.MyFamilyTree
             remove { RemoveHandler(AddTagEvent, value); }
         }
 
+        /// <summary>
+        /// Raised when the filter text changes: the TextChanged event of the inner text box,
+        /// which bubbles up through this control.
+        /// </summary>
+        public event TextChangedEventHandler TextChanged
+        {
+            add { AddHandler(TextBoxBase.TextChangedEvent, value); }
+            remove { RemoveHandler(TextBoxBase.TextChangedEvent, value); }
+        }
+
         #endregion
+
+        /// <summary>
+        /// Anzahl der Zeichen, ab der Vorschläge gezeigt werden
+        /// </summary>
+        public int MinLength
+        {
+            get { return FilterTextBox.MinimumPrefixLength; }
+            set { FilterTextBox.MinimumPrefixLength = value; }
+        }
 
         /// <summary>
         /// Property für den Filter-Text

@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using Telvozo.MyFamilyTreeLocalization.Properties;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -146,16 +146,16 @@ namespace Telvozo.MyFamilyTree
             foreach (Source source in Data.Instance.Sources)
             {
                 id = source.Id;
-                FindMatches(id, source.Author, "SourceAuthor", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Author));
-                FindMatches(id, source.CallNumber, "SourceCallNumber", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_CallNumber));
-                FindMatches(id, source.DataNote, "SourceDataNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_DataNote));
-                FindMatches(id, source.Note, "SourceNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Note));
-                FindMatches(id, source.Place, "SourcePlace", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Place));
-                FindMatches(id, source.Publisher, "SourcePublisher", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Publisher));
-                FindMatches(id, source.RepositoryNote, "SourceRepositoryNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_RepositoryNote));
-                FindMatches(id, source.ResponsibleAgency, "SourceResponsibleAgency", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.PersonDetails_ResponsibleAgency));
-                FindMatches(id, source.Text, "SourceText", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Text));
-                FindMatches(id, source.Title, "SourceTitle", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Source, Resources.Sources_Title));
+                FindMatches(id, source.Author, "SourceAuthor", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Author));
+                FindMatches(id, source.CallNumber, "SourceCallNumber", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_CallNumber));
+                FindMatches(id, source.DataNote, "SourceDataNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_DataNote));
+                FindMatches(id, source.Note, "SourceNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Note));
+                FindMatches(id, source.Place, "SourcePlace", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Place));
+                FindMatches(id, source.Publisher, "SourcePublisher", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Publisher));
+                FindMatches(id, source.RepositoryNote, "SourceRepositoryNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_RepositoryNote));
+                FindMatches(id, source.ResponsibleAgency, "SourceResponsibleAgency", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.PersonDetails_ResponsibleAgency));
+                FindMatches(id, source.Text, "SourceText", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Text));
+                FindMatches(id, source.Title, "SourceTitle", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Source, Res.Sources_Title));
             }
             #endregion
 
@@ -163,8 +163,8 @@ namespace Telvozo.MyFamilyTree
             foreach (Repository repository in Data.Instance.Repositories)
             {
                 id = repository.Id;
-                FindMatches(id, repository.Note, "RepositoryNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Repository, Resources.Sources_Note));
-                FindMatches(id, repository.Title, "RepositoryTitle", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonEvents_Repository, Resources.Sources_Title));
+                FindMatches(id, repository.Note, "RepositoryNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Repository, Res.Sources_Note));
+                FindMatches(id, repository.Title, "RepositoryTitle", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonEvents_Repository, Res.Sources_Title));
                 // Repository addresses use the repository id as the base, so the address id is the
                 // second key.
                 FindAddressMatch(repository.Addresses, id, "Repository");
@@ -181,11 +181,11 @@ namespace Telvozo.MyFamilyTree
             string baseId = personId + "|" + fact.Id;
             // The modifier ("", "Lds" or "Spouse") prefixes each key, so ProcessItem can tell
             // plain, LDS and spouse facts apart.
-            FindMatches(baseId, fact.Details, modifier + "FactDetails", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Resources.PersonEvents_Details.ToLower(CultureInfo.CurrentCulture)));
-            FindMatches(baseId, fact.PlaceDetails.Description, modifier + "FactPlace", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Resources.PersonEvents_Place.ToLower(CultureInfo.CurrentCulture)));
-            FindMatches(baseId, fact.Cause, modifier + "FactCause", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Resources.PersonEvents_Cause.ToLower(CultureInfo.CurrentCulture)));
-            FindMatches(baseId, fact.ResponsibleAgency, modifier + "FactResponsibleAgency", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Resources.PersonEvents_ResponsibleAgency.ToLower(CultureInfo.CurrentCulture)));
-            FindMatches(baseId, fact.Note, modifier + "FactNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Resources.PersonEvents_Note.ToLower(CultureInfo.CurrentCulture)));
+            FindMatches(baseId, fact.Details, modifier + "FactDetails", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Details.ToLower(CultureInfo.CurrentCulture)));
+            FindMatches(baseId, fact.PlaceDetails.Description, modifier + "FactPlace", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Place.ToLower(CultureInfo.CurrentCulture)));
+            FindMatches(baseId, fact.Cause, modifier + "FactCause", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Cause.ToLower(CultureInfo.CurrentCulture)));
+            FindMatches(baseId, fact.ResponsibleAgency, modifier + "FactResponsibleAgency", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_ResponsibleAgency.ToLower(CultureInfo.CurrentCulture)));
+            FindMatches(baseId, fact.Note, modifier + "FactNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Note.ToLower(CultureInfo.CurrentCulture)));
             FindAddressMatch(fact.Addresses, baseId, "Fact");
             FindCitationMatches(fact.Citations, baseId, "Fact");
         }
@@ -206,17 +206,17 @@ namespace Telvozo.MyFamilyTree
                 if (String.IsNullOrEmpty(addr.TextSummary))
                     continue;
                 string id = baseId + "|" + addr.Id;
-                FindMatches(id, addr.Line1, modifier + "AddressLine1", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressLine1.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Line2, modifier + "AddressLine2", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressLine2.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Line3, modifier + "AddressLine3", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressLine3.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.City, modifier + "AddressCity", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressCity.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.State, modifier + "AddressState", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressState.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Country, modifier + "AddressCountry", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressCountry.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.PostalCode, modifier + "AddressPostalCode", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressPostalCode.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Phone, modifier + "AddressPhone", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressPhone.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Fax, modifier + "AddressFax", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressFax.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.WWW, modifier + "AddressWWW", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressWebsite.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, addr.Email, modifier + "AddressEmail", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Resources.PersonEvents_AddressEmail.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Line1, modifier + "AddressLine1", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressLine1.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Line2, modifier + "AddressLine2", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressLine2.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Line3, modifier + "AddressLine3", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressLine3.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.City, modifier + "AddressCity", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressCity.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.State, modifier + "AddressState", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressState.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Country, modifier + "AddressCountry", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressCountry.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.PostalCode, modifier + "AddressPostalCode", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressPostalCode.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Phone, modifier + "AddressPhone", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressPhone.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Fax, modifier + "AddressFax", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressFax.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.WWW, modifier + "AddressWWW", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressWebsite.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, addr.Email, modifier + "AddressEmail", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", string.Empty, Res.PersonEvents_AddressEmail.ToLower(CultureInfo.CurrentCulture)));
             }
         }
 
@@ -237,10 +237,10 @@ namespace Telvozo.MyFamilyTree
                     continue;
 
                 string id = baseId + "|" + citation.Id;
-                FindMatches(id, citation.Note, modifier + "CitationNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonDetails_Citation, Resources.PersonDetails_Note.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, citation.Page, modifier + "CitationPage", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonDetails_Citation, Resources.PersonDetails_Page.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, citation.Role, modifier + "CitationRole", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonDetails_Citation, Resources.PersonDetails_Role.ToLower(CultureInfo.CurrentCulture)));
-                FindMatches(id, citation.Text, modifier + "CitationText", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Resources.PersonDetails_Citation, Resources.PersonDetails_Text.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, citation.Note, modifier + "CitationNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonDetails_Citation, Res.PersonDetails_Note.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, citation.Page, modifier + "CitationPage", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonDetails_Citation, Res.PersonDetails_Page.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, citation.Role, modifier + "CitationRole", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonDetails_Citation, Res.PersonDetails_Role.ToLower(CultureInfo.CurrentCulture)));
+                FindMatches(id, citation.Text, modifier + "CitationText", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", Res.PersonDetails_Citation, Res.PersonDetails_Text.ToLower(CultureInfo.CurrentCulture)));
             }
         }
 
@@ -249,14 +249,14 @@ namespace Telvozo.MyFamilyTree
             string id = personId + "|" + name.Id;
             // Name keys get the "PersonName" prefix from the caller. ProcessItem strips it back
             // off.
-            FindMatches(id, name.Names, modifier + "Names", Resources.PersonDetails_Names);
-            FindMatches(id, name.Surname, modifier + "Surname", Resources.PersonDetails_Surname);
-            FindMatches(id, name.Nickname, modifier + "Nickname", Resources.PersonDetails_Nickname);
-            FindMatches(id, name.Prefix, modifier + "Prefix", Resources.PersonDetails_Prefix);
-            FindMatches(id, name.Suffix, modifier + "Suffix", Resources.PersonDetails_Suffix);
-            FindMatches(id, name.SurnamePrefix, modifier + "SurnamePrefix", Resources.PersonDetails_SurnamePrefix);
-            FindMatches(id, name.GivenName, modifier + "GivenName", Resources.PersonDetails_GivenName);
-            FindMatches(id, name.Note, modifier + "Note", Resources.PersonDetails_Note);
+            FindMatches(id, name.Names, modifier + "Names", Res.PersonDetails_Names);
+            FindMatches(id, name.Surname, modifier + "Surname", Res.PersonDetails_Surname);
+            FindMatches(id, name.Nickname, modifier + "Nickname", Res.PersonDetails_Nickname);
+            FindMatches(id, name.Prefix, modifier + "Prefix", Res.PersonDetails_Prefix);
+            FindMatches(id, name.Suffix, modifier + "Suffix", Res.PersonDetails_Suffix);
+            FindMatches(id, name.SurnamePrefix, modifier + "SurnamePrefix", Res.PersonDetails_SurnamePrefix);
+            FindMatches(id, name.GivenName, modifier + "GivenName", Res.PersonDetails_GivenName);
+            FindMatches(id, name.Note, modifier + "Note", Res.PersonDetails_Note);
             // Name citations reuse the name's id path, so the citation id becomes the third key.
             FindCitationMatches(name.Citations, id, modifier);
         }

@@ -179,6 +179,14 @@ namespace Telvozo.MyFamilyTree
 
             return Directory.CreateDirectory(tempFolder);
         }
+        // Creates, next to a report file, the folder for
+        // the report's images, named after the report file.
+        public static string CreateReportImageFolder(string reportFileName)
+        {
+            string fullName = Path.GetFullPath(reportFileName);
+
+            return Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(fullName), Path.GetFileNameWithoutExtension(fullName))).FullName;
+        }
         // Gets the file size of the specified folder
         // name.
         // 获取指定文件夹名称的文件大小。

@@ -75,7 +75,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// Only people with a known age count toward the bars. The 90+ band has no upper bound,
 			// so it is counted here instead of through GetAge.
-			double ninetyPlusCount = Data.Instance.People.Where(person => person.Age != null).Where(person => person.Age >= 90).Count();
+			double ninetyPlusCount = Data.Instance.People.Where(person => person.IsLiving && person.Age != null).Where(person => person.Age >= 90).Count();
 			// This count is the common maximum for every age bar, so the ten bars are fractions of
 			// everyone with a known age.
 			int count = Data.Instance.People.Where(person => person.Age != null).Count();
@@ -113,14 +113,14 @@ namespace Telvozo.MyFamilyTree
 		private void CalculateLifeExpectancy()
 		{
 			// get counts
-			double malesNinetyPlusCount = Data.Instance.People.Where(person => person.Gender == Gender.Male).Where(person => person.Age >= 90).Count();
+			double malesNinetyPlusCount = Data.Instance.People.Where(person => !person.IsLiving && person.Biology.Gender == Gender.Male).Where(person => person.Age >= 90).Count();
 			// This uses the same people as the men's average below, so the bars and the average
 			// share one population.
-			double malesCount = Data.Instance.People.Where(person => person.Age != null && person.Gender == Gender.Male).Count();
+			double malesCount = Data.Instance.People.Where(person => person.Age != null && person.Biology.Gender == Gender.Male).Count();
 			// A null age compares false with 90, so no separate null filter is needed for the 90+
 			// counts.
-			double femalesNinetyPlusCount = Data.Instance.People.Where(person => person.Gender == Gender.Female).Where(person => person.Age >= 90).Count();
-			double femalesCount = Data.Instance.People.Where(person => person.Age != null && person.Gender == Gender.Female).Count();
+			double femalesNinetyPlusCount = Data.Instance.People.Where(person => !person.IsLiving && person.Biology.Gender == Gender.Female).Where(person => person.Age >= 90).Count();
+			double femalesCount = Data.Instance.People.Where(person => person.Age != null && person.Biology.Gender == Gender.Female).Count();
 
 			// get age statistics
 			int persons = 0;
@@ -128,7 +128,7 @@ namespace Telvozo.MyFamilyTree
 			double persondays = 0;
 
 			// get men
-			foreach (Person person in Data.Instance.People.Where(person => person.Age != null && person.Gender == Gender.Male))
+			foreach (Person person in Data.Instance.People.Where(person => person.Age != null && person.Biology.Gender == Gender.Male))
 			{
 				persons++;
 				persondays += person.Age.Value;
@@ -141,7 +141,7 @@ namespace Telvozo.MyFamilyTree
 			persons = 0;
 			// Both totals are reset so the women's average does not include the men.
 			persondays = 0;
-			foreach (Person person in Data.Instance.People.Where(person => person.Age != null && person.Gender == Gender.Female))
+			foreach (Person person in Data.Instance.People.Where(person => person.Age != null && person.Biology.Gender == Gender.Female))
 			{
 				persons++;
 				persondays += person.Age.Value;
@@ -149,22 +149,22 @@ namespace Telvozo.MyFamilyTree
 			AgeFAverage.Text = GetAverage(persons, persondays);
 
 			// bar graphs
-			AgeM0.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 0, 39), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
+			AgeM0.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 0, 39), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
 			// The men's bars also take the average's left margin. The women's bars below are
 			// called without it.
-			AgeM1.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 40, 49), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeM2.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 50, 59), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeM3.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 60, 69), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeM4.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 70, 79), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeM5.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 80, 89), malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeM6Plus.UpdateBar(malesNinetyPlusCount, malesCount, 0.5, string.Empty, GetMaleBrush(), AgeMAverage.Margin.Left);
-			AgeF0.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 0, 39), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF1.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 40, 49), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF2.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 50, 59), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF3.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 60, 69), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF4.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 70, 79), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF5.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 80, 89), femalesCount, 0.5, string.Empty, GetFemaleBrush());
-			AgeF6Plus.UpdateBar(femalesNinetyPlusCount, femalesCount, 0.5, string.Empty, GetFemaleBrush());
+			AgeM1.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 40, 49), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeM2.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 50, 59), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeM3.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 60, 69), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeM4.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 70, 79), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeM5.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Male, 80, 89), malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeM6Plus.UpdateBar(malesNinetyPlusCount, malesCount, 0.5, string.Empty, (Brush)FindResource("MaleBrush"), AgeMAverage.Margin.Left);
+			AgeF0.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 0, 39), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF1.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 40, 49), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF2.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 50, 59), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF3.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 60, 69), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF4.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 70, 79), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF5.UpdateBar(AgeStatistics.GetLifeExpectancy(Gender.Female, 80, 89), femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
+			AgeF6Plus.UpdateBar(femalesNinetyPlusCount, femalesCount, 0.5, string.Empty, (Brush)FindResource("FemaleBrush"));
 		}
 
 		#region Utility methods

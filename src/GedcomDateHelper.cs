@@ -465,15 +465,6 @@ namespace Telvozo.MyFamilyTree
 					customDate.StartDate = FrenchDateHelper.FrenchToDateTime(year, month, 1);
 					if (descriptor == SingleDateDescriptor.After)
 					{
-						// AFT moves the start into the following month. After month 13 it wraps to
-						// month 1 of the next year.
-						var nextMonth = (month + 1 > 13) ? 1 : month + 1;
-						var nextYear = (month + 1 > 13) ? year + 1 : year;
-						var nextDay = 30;
-						if (month == 13)
-						{
-							lastDay = 30;
-						}
 						// A year above 13 under AFT is returned as text and not converted.
 						if (year > 13)
 						{
@@ -481,11 +472,9 @@ namespace Telvozo.MyFamilyTree
 							textDate.Text = value;
 							return textDate;
 						}
-						if (month == 13)
-						{
-							nextDay = (year == 3 || year == 7 || year == 11) ? 6 : 5;
-						}
-						customDate.StartDate = FrenchDateHelper.FrenchToDateTime(nextYear, nextMonth, nextDay);
+						// AFT moves the start to the last day of the month: day 30, or day 5 or 6
+						// of month 13.
+						customDate.StartDate = FrenchDateHelper.FrenchToDateTime(year, month, lastDay);
 					}
 					if (forceSingleDate)
 					{
@@ -513,17 +502,9 @@ namespace Telvozo.MyFamilyTree
 					}
 					if (descriptor == SingleDateDescriptor.After)
 					{
-						var nextYear = year + 1;
-						if (nextYear > 13)
-						{
-							var textDate = new CustomDate();
-							textDate.Text = value;
-							return textDate;
-						}
-						var nextLastDay = (nextYear == 3 || nextYear == 7 || nextYear == 11) ? 6 : 5;
-						// AFT on a year sets the start to the last complementary day of the next
-						// year. For example, AFT 2 gives year 3, month 13, day 6.
-						customDate.StartDate = FrenchDateHelper.FrenchToDateTime(nextYear, 13, nextLastDay);
+						// AFT on a year sets the start to the last complementary day of that year.
+						// For example, AFT 3 gives year 3, month 13, day 6.
+						customDate.StartDate = FrenchDateHelper.FrenchToDateTime(year, 13, lastDay);
 					}
 					if (forceSingleDate)
 					{
@@ -664,9 +645,9 @@ namespace Telvozo.MyFamilyTree
 				var day = int.Parse(array[0].Trim(), CultureInfo.InvariantCulture);
 				var month = CalendarMonthHelper.StringToJulianMonth(array[1].Trim());
 				var year = int.Parse(array[2].Trim(), CultureInfo.InvariantCulture);
-				// Day up to 30 and a four-digit year at most. Other values fall through to the
+				// Day up to 31 and a four-digit year at most. Other values fall through to the
 				// later checks.
-				if (month != 0 && array[2].Trim().Length <= 4 && day <= 30)
+				if (month != 0 && array[2].Trim().Length <= 4 && day <= 31)
 				{
 					// The values are interpreted as Julian and stored as the equivalent DateTime.
 					customDate.StartDate = new DateTime(year, month, day, JulianCalendar);
@@ -740,17 +721,17 @@ namespace Telvozo.MyFamilyTree
 
 				switch (dateDescriptor)
 				{
-					case "@ABT@":
+					case "ABT":
 						return SingleDateDescriptor.About;
-					case "@BEF@":
+					case "BEF":
 						return SingleDateDescriptor.Before;
-					case "@AFT@":
+					case "AFT":
 						return SingleDateDescriptor.After;
-					case "@CAL@":
+					case "CAL":
 						return SingleDateDescriptor.Calculated;
-					case "@EST@":
+					case "EST":
 						return SingleDateDescriptor.Estimated;
-					case "@INT@":
+					case "INT":
 						return SingleDateDescriptor.Interpreted;
 				}
 			}

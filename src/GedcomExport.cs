@@ -6,10 +6,8 @@ using System.IO;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Input;
-using WPFMessageBox;
 using System.Reflection;
 using System.Windows;
-using MyFamilyTree.ViewModel;
 using System.Text.RegularExpressions;
 
 namespace Telvozo.MyFamilyTree
@@ -29,7 +27,7 @@ public class GedcomExport
 	Dictionary<string, string> notes;
 	Dictionary<string, MultimediaLink> multimediaRecords;
 	readonly Regex controlCharacters = new Regex(@"\p{Cc}", RegexOptions.IgnoreCase);
-	readonly Regex controlCharactersExcludingTerminators = new Regex(@"[^\S\r\n\f\v]", RegexOptions.IgnoreCase);
+	readonly Regex controlCharactersExcludingTerminators = new Regex(@"[^\P{Cc}\r\n\f\v]", RegexOptions.IgnoreCase);
 	TextWriter _writer;
 	DataCollection _family;
 	string _gedcomFilePath;
@@ -398,7 +396,7 @@ public class GedcomExport
 		
 		if (isBlob && _gedcomVersion == _gedcom55)
 		{
-			return allowedMultimediaFormats55.Contains(multimediaLink.MultimediaFormat.ToUpperInvariant());
+			return allowedMultimediaFormats55.Contains(multimediaLink.MultimediaFormat);
 		}
 		
 		// In strict mode a reference longer than 30 characters is rejected. ".\photo.jpg" is 11
@@ -410,7 +408,7 @@ public class GedcomExport
 		
 		if (_gedcomVersion > _gedcom55)
 		{
-			if (!allowedMultimediaFormats.Contains(multimediaLink.MultimediaFormat.ToUpperInvariant()))
+			if (!allowedMultimediaFormats.Contains(multimediaLink.MultimediaFormat))
 			{
 				return false;
 			}
@@ -418,7 +416,7 @@ public class GedcomExport
 		
 		if (_gedcomVersion == _gedcom55)
 		{
-			return allowedMultimediaFormats55.Contains(multimediaLink.MultimediaFormat.ToUpperInvariant());
+			return allowedMultimediaFormats55.Contains(multimediaLink.MultimediaFormat);
 		}
 
 		return true;
@@ -434,7 +432,7 @@ public class GedcomExport
 		Version gedcomVersion = Assembly.GetExecutingAssembly().GetName().Version;
 		string productVersion = string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}", gedcomVersion.Major, gedcomVersion.Minor, gedcomVersion.Build, gedcomVersion.Revision);
 		DateTime now = DateTime.Now;
-		string date = now.ToString("d", CultureInfo.InvariantCulture).ToUpperInvariant();
+		string time = now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
 		string fileName = Path.GetFileName(_gedcomFilePath);
 
 		WriteLine(0, "HEAD", string.Empty, true);
@@ -462,7 +460,7 @@ public class GedcomExport
 		
 		// Header/Date
 		ExportDate(now, 1);
-		WriteLine(2, "TIME", date, false);
+		WriteLine(2, "TIME", time, false);
 		
 		// Header/Submitter and submission
 		WriteLine(1, "SUBM", "SUBMITTER", true);
@@ -1445,7 +1443,7 @@ public class GedcomExport
 						level--;
 					}
 				}
-				else if (lineIndex != 0 && partIndex == 0 && !string.IsNullOrEmpty(part.Trim()))
+				else if (lineIndex != 0 && partIndex == 0)
 				{
 					_writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", level + 1, "CONT", part));
 				}

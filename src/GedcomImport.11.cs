@@ -133,9 +133,9 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         public GedcomLine()
         {
-            // The tag is either a word without spaces or '@', or a whole @...@ id. At least one
-            // whitespace character must follow the tag, so a bare "0 HEAD" does not match.
-            _regSplit = new Regex(@"\s*(?<Level>\d+)\s+(?<Tag>[^\s@]*|@[^@]+@)\s+(?<Data>.*)\s*");
+            // The tag is either a word without spaces or '@', or a whole @...@ id. The data and the
+            // whitespace before it are optional, so a bare "0 HEAD" gives Tag "HEAD" and empty Data.
+            _regSplit = new Regex(@"\s*(?<Level>\d+)\s+(?<Tag>[^\s@]+|@[^@]+@)(?:\s+(?<Data>.*))?\s*");
         }
     }
 

@@ -25,9 +25,9 @@ namespace Telvozo.MyFamilyTree
                 // For contact tags the level check in MoveNextItem is not consulted, so these
                 // lines reach the switch without being tested against addrLevel. Every other tag
                 // ends the address once MoveNextItem reports the item is over.
-                if (gedline.Tag != "CTRY" && gedline.Tag != "PHON" && gedline.Tag != "_PHONE" &&
-                    gedline.Tag != "FAX" && gedline.Tag != "EMAIL" && gedline.Tag != "_EMAIL" &&
-                    MoveNextItem(addrLevel))
+                if (gedline.Tag != "PHON" && gedline.Tag != "_PHONE" && gedline.Tag != "FAX" &&
+                    gedline.Tag != "EMAIL" && gedline.Tag != "_EMAIL" && gedline.Tag != "WWW" &&
+                    gedline.Tag != "URL" && MoveNextItem(addrLevel))
                 {
                     break;
                 }
@@ -42,24 +42,28 @@ namespace Telvozo.MyFamilyTree
                         theAddress.Line1 = gedline.Data;
                         break;
                     case "ADR1":
-                        theAddress.Line2 = gedline.Data;
+                        theAddress.Line1 = gedline.Data;
                         break;
                     case "ADR2":
-                        theAddress.Line3 = gedline.Data;
+                        theAddress.Line2 = gedline.Data;
                         break;
                     case "ADR3":
-                        theAddress.City = gedline.Data;
+                        theAddress.Line3 = gedline.Data;
                         break;
                     case "CITY":
-                        theAddress.State = gedline.Data;
+                        theAddress.City = gedline.Data;
                         break;
                     case "STAE":
-                        theAddress.PostalCode = gedline.Data;
+                        theAddress.State = gedline.Data;
                         break;
                     case "POST":
-                        theAddress.Country = gedline.Data;
+                        theAddress.PostalCode = gedline.Data;
                         break;
                     case "CTRY":
+                        theAddress.Country = gedline.Data;
+                        break;
+                    case "PHON":
+                    case "_PHONE":
                         // Empty contact values are skipped, so a blank line never adds a stray
                         // separator. A repeat value is joined to the earlier one with a marker
                         // string, keeping both.
@@ -75,7 +79,7 @@ namespace Telvozo.MyFamilyTree
                             }
                         }
                         break;
-                    case "PHON":
+                    case "FAX":
                         if (!String.IsNullOrEmpty(gedline.Data))
                         {
                             if (String.IsNullOrEmpty(theAddress.Fax))
@@ -88,8 +92,8 @@ namespace Telvozo.MyFamilyTree
                             }
                         }
                         break;
-                    case "_PHONE":
-                    case "FAX":
+                    case "EMAIL":
+                    case "_EMAIL":
                         if (!String.IsNullOrEmpty(gedline.Data))
                         {
                             if (String.IsNullOrEmpty(theAddress.Email))
@@ -102,8 +106,8 @@ namespace Telvozo.MyFamilyTree
                             }
                         }
                         break;
-                    case "EMAIL":
-                    case "_EMAIL":
+                    case "WWW":
+                    case "URL":
                         if (!String.IsNullOrEmpty(gedline.Data))
                         {
                             if (String.IsNullOrEmpty(theAddress.WWW))

@@ -118,9 +118,9 @@ namespace Telvozo.MyFamilyTree
                 if (MoveNextItem(level))
                     break;
 
-                // Only an ADOP line under the family link sets the pedigree; a later ADOP line
+                // Only a PEDI line under the family link sets the pedigree; a later ADOP line
                 // replaces an earlier one, and everything else is logged as unsupported.
-                if (gedline.Tag == Tg.ADOP)
+                if (gedline.Tag == Tg.PEDI)
                     pedigree = gedline.Data;
                 else
                     LogUnsupportedLine();

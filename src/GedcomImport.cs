@@ -19,6 +19,10 @@ namespace Telvozo.MyFamilyTree
 				// Records are read into a fresh collection, so family1 is left untouched by the
 				// import.
 				DataCollection family = new DataCollection();
+				// The header and submitter records fill these, as ResetDataCollection leaves them.
+				family.FileProperties = new FileProperties();
+				family.FamilyProperties = new FamilyProperties();
+				family.Author = new Author();
 				gedcomFile = gedcomFilePath;
 				StartImportLog(gedcomFilePath);
 				// The detected encoding replaces the caller's choice before the reader opens; the
@@ -101,6 +105,12 @@ namespace Telvozo.MyFamilyTree
 							}
 						}
 					}
+				}
+				// DataCollection.LoadGedcomComplete opens the imported family from the plain data
+				// file MyFamilyTree.xml in the temporary folder.
+				using (FileStream xmlStream = new FileStream(Path.Combine(FoldersManager.Instance.TemporaryDataFolderPath, "MyFamilyTree.xml"), FileMode.Create, FileAccess.Write))
+				{
+					serializer.Serialize(xmlStream, family);
 				}
 				// Reset runs only on success; after an exception the static state stays as it was
 				// when the failure happened.
@@ -224,7 +234,7 @@ namespace Telvozo.MyFamilyTree
 							// A DATE may be followed by a line carrying the time; if that line is
 							// not a time, readNewLine is cleared so the next read reuses it.
 							GedcomImport.GetNextLine();
-							if (GedcomImport.gedline.Tag == "DATE")
+							if (GedcomImport.gedline.Tag == "TIME")
 							{
 								TimeSpan time;
 								if (TimeSpan.TryParse(GedcomImport.gedline.Data, out time))
@@ -239,7 +249,7 @@ namespace Telvozo.MyFamilyTree
 							}
 							break;
 						}
-						case "CORP":
+						case "SUBM":
 							GedcomImport._submitterId = GedcomImport.gedline.Data;
 							break;
 						case "DEST":

@@ -19,5 +19,11 @@ namespace Telvozo.MyFamilyTree
                 return true;
             }
         }
+
+        /// <summary>
+        /// The fact's date as shown, for the birth date column of the family data grid
+        /// </summary>
+        [XmlIgnore]
+        public string BirthDateString => FactDate.TextSummary;
     }
 }

@@ -6,6 +6,18 @@ namespace Telvozo.MyFamilyTree
     [Serializable]
     public sealed class LDSBaptismFact : LDSFact
     {
+        public const string BaptismTag = "BAPL";
+        public const string ConfirmationTag = "CONL";
+
+        public LDSBaptismFact()
+        {
+        }
+
+        public LDSBaptismFact(string tag)
+        {
+            Tag = tag;
+        }
+
         /// <summary>
         /// Defaults to UNKNOWN; the change notification fires only on a real change.
         /// </summary>

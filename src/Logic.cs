@@ -1,6 +1,5 @@
 namespace Telvozo.MyFamilyTree
 {
-    using Telvozo.Surnames;
     using Microsoft.WindowsAPICodePack.Sensors;
     using System;
     using System.Collections.Generic;

@@ -273,7 +273,7 @@ namespace Telvozo.MyFamilyTree
             }
             else
             {
-                WPFMessageBox.Show(string.Format(CultureInfo.CurrentCulture, MyFamilyTreeLocalization.Properties.Resources.MessageBoxes_TheFileHasBeenDeletedOrMoved, Path.GetFileName(fileName)), MyFamilyTreeLocalization.Properties.Resources.MessageBoxes_ProblemWithShortcut, MessageBoxButton.OK, MessageBoxImage.None);
+                MessageBox.WPFMessageBox.Show(string.Format(CultureInfo.CurrentCulture, MyFamilyTreeLocalization.Properties.Resources.MessageBoxes_TheFileHasBeenDeletedOrMoved, Path.GetFileName(fileName)), MyFamilyTreeLocalization.Properties.Resources.MessageBoxes_ProblemWithShortcut, MessageBoxButton.OK, MessageBoxImage.None);
                 // A missing file is removed from the recent list after the user is told, so a dead
                 // entry is reported only once.
                 RecentFilesManager.Instance.RemoveRecentFile(fileName, true);

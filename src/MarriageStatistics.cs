@@ -127,6 +127,7 @@ namespace Telvozo.MyFamilyTree
 						(
 							from p in Data.Instance.People
 							from srel in p.SpouseRelationships
+							where string.CompareOrdinal(p.Id, srel.RelationTo.Id) < 0 // Each couple once, from one partner
 							select new { p, srel } // All marriages
 						)
 						where p.srel.Marriage.FactDate.Decade.HasValue
@@ -155,6 +156,7 @@ namespace Telvozo.MyFamilyTree
 							(
 								from p in Data.Instance.People
 								from srel in p.SpouseRelationships
+								where string.CompareOrdinal(p.Id, srel.RelationTo.Id) < 0 // Each couple once, from one partner
 								select new { p, srel } // All marriages
 							)
 							where p.srel.Marriage.FactDate.Month != null
@@ -240,7 +242,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// Returns null, not an empty list, when no one qualifies, so callers must check for
 			// null. Only marriages whose dates can be used in statistics are kept, and they are
-			// listed newest first, so StartDate is read only after that filter.
+			// listed earliest first (the first marriage, by which the person is ranked), so StartDate is read only after that filter.
 			get
 			{
 				// Count and FirstOrDefault each rebuild OldestMaleWhenMarried.
@@ -249,7 +251,7 @@ namespace Telvozo.MyFamilyTree
 					(
 						from relationship in OldestMaleWhenMarried.FirstOrDefault().SpouseRelationships
 						where relationship.Marriage.FactDate.CanUseInStatistics
-						orderby relationship.Marriage.FactDate.StartDate.Value descending
+						orderby relationship.Marriage.FactDate.StartDate.Value
 						select relationship
 					)
 					.ToList();
@@ -266,7 +268,7 @@ namespace Telvozo.MyFamilyTree
 					(
 						from relationship in OldestFemaleWhenMarried.FirstOrDefault().SpouseRelationships
 						where relationship.Marriage.FactDate.CanUseInStatistics
-						orderby relationship.Marriage.FactDate.StartDate.Value descending
+						orderby relationship.Marriage.FactDate.StartDate.Value
 						select relationship
 					)
 					.ToList();
@@ -283,7 +285,7 @@ namespace Telvozo.MyFamilyTree
 					(
 						from relationship in YoungestFemaleWhenMarried.FirstOrDefault().SpouseRelationships
 						where relationship.Marriage.FactDate.CanUseInStatistics
-						orderby relationship.Marriage.FactDate.StartDate.Value descending
+						orderby relationship.Marriage.FactDate.StartDate.Value
 						select relationship
 					)
 					.ToList();
@@ -300,7 +302,7 @@ namespace Telvozo.MyFamilyTree
 					(
 						from relationship in YoungestMaleWhenMarried.FirstOrDefault().SpouseRelationships
 						where relationship.Marriage.FactDate.CanUseInStatistics
-						orderby relationship.Marriage.FactDate.StartDate.Value descending
+						orderby relationship.Marriage.FactDate.StartDate.Value
 						select relationship
 					)
 					.ToList();

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Telvozo.MyFamilyTreeLocalization.Properties;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -62,7 +62,7 @@ namespace Telvozo.MyFamilyTree
 			// A null result from the dialog is treated as no file.
 			_filenameMerge = string.Empty;
 
-			string[] path = FileDialog.ShowDialog(FileDialog.FileDialogMode.Open, FileDialog.FileType.Merge, Resources.Dialogs_Merge, string.Empty);
+			string[] path = FileDialog.ShowDialog(FileDialog.FileDialogMode.Open, FileDialog.FileType.Merge, Res.Dialogs_Merge, string.Empty);
 
 			string selectedFile = path == null ? string.Empty : path[0];
 
@@ -111,7 +111,7 @@ namespace Telvozo.MyFamilyTree
 						// put in front of their names so they stand out.
 						if (Data.Instance.Family.MergeCollection.NewPeople.Any(newPerson => newPerson.Id == person.Id))
 						{
-							person.PrimaryName.Names = Resources.Message_Duplicate + person.PrimaryName.Names;
+							person.PrimaryName.Names = Res.Message_Duplicate + person.PrimaryName.Names;
 						}
 					}
 				}
@@ -248,7 +248,7 @@ namespace Telvozo.MyFamilyTree
 			// 2*100/4 = 50.
 			FileProgressBar.Value = ((_currentPersonIndex*100)/(double)_duplicatePeopleWithDataDifferences.Count);
 
-			FileProgressText.Text = string.Format(CultureInfo.CurrentCulture, Resources.MergePeopleProgress, _currentPersonIndex, Resources.MergeDialog_Of, _duplicatePeopleWithDataDifferences.Count);
+			FileProgressText.Text = string.Format(CultureInfo.CurrentCulture, Res.MergePeopleProgress, _currentPersonIndex, Res.MergeDialog_Of, _duplicatePeopleWithDataDifferences.Count);
 
 			// The taskbar takes a fraction, so 50 becomes 0.5.
 			TaskBarManager.SetProgress((int)FileProgressBar.Value/100d);

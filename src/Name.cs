@@ -22,6 +22,19 @@ namespace Telvozo.MyFamilyTree
         private string _note;
         private bool _isPrimiary;
 
+        public Name()
+        {
+            _id = Guid.NewGuid().ToString();
+            _citations = new CitationCollection();
+        }
+
+        public Name(string names, string surname, bool isPrimary) : this()
+        {
+            _names = names;
+            _surname = surname;
+            _isPrimiary = isPrimary;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool Equals(Name other) => Id == other.Id;
 
@@ -326,6 +339,12 @@ namespace Telvozo.MyFamilyTree
                 return result.Trim();
             }
         }
+
+        /// <summary>
+        /// The name as lists show it: the full name in the chosen display order.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public string DisplayName => FullName;
 
         [System.Xml.Serialization.XmlIgnore]
         public string FullName

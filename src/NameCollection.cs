@@ -14,6 +14,11 @@ namespace Telvozo.MyFamilyTree
     {
         private ObservableCollection<Name> _names;
 
+        public NameCollection()
+        {
+            _names = new ObservableCollection<Name>();
+        }
+
         public ObservableCollection<Name> Names
         {
             get

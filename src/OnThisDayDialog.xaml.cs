@@ -33,7 +33,7 @@ namespace Telvozo.MyFamilyTree
 
         private void NextDay_MouseDown(object sender, RoutedEventArgs e)
         {
-            if (onThisDayDate == DateTime.MinValue)
+            if (onThisDayDate.Date == DateTime.MaxValue.Date)
                 return;
 
             onThisDayDate = onThisDayDate.AddDays(1);
@@ -42,7 +42,7 @@ namespace Telvozo.MyFamilyTree
 
         private void PreviousDay_MouseDown(object sender, RoutedEventArgs e)
         {
-            if (onThisDayDate == DateTime.MaxValue)
+            if (onThisDayDate.Date == DateTime.MinValue.Date)
                 return;
 
             onThisDayDate = onThisDayDate.AddDays(-1);

@@ -29,6 +29,24 @@ namespace Telvozo.MyFamilyTree
         [XmlElement(ElementName = "F")]
         public bool IsFamilyEvent { get => isFamilyEvent; set => isFamilyEvent = value; }
 
+        /// <summary>
+        /// A fixed number made from the date and the text, so picking events by it gives the same
+        /// choice on every run.
+        /// </summary>
+        [XmlIgnore]
+        public int UniqueId
+        {
+            get
+            {
+                int id = date.GetHashCode();
+                foreach (char c in description ?? string.Empty)
+                {
+                    id = unchecked(id * 31 + c);
+                }
+                return id;
+            }
+        }
+
         public OnThisDayEvent()
         {
         }

@@ -46,11 +46,9 @@ namespace Telvozo.MyFamilyTree
             {
                 languageTag = languageTag.Substring(0, languageTag.IndexOf("-"));
             }
-            // The directory and the file name are joined by concatenation with no separator, and
-            // Path.Combine with a single element returns it unchanged. The result is then mapped
-            // through FoldersManager.
-            string[] arrPath = new string[] { string.Concat(path, "OnThisDay-", languageTag, ".xml") };
-            string fullPath = Path.Combine(arrPath);
+            // The file sits in the program folder; a rooted path comes back unchanged from
+            // FoldersManager.
+            string fullPath = Path.Combine(path, string.Concat("OnThisDay-", languageTag, ".xml"));
             _eventsListFilePath = FoldersManager.GetLocalApplicationDataPath(fullPath);
             _eventsList = new ObservableCollection<OnThisDayEvent>();
             // The collection stays empty when the file is missing or cannot be read; failures are

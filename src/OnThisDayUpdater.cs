@@ -178,7 +178,7 @@ namespace Telvozo.MyFamilyTree
 			}
 
 			XmlSerializer ser = new XmlSerializer(typeof(List<OnThisDayEvent>));
-			string file = Path.Combine(path, "OnThisDay_" + language + ".xml");
+			string file = Path.Combine(path, "OnThisDay-" + language.ToLowerInvariant() + ".xml");
 
 			using (StreamWriter writer = new StreamWriter(file, false, System.Text.Encoding.UTF8))
 			{

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
+using Telvozo.MyFamilyTree.Localization;
 
 namespace Telvozo.MyFamilyTree
 {

@@ -8,6 +8,12 @@ namespace Telvozo.MyFamilyTree
     {
         readonly bool _previous;
 
+        public ParentAncestorsConnector(bool previous, NodeContainer startNodeContainer, NodeContainer endNodeContainer)
+            : base(startNodeContainer, endNodeContainer)
+        {
+            _previous = previous;
+        }
+
         protected override bool NewFilteredState
         {
             get

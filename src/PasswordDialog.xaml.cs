@@ -6,7 +6,6 @@ namespace Telvozo.MyFamilyTree
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using Telvozo.Windows;
 
     /// <summary>
     /// Interaction logic for PasswordDialog.xaml

@@ -98,6 +98,15 @@ namespace Telvozo.MyFamilyTree
 			this.IsPrivate = false;
 		}
 
+		/// <summary>
+		/// Whether a person's details may be shown at the given time: those of a living person
+		/// and of a person marked private are confidential.
+		/// </summary>
+		public VisibilityType GetVisibilityStatus(DateTime now, bool isLiving, RelationshipCollection relationships)
+		{
+			return (IsPrivate || isLiving) ? VisibilityType.Confidential : VisibilityType.Visible;
+		}
+
 
 
 

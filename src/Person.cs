@@ -411,6 +411,42 @@ namespace Telvozo.MyFamilyTree
 				return year;
 		} }
 
+		#region Constructors
+
+		/// <summary>
+		/// A living person with a new id, no names and no facts yet; Birth and Death add the
+		/// default facts on first read.
+		/// </summary>
+		public Person()
+		{
+			_id = Guid.NewGuid().ToString();
+			_names = new NameCollection();
+			_biology = new Biology();
+			_privacy = new Privacy();
+			_facts = new FactCollection();
+			_ldsFacts = new FactCollection();
+			_photos = new PhotoCollection();
+			_attachments = new AttachmentCollection();
+			_audioVideo = new AudioVideoCollection();
+			_relationships = new RelationshipCollection();
+			_isLiving = true;
+		}
+
+		/// <summary>
+		/// A living person whose primary name has the given first names and surname.
+		/// </summary>
+		public Person(string firstName, string lastName) : this()
+		{
+			_names.Names.Add(new Name(firstName, lastName, true));
+		}
+
+		public Person(string firstName, string lastName, Gender gender) : this(firstName, lastName)
+		{
+			_biology.Gender = gender;
+		}
+
+		#endregion
+
 		#region Standard Data
 
 		public FactCollection Facts { get { return _facts; } set { _facts = value; } } 
@@ -813,7 +849,7 @@ namespace Telvozo.MyFamilyTree
 				if (Parents.Count >= 2) OnPropertyChanged("AreParentsMarried"); OnPropertyChanged("Parents"); } }
 		
 		[XmlIgnore] 
-		public bool IsReadOnlyAndDeceased { get { return (_privacy.IsReadOnly || _isLiving); }
+		public bool IsReadOnlyAndDeceased { get { return (_privacy.IsReadOnly && !_isLiving); }
 			set { OnPropertyChanged("IsReadOnlyAndDeceased"); } }
 
 		[XmlIgnore] 
@@ -860,6 +896,72 @@ namespace Telvozo.MyFamilyTree
 
 				return string.IsNullOrEmpty(this.Story.RelativePath) ? false : true;
 		} }
+
+		/// <summary>
+		/// Folder of the person's story file, or null when the person has no story file
+		/// </summary>
+		[XmlIgnore]
+		public string FolderPath { get { return this.Story == null || string.IsNullOrEmpty(this.Story.RelativePath) ? null : System.IO.Path.GetDirectoryName(this.Story.AbsolutePath); } }
+
+		/// <summary>
+		/// Whether the person's story file is gone from its folder
+		/// </summary>
+		[XmlIgnore]
+		public bool FolderHasBeenDeleted { get { return !System.IO.File.Exists(this.Story.AbsolutePath); } }
+
+		/// <summary>
+		/// Full path of the person's story file, as the stories folder lists it
+		/// </summary>
+		[XmlIgnore]
+		public string RelativeStoryLocation { get { return this.Story.AbsolutePath; } }
+
+		/// <summary>
+		/// Age as text for the family data grid, empty when no age can be worked out
+		/// </summary>
+		[XmlIgnore]
+		public string AgeDisplayString { get { return Age.HasValue ? Age.Value.ToString(CultureInfo.CurrentCulture) : string.Empty; } }
+
+		/// <summary>
+		/// Key of the brush the person is drawn with: MaleBrush or FemaleBrush by gender
+		/// </summary>
+		[XmlIgnore]
+		public string DisplayColor { get { return _biology.Gender == Gender.Female ? "FemaleBrush" : "MaleBrush"; } }
+
+		/// <summary>
+		/// Number of ancestor generations above the person; 0 for the head of a family line
+		/// </summary>
+		[XmlIgnore]
+		public int FamilyHeadLevel
+		{ get {
+				int level = 0;
+				var seen = new HashSet<Person> { this };
+				// Each person is counted once, so a loop in the ancestry ends the climb.
+				var generation = Parents.Where(seen.Add).ToList();
+				while (generation.Count > 0)
+				{
+					level++;
+					generation = generation.SelectMany(parent => parent.Parents).Where(seen.Add).ToList();
+				}
+				return level;
+		} }
+
+		/// <summary>
+		/// The id in lower case, so grid sorting and filtering ignore its case
+		/// </summary>
+		[XmlIgnore]
+		public string IdentificationLowercase { get { return _id == null ? string.Empty : _id.ToLowerInvariant(); } }
+
+		/// <summary>
+		/// The titles (name prefixes) of all the person's names, comma separated
+		/// </summary>
+		[XmlIgnore]
+		public string TitlesDisplayString { get { return string.Join(", ", _names.Names.Select(name => name.Prefix).Where(title => !string.IsNullOrEmpty(title)).Distinct()); } }
+
+		/// <summary>
+		/// The photos the person is tagged in, comma separated
+		/// </summary>
+		[XmlIgnore]
+		public string TagsDisplayString { get { return string.Join(", ", _photos.Select(photo => photo.FileName).Distinct()); } }
 
 		[XmlIgnore]
 		public bool HasAttachments { get { return _attachments.Count > 0; } }

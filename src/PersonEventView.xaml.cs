@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Telvozo.MyFamilyTree.Controls;
 using LocalizedResources = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
@@ -25,12 +24,12 @@ namespace Telvozo.MyFamilyTree
             InitializeComponent();
 
             // Fill comboboxes from the enumeration
-            AttributeComboBox.ItemsSource = ((EventTypes[])Enum.GetValues(typeof(EventTypes))).PairWithLocalizedDescription();
-            // Items[0] requires EventTypes to have at least one value. The buttons start out
+            AttributeComboBox.ItemsSource = new Descriptors().AttributeDescriptors;
+            // Items[0] requires the descriptor list to have at least one value. The buttons start out
             // adding the first type until a combobox pick replaces it.
             AttributeAddButton.Content = LocalizedResources.PersonDetails_Add + ((EnumPair)AttributeComboBox.Items[0]).LocalizedDescription;
             AttributeAddButton.CommandParameter = (EnumPair)AttributeComboBox.Items[0];
-            EventComboBox.ItemsSource = ((EventTypes[])Enum.GetValues(typeof(EventTypes))).PairWithLocalizedDescription();
+            EventComboBox.ItemsSource = new Descriptors().EventDescriptors;
             EventAddButton.Content = LocalizedResources.PersonDetails_Add + ((EnumPair)EventComboBox.Items[0]).LocalizedDescription;
             EventAddButton.CommandParameter = (EnumPair)EventComboBox.Items[0];
 

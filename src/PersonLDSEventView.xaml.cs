@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Telvozo.MyFamilyTree.Utility;
 
 namespace Telvozo.MyFamilyTree
 {

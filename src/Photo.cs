@@ -79,6 +79,35 @@ namespace Telvozo.MyFamilyTree
         {
         }
 
+        /// <summary>
+        /// Copies the image file into the family's Images folder, compresses the copy when the
+        /// settings ask for it, and reads its metadata.
+        /// </summary>
+        public Photo(string fileName)
+            : this()
+        {
+            Copy(fileName, PhotosFolderName);
+            if (Settings.Default.EnablePhotoCompression)
+            {
+                string copied = RelativePath;
+                System.Drawing.Image image = System.Drawing.Image.FromFile(FullyQualifiedPath);
+                SaveCompressedImage(image);
+                // A compressed copy is written under a new name and the image is then disposed.
+                if (RelativePath == copied)
+                    image.Dispose();
+            }
+            ExtractMetaData();
+        }
+
+        /// <summary>
+        /// True when the photo's file is present in the data folder.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsAvailable
+        {
+            get { return File.Exists(FullyQualifiedPath); }
+        }
+
         #region Photo Compression
 
         void SaveCompressedImage(System.Drawing.Image image)

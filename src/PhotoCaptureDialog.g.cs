@@ -2,13 +2,11 @@ namespace Telvozo.MyFamilyTree {
     using System.Windows.Media.Imaging;
     using System.Windows.Controls;
     using System.IO;
-    using MapControl;
     using System;
     using Telvozo.MyFamilyTreeLocalization.Properties;
     using System.Windows.Media.Animation;
     using System.ComponentModel;
     using WPFWebcam;
-    using DiagramControl;
     using System.Diagnostics;
     
     
@@ -18,64 +16,6 @@ namespace Telvozo.MyFamilyTree {
     public partial class PhotoCaptureDialog : System.Windows.Controls.UserControl, System.IDisposable, System.Windows.Markup.IComponentConnector {
         
         private WPFWebcam.Webcam webcam;
-        
-        
-        #line 30 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Button CloseButton;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 34 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Image imgVideo;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 35 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Button bntPreview;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 36 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Button bntCapture;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 37 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Button settings;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 49 "..\..\PhotoCaptureDialog.xaml"
-        internal Telvozo.MyFamilyTree.FilterTextControl FilterTextBox1;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 59 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Button result;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 64 "..\..\PhotoCaptureDialog.xaml"
-        internal System.Windows.Controls.Image tick;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         
         public PhotoCaptureDialog() {
             InitializeRuntime();
@@ -186,61 +126,6 @@ namespace Telvozo.MyFamilyTree {
         public void Dispose() {
             this.Dispose(true);
             System.GC.SuppressFinalize(this);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (this._contentLoaded) {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/MyFamilyTree;component/photocapturedialog.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId) {
-                case 1:
-                    this.CloseButton = ((System.Windows.Controls.Button)(target));
-                    this.CloseButton.Click += new System.Windows.RoutedEventHandler(this.CancelButton_Click);
-                    return;
-                case 2:
-                    this.imgVideo = ((System.Windows.Controls.Image)(target));
-                    return;
-                case 3:
-                    this.bntPreview = ((System.Windows.Controls.Button)(target));
-                    this.bntPreview.Click += new System.Windows.RoutedEventHandler(this.PreviewClick);
-                    return;
-                case 4:
-                    this.bntCapture = ((System.Windows.Controls.Button)(target));
-                    this.bntCapture.Click += new System.Windows.RoutedEventHandler(this.CaptureClick);
-                    return;
-                case 5:
-                    this.settings = ((System.Windows.Controls.Button)(target));
-                    this.settings.Click += new System.Windows.RoutedEventHandler(this.SettingsClick);
-                    return;
-                case 6:
-                    this.FilterTextBox1 = ((Telvozo.MyFamilyTree.FilterTextControl)(target));
-                    return;
-                case 7:
-                    this.result = ((System.Windows.Controls.Button)(target));
-                    this.result.Click += new System.Windows.RoutedEventHandler(this.AddPhotoClick);
-                    return;
-                case 8:
-                    this.tick = ((System.Windows.Controls.Image)(target));
-                    return;
-            }
-            this._contentLoaded = true;
         }
         
         static void InitializeRuntime() {

@@ -8,6 +8,8 @@ namespace Telvozo.MyFamilyTree
 
     static public class PhotoThumbnailHelper
     {
+        private const string DefaultIcon = "Media/Photo-Icon.png";
+
         /// <summary>
         /// Returns null for an empty or missing file path. Any load failure falls back to the
         /// default photo icon decoded at 32 pixels high.
@@ -30,7 +32,9 @@ namespace Telvozo.MyFamilyTree
                 sourceBitmap.CacheOption = BitmapCacheOption.OnLoad;
                 if (height != 0)
                     sourceBitmap.DecodePixelHeight = height;
-                sourceBitmap.UriSource = new Uri(path);
+                // Packed icons are given as paths relative to the application (for example
+                // "/MyFamilyTree;component/Images/Male.png"); they resolve against its pack URI.
+                sourceBitmap.UriSource = new Uri(path, UriKind.RelativeOrAbsolute);
                 sourceBitmap.EndInit();
                 // Freezing makes the bitmap usable from threads other than the one that created
                 // it.
@@ -40,8 +44,10 @@ namespace Telvozo.MyFamilyTree
             catch
             {
                 // The fallback passes isPackedIcon true, which skips the file-existence check for
-                // the relative icon path.
-                return CaptureImageThumbnail("Media/Photo-Icon.png", 32, true);
+                // the relative icon path. If the icon itself fails there is nothing left to show.
+                if (path == DefaultIcon)
+                    return null;
+                return CaptureImageThumbnail(DefaultIcon, 32, true);
             }
         }
     }

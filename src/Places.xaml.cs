@@ -11,7 +11,7 @@ using System.ComponentModel;
 using System.Xml.Schema;
 using System.Windows.Media.Imaging;
 using System.Threading;
-using MyFamilyTreeLocalization;
+using Telvozo.MyFamilyTreeLocalization;
 
 namespace Telvozo.MyFamilyTree
 {

@@ -57,7 +57,7 @@ namespace Telvozo.MyFamilyTree
             // Only files with one of the two accepted extensions are listed. Others are dropped
             // silently but still removed above.
             if (FileExtensions.FileHasExtension(filename, "UNREADABLE_EXTENSION") == false
-                && FileExtensions.FileHasExtension(filename, ".mwb") == false)
+                && FileExtensions.FileHasExtension(filename, "." + AllConstants.ZipFileExtension) == false)
                 return;
 
             _recentFiles.Insert(0, filename);

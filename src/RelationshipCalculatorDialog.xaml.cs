@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telvozo.MyFamilyTreeLocalization;
-using Telvozo.MyFamilyTreeLocalization.Properties;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -95,7 +95,7 @@ namespace Telvozo.MyFamilyTree
       // otherwise go through the spouse and distance logic.
       if ( person1 == person2 )
       {
-        ResultTextBox.Text = Resources.RelationshipCalculatorDialog_Self;
+        ResultTextBox.Text = Res.RelationshipCalculatorDialog_Self;
         return;
       }
 
@@ -103,7 +103,7 @@ namespace Telvozo.MyFamilyTree
       // blood relationship, so a spouse who is also a relative is shown as a spouse.
       if ( person1.CurrentSpouses.Contains( person2 ) )
       {
-        ResultTextBox.Text = string.Format( CultureInfo.CurrentCulture, Resources.RelationshipCalculatorDialog_ResultSummary, person1.PrimaryName.FirstLast, Resources.SpousePartner.ToLower(), person2.PrimaryName.FirstLast );
+        ResultTextBox.Text = string.Format( CultureInfo.CurrentCulture, Res.RelationshipCalculatorDialog_ResultSummary, person1.PrimaryName.FirstLast, Res.SpousePartner.ToLower(), person2.PrimaryName.FirstLast );
         return;
       }
 
@@ -119,7 +119,7 @@ namespace Telvozo.MyFamilyTree
       // on, for example a parent and child.
       if ( d1 == 0 && d2 == 0 )
       {
-        ResultTextBox.Text = Resources.RelationshipCalculatorDialog_NotRelated;
+        ResultTextBox.Text = Res.RelationshipCalculatorDialog_NotRelated;
         return;
       }
 
@@ -135,7 +135,7 @@ namespace Telvozo.MyFamilyTree
       // from the second of these, which is person1's gender.
       string textResult = ProcessResults( d, r, person2.Biology.Gender, person1.Biology.Gender, f );
 
-      ResultTextBox.Text = string.Format( CultureInfo.CurrentCulture, Resources.RelationshipCalculatorDialog_ResultSummary, person1.PrimaryName.FirstLast, textResult, person2.PrimaryName.FirstLast );
+      ResultTextBox.Text = string.Format( CultureInfo.CurrentCulture, Res.RelationshipCalculatorDialog_ResultSummary, person1.PrimaryName.FirstLast, textResult, person2.PrimaryName.FirstLast );
     }
 
     /// <summary>
@@ -160,11 +160,11 @@ namespace Telvozo.MyFamilyTree
       // the distances are computed.
       if ( c == 0 )
       {
-        result = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Father : Resources.RelationshipCalculatorDialog_Mother;
+        result = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Father : Res.RelationshipCalculatorDialog_Mother;
 
         if ( isYAncestor )
         {
-          result = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Son : Resources.RelationshipCalculatorDialog_Daughter;
+          result = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Son : Res.RelationshipCalculatorDialog_Daughter;
 
           switch ( r )
           {
@@ -172,15 +172,15 @@ namespace Telvozo.MyFamilyTree
               return result;
 
             case 2:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C0DGrand, result );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C0DGrand, result );
 
             case 3:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C0DGreatGrand, result );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C0DGreatGrand, result );
 
             // Grand and great-grand are covered by cases 2 and 3, so the count starts after them.
             // For example, r = 5 gives "3" followed by the great-grand word.
             default:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 2, Resources.RelationshipCalculatorDialog_C0DXGreatGrand, result );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 2, Res.RelationshipCalculatorDialog_C0DXGreatGrand, result );
           }
         }
 
@@ -190,13 +190,13 @@ namespace Telvozo.MyFamilyTree
             return result;
 
           case 2:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C0AGrand, result );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C0AGrand, result );
 
           case 3:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C0AGreatGrand, result );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C0AGreatGrand, result );
 
           default:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 2, Resources.RelationshipCalculatorDialog_C0AXGreatGrand, result );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 2, Res.RelationshipCalculatorDialog_C0AXGreatGrand, result );
         }
       }
 
@@ -204,62 +204,62 @@ namespace Telvozo.MyFamilyTree
       // brother or sister rather than aunt, uncle, niece or nephew.
       if ( c == 1 )
       {
-        ma = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Uncle : Resources.RelationshipCalculatorDialog_Aunt;
+        ma = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Uncle : Res.RelationshipCalculatorDialog_Aunt;
 
         if ( isYAncestor )
         {
-          ma = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Nephew : Resources.RelationshipCalculatorDialog_Niece;
+          ma = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Nephew : Res.RelationshipCalculatorDialog_Niece;
 
           switch ( r )
           {
             case 0:
-              return ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Brother : Resources.RelationshipCalculatorDialog_Sister;
+              return ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Brother : Res.RelationshipCalculatorDialog_Sister;
 
             case 1:
               return ma;
 
             case 2:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C1DGreat, ma );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C1DGreat, ma );
 
             case 3:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C1DGreatGreat, ma );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C1DGreatGreat, ma );
 
             // The count here is r - 1, unlike the direct line, because case 2 already adds one
             // "great". For example, r = 4 gives "3" followed by the great word and the niece or
             // nephew term.
             default:
-              return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 1, Resources.RelationshipCalculatorDialog_C1DXGreat, ma );
+              return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 1, Res.RelationshipCalculatorDialog_C1DXGreat, ma );
           }
         }
 
         switch ( r )
         {
           case 0:
-            return ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Brother : Resources.RelationshipCalculatorDialog_Sister;
+            return ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Brother : Res.RelationshipCalculatorDialog_Sister;
 
           case 1:
             return ma;
 
           case 2:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C1AGreat, ma );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C1AGreat, ma );
 
           case 3:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Resources.RelationshipCalculatorDialog_C1AGreatGreat, ma );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1}", Res.RelationshipCalculatorDialog_C1AGreatGreat, ma );
 
           default:
-            return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 1, Resources.RelationshipCalculatorDialog_C1AXGreat, ma );
+            return string.Format( CultureInfo.CurrentCulture, "{0} {1} {2}", r - 1, Res.RelationshipCalculatorDialog_C1AXGreat, ma );
         }
       }
 
       // c >= 2 from here. The cousin degree is c - 1, so c = 2 is a first cousin and c = 3 a
       // second cousin. r is passed unchanged as the number of times removed.
-      cousin = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_CousinMale : Resources.RelationshipCalculatorDialog_CousinFemale;
+      cousin = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_CousinMale : Res.RelationshipCalculatorDialog_CousinFemale;
 
       // A removed cousin always uses the numbered format, even for first cousins, so this check
       // must come before the plain c == 2 shortcut.
       if ( r != 0 )
       {
-        return string.Format( CultureInfo.CurrentCulture, Resources.RelationshipCalculatorDialog_XCousinXRemoved, c - 1, cousin, r );
+        return string.Format( CultureInfo.CurrentCulture, Res.RelationshipCalculatorDialog_XCousinXRemoved, c - 1, cousin, r );
       }
 
       // A first cousin with no removal is shown by the bare word, without a number.
@@ -268,7 +268,7 @@ namespace Telvozo.MyFamilyTree
         return cousin;
       }
 
-      return string.Format( CultureInfo.CurrentCulture, Resources.RelationshipCalculatorDialog_XCousin, c - 1, cousin );
+      return string.Format( CultureInfo.CurrentCulture, Res.RelationshipCalculatorDialog_XCousin, c - 1, cousin );
     }
 
     private static string ProcessResultsFI( int c, int r, Gender gender1, Gender gender2, bool isYAncestor )
@@ -280,11 +280,11 @@ namespace Telvozo.MyFamilyTree
 
       if ( c == 0 )
       {
-        result = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Father : Resources.RelationshipCalculatorDialog_Mother;
+        result = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Father : Res.RelationshipCalculatorDialog_Mother;
 
         if ( isYAncestor )
         {
-          result = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Son : Resources.RelationshipCalculatorDialog_Daughter;
+          result = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Son : Res.RelationshipCalculatorDialog_Daughter;
 
           switch ( r )
           {
@@ -328,7 +328,7 @@ namespace Telvozo.MyFamilyTree
           switch ( r )
           {
             case 0:
-              return ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Brother : Resources.RelationshipCalculatorDialog_Sister;
+              return ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Brother : Res.RelationshipCalculatorDialog_Sister;
 
             case 1:
               prefix = ( gender1 == Gender.Female ) ? "" : "";
@@ -348,12 +348,12 @@ namespace Telvozo.MyFamilyTree
           }
         }
 
-        ma = ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Uncle : Resources.RelationshipCalculatorDialog_Aunt;
+        ma = ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Uncle : Res.RelationshipCalculatorDialog_Aunt;
 
         switch ( r )
         {
           case 0:
-            return ( gender2 == Gender.Male ) ? Resources.RelationshipCalculatorDialog_Brother : Resources.RelationshipCalculatorDialog_Sister;
+            return ( gender2 == Gender.Male ) ? Res.RelationshipCalculatorDialog_Brother : Res.RelationshipCalculatorDialog_Sister;
 
           case 1:
             if ( gender2 == Gender.Male && gender1 == Gender.Female )

@@ -50,10 +50,10 @@ namespace Telvozo.MyFamilyTree
         /// The fact collections raise no change notification; a binding reads them once, and
         /// replacing a collection afterwards is not seen.
         /// </summary>
-        public FactCollection SpouseDisplayFacts { get; set; }
+        public FactCollection SpouseDisplayFacts { get; set; } = new FactCollection();
 
-        public FactCollection SpouseFacts { get; set; }
+        public FactCollection SpouseFacts { get; set; } = new FactCollection();
 
-        public FactCollection SpouseLDSFacts { get; set; }
+        public FactCollection SpouseLDSFacts { get; set; } = new FactCollection();
     }
 }

@@ -334,7 +334,7 @@ namespace Telvozo.MyFamilyTree
                 SHDocVw.IWebBrowser2 printBrowser = (SHDocVw.IWebBrowser2)serviceProvider.QueryService(ref serviceGuid, ref iid);
 
                 object o2 = null;
-                object o1 = String.Concat(String.Empty, System.Reflection.Assembly.GetExecutingAssembly().Location, "Print.html"); //URL to location to print template
+                object o1 = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Print.html"); //URL to location to print template
 
                 // PROMPTUSER shows the print dialog, so the user picks the printer or cancels
                 // before anything is printed.

@@ -14,6 +14,18 @@ namespace Telvozo.MyFamilyTree
         AddressCollection _addressCollection;
         string _note;
 
+        public Repository()
+        {
+            _id = Guid.NewGuid().ToString();
+            _addressCollection = new AddressCollection();
+        }
+
+        public Repository(string title, string note) : this()
+        {
+            _title = title;
+            _note = note;
+        }
+
         [XmlAttribute]
         public string Id
         {

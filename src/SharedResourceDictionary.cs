@@ -82,22 +82,24 @@ namespace Telvozo.MyFamilyTree
                     }
                 }
 
-                _sourceUri = new Uri(value.OriginalString);
+                _sourceUri = value;
+
+                if (value == null)
+                {
+                    return;
+                }
 
                 // The first request for a Uri reads the file and registers this instance. Any
                 // later request merges the registered dictionary instead of reading the file
                 // again.
                 if (!_SharedDictionaries.ContainsKey(value))
                 {
-                    if (value != null)
+                    if (value.IsWellFormedOriginalString())
                     {
-                        if (value.IsWellFormedOriginalString())
-                        {
-                            base.Source = value;
-                        }
-
-                        _SharedDictionaries.Add(value, this);
+                        base.Source = value;
                     }
+
+                    _SharedDictionaries.Add(value, this);
                 }
                 else
                 {

@@ -193,10 +193,10 @@ namespace Telvozo.MyFamilyTree
             CurrentImage.Source = null;
             
             CurrentImage.MouseDown -= Image_MouseDown;
-            CurrentImage = null;
             
             // Remove image from main grid
             SlideshowGrid.Children.Remove(CurrentImage);
+            CurrentImage = null;
             
             // Stop keyboard listening
             KeyDown -= Window_KeyDown;

@@ -30,6 +30,22 @@ namespace Telvozo.MyFamilyTree
         string _repositoryNote;
         SourceMediaType _sourceMediaType;
 
+        public Source()
+        {
+            _id = Guid.NewGuid().ToString();
+            _customDate = new CustomDate();
+            _events = new List<string>();
+        }
+
+        public Source(string author, string title, string abbreviation, string publisher, string text) : this()
+        {
+            _author = author;
+            _title = title;
+            _abbreviation = abbreviation;
+            _publisher = publisher;
+            _text = text;
+        }
+
         [XmlAttribute]
         public string Id { get => _id; set { if (_id != value) { _id = value; OnPropertyChanged(nameof(Id)); } } }
         /// <summary>

@@ -24,6 +24,26 @@ namespace Telvozo.MyFamilyTree
 
 		private SpouseModifier _spouseModifier;
 		
+		/* *** CONSTRUCTORS ******************************************************************************************/
+
+		/// <summary>
+		/// A spouse relationship with empty marriage and divorce facts and no other facts.
+		/// </summary>
+		public SpouseRelationship()
+		{
+			RelationshipType = RelationshipType.Spouse;
+			_marriage = new IndividualFact { Tag = "MARR" };
+			_divorce = new IndividualFact { Tag = "DIV" };
+			_facts = new FactCollection();
+			_LDSFacts = new FactCollection();
+		}
+
+		public SpouseRelationship(Person spouse, SpouseModifier spouseModifier) : this()
+		{
+			RelationTo = spouse;
+			_spouseModifier = spouseModifier;
+		}
+
 		/* *** PROPERTIES ********************************************************************************************/
 
 		/// <summary>

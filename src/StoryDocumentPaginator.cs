@@ -1,4 +1,3 @@
-using Telvozo.MyFamilyTreeBindingClasses;
 using System;
 using System.Linq;
 using System.Windows;

@@ -15,7 +15,7 @@ using System.Windows.Media;
 using Telvozo.MyFamilyTree.Properties;
 using Telvozo.MyFamilyTreeLocalization;
 using System.Windows.Controls.Primitives;
-using Localization = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -161,8 +161,8 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         void DeleteStoryButton_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult YesNo = MessageBox.WPFMessageBox.Show(Localization.StoryView_ConfirmDelete,
-                Localization.StoryView_Story,
+            MessageBoxResult YesNo = MessageBox.WPFMessageBox.Show(Res.StoryView_ConfirmDelete,
+                Res.StoryView_Story,
                     MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
 
             if (YesNo == MessageBoxResult.Yes)
@@ -456,7 +456,7 @@ namespace Telvozo.MyFamilyTree
                     // change. When the person had no story, a new empty Story is compared instead.
                     if (this.Person.Story.StoryText.TrimEnd(new char[0]) != storyView.Text.TrimEnd(new char[0]))
                     {
-                        MessageBoxResult result = MessageBox.WPFMessageBox.Show(Localization.PersonPhotoStoryView_SaveChanges, Localization.PersonPhotoStoryView_Save, buttons, MessageBoxImage.Exclamation);
+                        MessageBoxResult result = MessageBox.WPFMessageBox.Show(Res.PersonPhotoStoryView_SaveChanges, Res.PersonPhotoStoryView_Save, buttons, MessageBoxImage.Exclamation);
                         if (result == MessageBoxResult.Yes)
                         {
                             SaveStory();
@@ -518,7 +518,7 @@ namespace Telvozo.MyFamilyTree
 
             PrintableElement printableElement = new PrintableElement();
 
-            printableElement.Title = Localization.StoryViewer_StoryFor + " " + this.Person.PrimaryName.FirstLast;
+            printableElement.Title = Res.StoryViewer_StoryFor + " " + this.Person.PrimaryName.FirstLast;
 
             printableElement.TextToPrint = range;
 

@@ -7,6 +7,11 @@ namespace Telvozo.MyFamilyTree
     public sealed class Task : NotifyPropertyChangedBase, IEquatable<Task>
     {
         private string _id;
+
+        public Task()
+        {
+            _id = NewGuid();
+        }
         [XmlAttribute]
         public string Id
         {

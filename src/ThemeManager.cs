@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using Telvozo.MyFamilyTree.Properties;
 
@@ -26,6 +27,7 @@ namespace Telvozo.MyFamilyTree
         private const int LightLevelThresholdDark = 400;
 
         private static string _currentTheme;
+        private static readonly Dictionary<string, ResourceDictionary> _dictionaries = new Dictionary<string, ResourceDictionary>();
 
         #endregion
 
@@ -77,18 +79,25 @@ namespace Telvozo.MyFamilyTree
             if (handler != null)
                 handler(null, new EventArgs());
         }
+        /// <summary>
+        /// Loads each dictionary once, so that a later Remove takes out the very instance that was
+        /// merged.
+        /// </summary>
+        private static ResourceDictionary GetDictionary(string path)
+        {
+            ResourceDictionary dictionary;
+            if (!_dictionaries.TryGetValue(path, out dictionary))
+            {
+                dictionary = Application.LoadComponent(new Uri(path.Replace('\\', '/'), UriKind.Relative)) as ResourceDictionary;
+                _dictionaries.Add(path, dictionary);
+            }
+            return dictionary;
+        }
+
         internal static void LoadTheme(string theme)
         {
             if (string.IsNullOrEmpty(theme))
                 return;
-
-            // While a toggle or sensor change is in progress, this only raises ThemeChanged and
-            // returns. No dictionaries are swapped, and AppTheme is not saved.
-            if (_processingThemeChange)
-            {
-                OnThemeChanged(theme);
-                return;
-            }
 
             // The first successful call replaces the whole application resource set. Anything
             // merged into it before this point is dropped.
@@ -98,7 +107,7 @@ namespace Telvozo.MyFamilyTree
                 if (!OSInfo.RunningOnVista)
                 {
                     Application.Current.Resources.BeginInit();
-                    Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri("Resources/HC1Res.xaml", UriKind.Relative)) as ResourceDictionary);
+                    Application.Current.Resources.MergedDictionaries.Add(GetDictionary("Resources/HC1Res.xaml"));
                     Application.Current.Resources.EndInit();
                 }
             }
@@ -107,21 +116,23 @@ namespace Telvozo.MyFamilyTree
             // During initialization there is no previous theme dictionary to take out, so the
             // removal is skipped.
             if (!_isInitializing)
-                Application.Current.Resources.MergedDictionaries.Remove(Application.LoadComponent(new Uri(_currentTheme, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(_currentTheme));
 
-            Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri(theme, UriKind.Relative)) as ResourceDictionary);
+            Application.Current.Resources.MergedDictionaries.Add(GetDictionary(theme));
 
             // Font dictionaries are reapplied on every theme load, so the saved font choice
             // follows each theme switch.
             if (Settings.Default.UseOpenDyslexicFont)
             {
-                Application.Current.Resources.MergedDictionaries.Remove(Application.LoadComponent(new Uri(Fonts.Normal, UriKind.Relative)) as ResourceDictionary);
-                Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri(Fonts.OpenDyslexic, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(NormalFont));
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(OpenDyslexicFont));
+                Application.Current.Resources.MergedDictionaries.Add(GetDictionary(OpenDyslexicFont));
             }
             else
             {
-                Application.Current.Resources.MergedDictionaries.Remove(Application.LoadComponent(new Uri(Fonts.OpenDyslexic, UriKind.Relative)) as ResourceDictionary);
-                Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri(Fonts.Normal, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(OpenDyslexicFont));
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(NormalFont));
+                Application.Current.Resources.MergedDictionaries.Add(GetDictionary(NormalFont));
             }
             Application.Current.Resources.EndInit();
 
@@ -148,20 +159,20 @@ namespace Telvozo.MyFamilyTree
             bool dyslexicFontEnabled = false;
             if (Settings.Default.UseOpenDyslexicFont)
             {
-                Application.Current.Resources.MergedDictionaries.Remove(Application.LoadComponent(new Uri(Fonts.OpenDyslexic, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(OpenDyslexicFont));
             }
             else
             {
-                Application.Current.Resources.MergedDictionaries.Remove(Application.LoadComponent(new Uri(Fonts.Normal, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Remove(GetDictionary(NormalFont));
                 dyslexicFontEnabled = true;
             }
 
             Settings.Default.UseOpenDyslexicFont = !Settings.Default.UseOpenDyslexicFont;
 
             if (dyslexicFontEnabled)
-                Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri(Fonts.OpenDyslexic, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Add(GetDictionary(OpenDyslexicFont));
             else
-                Application.Current.Resources.MergedDictionaries.Add(Application.LoadComponent(new Uri(Fonts.Normal, UriKind.Relative)) as ResourceDictionary);
+                Application.Current.Resources.MergedDictionaries.Add(GetDictionary(NormalFont));
 
             Settings.Default.Save();
             OnFontChanged();
@@ -220,8 +231,7 @@ namespace Telvozo.MyFamilyTree
             if (!Settings.Default.EnableLightSensor)
                 return;
 
-            // Every early return below must clear this flag. Otherwise later toggles are ignored,
-            // and LoadTheme only raises events.
+            // Every early return below must clear this flag. Otherwise later toggles are ignored.
             _processingThemeChange = true;
 
             theme = Settings.Default.AppTheme;

@@ -1,5 +1,4 @@
 using System;
-using Telvozo.Localization;
 
 
 namespace Telvozo.MyFamilyTree {
@@ -11,6 +10,31 @@ namespace Telvozo.MyFamilyTree {
         public string Place { get; set; }
         public string Name { get; set; }
         public Person Person { get; set; }
+
+        /// <summary>
+        /// An entry for a fact of a person; a fact with no start date gets DateTime.MinValue.
+        /// </summary>
+        public TimelineCount(Fact fact, Person person) : this() {
+            StartDate = fact.FactDate.StartDate ?? DateTime.MinValue;
+            EndDate = fact.FactDate.EndDate ?? StartDate;
+            Description = fact.LocalizedTag;
+            Place = fact.Place;
+            Coordinates = fact.PlaceDetails != null ? fact.PlaceDetails.Coordinates : null;
+            Name = person.PrimaryName.FirstLast;
+            Person = person;
+        }
+
+        /// <summary>
+        /// An undated entry for an address of a person.
+        /// </summary>
+        public TimelineCount(Address address, Person person) : this() {
+            StartDate = DateTime.MinValue;
+            EndDate = DateTime.MinValue;
+            Description = address.ShortSummary;
+            Place = address.ShortSummary;
+            Name = person.PrimaryName.FirstLast;
+            Person = person;
+        }
 
 
         /// <summary>

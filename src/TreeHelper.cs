@@ -80,5 +80,17 @@ namespace Telvozo.MyFamilyTree
                 visited.TrimTo(target => foundTarget |= start.Equals(target));
             }
         }
+
+        /// <summary>
+        /// Pops entries from the top until the top one meets the condition (it stays) or the
+        /// stack is empty.
+        /// </summary>
+        private static void TrimTo<T>(this Stack<T> stack, Func<T, bool> condition)
+        {
+            while (stack.Count > 0 && !condition(stack.Peek()))
+            {
+                stack.Pop();
+            }
+        }
     }
 }

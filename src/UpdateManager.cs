@@ -73,7 +73,7 @@ namespace Telvozo.MyFamilyTree
                         return;
                     }
 
-                    DateDifference daysSinceLastUpdate = new DateDifference(DateTime.Now, Settings.Default.LastCheckedForUpdate);
+                    DateDifference daysSinceLastUpdate = new DateDifference(Settings.Default.LastCheckedForUpdate, DateTime.Now);
                     // The last-checked timestamp is refreshed only when at least UpdateLength days
                     // have passed, and only after a successful download. Together with the
                     // UpdateFrequency gate, checks repeat every 4 days until 7 days have elapsed.
@@ -157,7 +157,7 @@ namespace Telvozo.MyFamilyTree
                         return;
                     }
 
-                    DateDifference daysSinceLastUpdate = new DateDifference(DateTime.Now, Settings.Default.LastCheckedForLanguageUpdate);
+                    DateDifference daysSinceLastUpdate = new DateDifference(Settings.Default.LastCheckedForLanguageUpdate, DateTime.Now);
                     if (daysSinceLastUpdate.Days >= UpdateLength)
                     {
                         Settings.Default.LastCheckedForLanguageUpdate = DateTime.Now;
@@ -195,7 +195,7 @@ namespace Telvozo.MyFamilyTree
                 return false;
             }
 
-            DateDifference daysSinceLastUpdate = new DateDifference(DateTime.Now, Settings.Default.LastCheckedForUpdate);
+            DateDifference daysSinceLastUpdate = new DateDifference(Settings.Default.LastCheckedForUpdate, DateTime.Now);
             // Counts whole days, so a check after 3 days and 23 hours is still refused.
             if (daysSinceLastUpdate.Days < UpdateFrequency)
             {
@@ -212,7 +212,7 @@ namespace Telvozo.MyFamilyTree
                 return false;
             }
 
-            DateDifference daysSinceLastUpdate = new DateDifference(DateTime.Now, Settings.Default.LastCheckedForLanguageUpdate);
+            DateDifference daysSinceLastUpdate = new DateDifference(Settings.Default.LastCheckedForLanguageUpdate, DateTime.Now);
             if (daysSinceLastUpdate.Days < UpdateFrequency)
             {
                 return false;

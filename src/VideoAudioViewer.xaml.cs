@@ -8,12 +8,11 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MessageBox = MessageBox.WPFMessageBox;
-using Telvozo.MyFamilyTreeLocalization.Properties;
-using Telvozo.WPFToolkit.FileHandling;
+using Res = Telvozo.MyFamilyTreeLocalization.Properties.Resources;
 
 namespace Telvozo.MyFamilyTree
 {
+    using MessageBox = MessageBox.WPFMessageBox;
     public partial class VideoAudioViewer : INotifyPropertyChanged
     {
         public enum AudioVideoView
@@ -315,7 +314,7 @@ namespace Telvozo.MyFamilyTree
             AudioVideo audioVideoFile = SelectedAudioVideo;
             int currentIndex = AudioVideoListBox.SelectedIndex;
 
-            MessageBoxResult confirmResult = MessageBox.Show(Application.Current.MainWindow, string.Format(CultureInfo.CurrentCulture, Resources.MessageBoxes_ConfirmDeleteFile, SelectedAudioVideo.FileName), Resources.MessageBoxes_Delete, MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No);
+            MessageBoxResult confirmResult = MessageBox.Show(Application.Current.MainWindow, string.Format(CultureInfo.CurrentCulture, Res.MessageBoxes_ConfirmDeleteFile, SelectedAudioVideo.FileName), Res.MessageBoxes_Delete, MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No);
             if (confirmResult != MessageBoxResult.Yes)
             {
                 return;

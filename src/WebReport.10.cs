@@ -111,9 +111,9 @@ namespace Telvozo.MyFamilyTree
             });
 
             var title = GetElement("title", _options.ReportTitle);
-            // The empty content gives link and script a separate close tag, which browsers need
-            // for script.
-            var link = GetElement("link", "", false, new HTMLAttribute[0]);
+            // The report's style sheet goes into the page; the empty content gives script a
+            // separate close tag, which browsers need.
+            var link = GetElement("style", Css, false, new HTMLAttribute[0]);
 
             var scriptJS = GetElement("script", "", false, new HTMLAttribute[0]);
             result.Add(meta, title, link, scriptJS);

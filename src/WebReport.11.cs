@@ -57,7 +57,7 @@ namespace Telvozo.MyFamilyTree
             // being treated as out of order.
             if (!(birthDate.HasValue && deathDate.HasValue))
                 return false;
-            return frf(birthDate.Value, deathDate.Value);
+            return IsLater(birthDate.Value, deathDate.Value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(
@@ -417,7 +417,7 @@ namespace Telvozo.MyFamilyTree
         {
             // Only people with more than one natural child can have a sound-alike pair, so others
             // are filtered out before grouping.
-            return fre(p.NaturalChildren) > 1;
+            return GetPersonCount(p.NaturalChildren) > 1;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(
@@ -443,14 +443,14 @@ namespace Telvozo.MyFamilyTree
         {
             // People with no natural parents and people with exactly one are counted by separate
             // predicates. Someone with two parents passes both.
-            return fre(p.NaturalParents) == 0;
+            return GetPersonCount(p.NaturalParents) == 0;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(
                 System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static private bool fnf(Person p)
         {
-            return fre(p.NaturalParents) == 1;
+            return GetPersonCount(p.NaturalParents) == 1;
         }
         #endregion LackingParentsLookup
 
@@ -460,7 +460,7 @@ namespace Telvozo.MyFamilyTree
         static private bool fng(Person p)
         {
             // More than two natural parents is flagged. Exactly two is the expected case.
-            return fre(p.NaturalParents) > 2;
+            return GetPersonCount(p.NaturalParents) > 2;
         }
         #endregion TooManyParentsLookup
 

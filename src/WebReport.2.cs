@@ -19,28 +19,26 @@ namespace Telvozo.MyFamilyTree
             {
                 // Images go into the image subfolder of a new folder named after the report file.
                 // For a backup, the report image folder is used instead.
-                _htmlFilePath = FoldersManager.CreateNewFolder(fileName, Path.GetFileNameWithoutExtension(fileName)) + Constants.ImagePath;
+                _htmlFilePath = FoldersManager.CreateNewFolder(Path.GetDirectoryName(Path.GetFullPath(fileName)), Path.GetFileNameWithoutExtension(fileName)).FullName + Constants.ImagePath;
             }
             else
             {
                 _htmlFilePath = FoldersManager.CreateReportImageFolder(fileName) + Constants.ImagePath;
             }
 
-            // Copy the male icon resources to the image folder
+            // Copy the gender icons to the image folder under the names the name cells (.gif) and
+            // the missing-photo placeholders (.png) use.
             Telvozo.MyFamilyTreeLocalization.Properties.Resources.male_icon.Save(
-                _htmlFilePath + "me2.png");
+                _htmlFilePath + "_M_.png");
 
-            // Copy the female icon resources to the image folder
             Telvozo.MyFamilyTreeLocalization.Properties.Resources.female_icon.Save(
-                _htmlFilePath + "fe2.png");
+                _htmlFilePath + "_F_.png");
 
-            // Copy the male icon resources to the image folder
             Telvozo.MyFamilyTreeLocalization.Properties.Resources.male1.Save(
-                _htmlFilePath + "male1.gif");
+                _htmlFilePath + "_M_.gif");
 
-            // Copy the female icon resources to the image folder
             Telvozo.MyFamilyTreeLocalization.Properties.Resources.female1.Save(
-                _htmlFilePath + "female1.gif");
+                _htmlFilePath + "_F_.gif");
 
             // CheckCharacters is false, so characters that are not valid in XML are written out
             // without raising an error.
@@ -90,9 +88,9 @@ namespace Telvozo.MyFamilyTree
 
         private static Fact GetFirstMarriage(Person person)
         {
-            // Spouse relationships are ordered by MarriageDate, so the earliest marriage comes
-            // first. The fact is built from this person's side of the relationship.
-            Fact marriage = person.SpouseRelationships.OrderBy(spouseRelationship => spouseRelationship.MarriageDate).Select(spouseRelationship => spouseRelationship.ToIndividualFact(person)).FirstOrDefault();
+            // Spouse relationships are ordered by marriage date, so the earliest marriage comes
+            // first.
+            Fact marriage = person.SpouseRelationships.Where(spouseRelationship => spouseRelationship.Marriage != null).OrderBy(spouseRelationship => spouseRelationship.Marriage.FactDate.StartDate).Select(spouseRelationship => (Fact)spouseRelationship.Marriage).FirstOrDefault();
             if (marriage == null)
             {
                 // A person with no spouse relationships gets an empty IndividualFact, so callers
@@ -248,17 +246,18 @@ namespace Telvozo.MyFamilyTree
             // Get counts of facts with a place for people
             return
                 Data.Instance.People.
-                    Where(person => person.IsBirthDeathRecordPrivate).
+                    Where(person => !person.IsPrivate).
                     SelectMany(person => person.Facts, (person, fact) => new { person, fact }).
-                    Where(anon => anon.fact.Place != null).
+                    Where(anon => !string.IsNullOrEmpty(anon.fact.Place)).
                     Select(anon => new TimelineCount(anon.fact, anon.person)).
                 Concat(
                 // Then addresses
                 Data.Instance.People.
                     Where(person => !person.IsPrivate).
                     SelectMany(person => person.Facts, (person, fact) => new { person, fact }).
-                    SelectMany(anon => anon.person.Addresses, (anon, address) => new { anon.person, anon.fact, address }).
-                    Where(anon => anon.address.Place != null).
+                    Where(anon => anon.fact.Addresses != null).
+                    SelectMany(anon => anon.fact.Addresses.Addresses, (anon, address) => new { anon.person, anon.fact, address }).
+                    Where(anon => !string.IsNullOrEmpty(anon.address.ShortSummary)).
                     Select(anon => new TimelineCount(anon.address, anon.person))
                 );
         }

@@ -43,14 +43,14 @@ namespace Telvozo.MyFamilyTree
                 detailsElement = ExportDetails(_options.SelectedFamily.Husband);
                 if (detailsElement != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Husband));
-                    fpp(root, detailsElement);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Husband));
+                    AddContent(root, detailsElement);
                 }
                 detailsElement = ExportDetails(_options.SelectedFamily.Wife);
                 if (detailsElement != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Wife));
-                    fpp(root, detailsElement);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Wife));
+                    AddContent(root, detailsElement);
                 }
             }
 
@@ -60,12 +60,12 @@ namespace Telvozo.MyFamilyTree
                 ancestorsChart = ExportFamilyChart(true);
                 if (ancestorsChart != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Ancestors));
-                    fpp(root, ancestorsChart);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Ancestors));
+                    AddContent(root, ancestorsChart);
                     // Two separators are appended after each chart, but not after the other
                     // sections.
-                    fpp(root, GetSparator());
-                    fpp(root, GetSparator());
+                    AddContent(root, GetSparator());
+                    AddContent(root, GetSparator());
                 }
             }
 
@@ -75,10 +75,10 @@ namespace Telvozo.MyFamilyTree
                 descendantsChart = ExportFamilyChart(false);
                 if (descendantsChart != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Descendants));
-                    fpp(root, descendantsChart);
-                    fpp(root, GetSparator());
-                    fpp(root, GetSparator());
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Descendants));
+                    AddContent(root, descendantsChart);
+                    AddContent(root, GetSparator());
+                    AddContent(root, GetSparator());
                 }
             }
 
@@ -88,8 +88,8 @@ namespace Telvozo.MyFamilyTree
                 marriageElement = ExportMarriage();
                 if (marriageElement != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Marriage));
-                    fpp(root, marriageElement);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Marriage));
+                    AddContent(root, marriageElement);
                 }
             }
 
@@ -101,20 +101,20 @@ namespace Telvozo.MyFamilyTree
                 children = ExportFamilyPeopleList(_options.SelectedFamily.Children);
                 if (children != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Children));
-                    fpp(root, children);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Children));
+                    AddContent(root, children);
                 }
                 grandChildren = ExportFamilyPeopleList(_options.SelectedFamily.GrandChildren);
                 if (grandChildren != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_GrandChildren));
-                    fpp(root, grandChildren);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_GrandChildren));
+                    AddContent(root, grandChildren);
                 }
                 greatGrandChildren = ExportFamilyPeopleList(_options.SelectedFamily.GreatGrandChildren);
                 if (greatGrandChildren != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_GreatGrandChildren));
-                    fpp(root, greatGrandChildren);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_GreatGrandChildren));
+                    AddContent(root, greatGrandChildren);
                 }
             }
 
@@ -124,8 +124,8 @@ namespace Telvozo.MyFamilyTree
                 photos = ExportPhotos();
                 if (photos != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Photos));
-                    fpp(root, photos);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Photos));
+                    AddContent(root, photos);
                 }
             }
 
@@ -135,8 +135,8 @@ namespace Telvozo.MyFamilyTree
                 stories = ExportFamilyNote();
                 if (stories != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Story));
-                    fpp(root, stories);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Story));
+                    AddContent(root, stories);
                 }
             }
 
@@ -146,8 +146,8 @@ namespace Telvozo.MyFamilyTree
                 facts = ExportFacts();
                 if (facts != null)
                 {
-                    fpp(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Facts));
-                    fpp(root, facts);
+                    AddContent(root, GetElement("h2", MyFamilyTreeLocalization.Properties.Resources.Reports_Facts));
+                    AddContent(root, facts);
                 }
             }
 
@@ -173,7 +173,7 @@ namespace Telvozo.MyFamilyTree
             string[] headers = new string[] { MyFamilyTreeLocalization.Properties.Resources.Reports_Image, MyFamilyTreeLocalization.Properties.Resources.Reports_Name, MyFamilyTreeLocalization.Properties.Resources.Reports_Age, MyFamilyTreeLocalization.Properties.Resources.Reports_BirthDate, MyFamilyTreeLocalization.Properties.Resources.Reports_BirthPlace, MyFamilyTreeLocalization.Properties.Resources.Reports_DeathDate, MyFamilyTreeLocalization.Properties.Resources.Reports_DeathPlace };
             // Sorts on the birth fact date, so people with no birth date are ordered by whatever
             // default that date holds rather than dropped.
-            var orderedPeople = from p in people orderby p.Birth.FactDate.Date  select p;
+            var orderedPeople = from p in people orderby p.Birth.FactDate.StartDate select p;
             XElement root = GetElement("table", "");
             XElement header = GetHeaderRow(headers, cellVisible);
             root.Add(header);
@@ -261,48 +261,48 @@ namespace Telvozo.MyFamilyTree
 
             // Name and image
             nameElement = GetElement("column", "");
-            fpp(nameElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Name));
-            fpp(nameElement, GetElement("div", personName));
+            AddContent(nameElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Name));
+            AddContent(nameElement, GetElement("div", personName));
             detailColumnAttribute = new HTMLAttribute("class", @"alignleft");
             imageColumn = GetElement("div", null, false, detailColumnAttribute);
-            fpp(imageColumn, imageElement);
-            fpp(nameElement, imageColumn);
-            fpp(root, nameElement);
+            AddContent(imageColumn, imageElement);
+            AddContent(nameElement, imageColumn);
+            AddContent(root, nameElement);
 
             // Age
             ageElement = GetElement("column", "");
-            fpp(ageElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Age));
-            fpp(ageElement, GetElement("div", personAge));
-            fpp(root, ageElement);
+            AddContent(ageElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Age));
+            AddContent(ageElement, GetElement("div", personAge));
+            AddContent(root, ageElement);
 
             // Birth
             birthElement = GetElement("column", "");
-            fpp(birthElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Born));
-            fpp(birthElement, GetElement("div", birthInfo));
-            fpp(root, birthElement);
+            AddContent(birthElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Born));
+            AddContent(birthElement, GetElement("div", birthInfo));
+            AddContent(root, birthElement);
 
             // Death
             if (!person.IsLiving)
             {
                 deathElement = GetElement("column", "");
-                fpp(deathElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Died));
-                fpp(deathElement, GetElement("div", deathInfo));
-                fpp(root, deathElement);
+                AddContent(deathElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Died));
+                AddContent(deathElement, GetElement("div", deathInfo));
+                AddContent(root, deathElement);
             }
 
             // Parents
             parentsElement = GetElement("column", "");
-            fpp(parentsElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Parents));
+            AddContent(parentsElement, GetElement("div", MyFamilyTreeLocalization.Properties.Resources.Reports_Parents));
             parentsList = GetElement("div", "");
             // Each parent's name is followed by a line break, so the list ends with a trailing
             // break; with no natural parents the label still appears over an empty div.
             foreach (Person parent in person.NaturalParents)
             {
-                fpp(parentsList, GetPersonNameElement(parent));
-                fpp(parentsList, GetBreak());
+                AddContent(parentsList, GetPersonNameElement(parent));
+                AddContent(parentsList, GetBreak());
             }
-            fpp(parentsElement, parentsList);
-            fpp(root, parentsElement);
+            AddContent(parentsElement, parentsList);
+            AddContent(root, parentsElement);
             return root;
         }
     }

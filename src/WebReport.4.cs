@@ -216,8 +216,8 @@ namespace Telvozo.MyFamilyTree
             }
 
             IEnumerable<Photo> photos = list
-                .Where(v => v.HasPhotos)
-                .SelectMany<Person, Photo, Photo>(v => v.GetAllPhotos(_options.PhotoTypes, IncludeParentsInheritedPhotos: false), (v, ph) => ph);
+                .Where(v => v.HasPhoto)
+                .SelectMany<Person, Photo>(v => v.Photos);
 
             if (photos.Count<Photo>() == 0)
             {
@@ -240,40 +240,35 @@ namespace Telvozo.MyFamilyTree
         private static XElement ExportDistinctivePeople()
         {
             IEnumerable<Person> moreThanFourChildren = Data.Instance.People
-                .Where(p => p.IsDead)
-                .Where(p => p.Age >= 80);
+                .Where(p => p.NaturalChildren.Count > 4);
 
             IEnumerable<Person> diedOver80 = Data.Instance.People
-                .Where(p => p.IsDead)
-                .Where(IsDiedOver80);
+                .Where(fli)
+                .Where(p => p.Age > 80);
 
             IEnumerable<Person> diedUnderTen = Data.Instance.People
-                .Where(p => p.IsDead)
+                .Where(fli)
                 .Where(p => p.Age < 10);
 
+            // The age bounds of parents and marriages are the report settings read by the lookups.
             IEnumerable<Person> parentsUnder18 = Data.Instance.People
-                .Where(p => p.IsDead)
-                .Where(IsParentUnder18)
-                .Where(p => p.Age < 18);
+                .Where(fmr)
+                .Where(fms);
 
             IEnumerable<Person> parentsOver40 = Data.Instance.People
-                .Where(p => p.MarrySpouses.Any<Person>(s => s.Birth.FactDate.StartDate.HasValue & s.Birth.FactDate.StartDate.HasValue))
-                .Where(IsParentOver40)
-                .Where(p => p.MarrySpouses.Count<Person>() >= 4);
+                .Where(fmu)
+                .Where(fmv);
 
             IEnumerable<Person> marriedUnder18 = Data.Instance.People
-                .Where(p => p.MarrySpouses.Any<Person>(s => s.Birth.FactDate.StartDate.HasValue))
-                .Where(IsMarriedUnder18)
-                .Where(p => p.Gender == GenderType.Female);
+                .Where(fnm)
+                .Where(fnn);
 
             IEnumerable<Person> marriedOver40 = Data.Instance.People
-                .Where(p => p.MarrySpouses.Any<Person>(s => s.Gender == GenderType.Female))
-                .Where(p => !p.Marry.FactDate.StartDate.HasValue)
-                .Where(p => p.MarrySpouses.Any<Person>(s => s.Birth.FactDate.StartDate.HasValue));
+                .Where(fno)
+                .Where(fnp);
 
             IEnumerable<Person> moreThanTwoSpouses = Data.Instance.People
-                .Where(p => p.Gender == GenderType.Female)
-                .Where(p => p.ChildrenCount > 3);
+                .Where(p => p.Spouses.Count > 2);
 
             XElement parent = GetElement(Tags.Content, "", false, new HTMLAttribute[0]);
 

@@ -61,8 +61,8 @@ namespace Telvozo.MyFamilyTree
             // born on the same calendar day in different years fall next to each other under one
             // heading.
             var orderedList = from p in people
-                where p.Birth.HasFactDate
-                group p by p.Birth.FactDate into g
+                where p.Birth.FactDate.StartDate.HasValue
+                group p by p.Birth.FactDate.StartDate.Value into g
                 orderby g.Key.Month, g.Key.Day
                 select g;
 
@@ -76,10 +76,8 @@ namespace Telvozo.MyFamilyTree
 
             foreach (var grouping in orderedList)
             {
-                // Keys are compared as "MM-d" but current is then set to the "MMMM d" heading
-                // text, so this test depends on how the two formats come out in the current
-                // culture.
-                if (grouping.Key.ToString("MM-d", CultureInfo.CurrentCulture) != current)
+                // A new heading starts only when the month and day change.
+                if (grouping.Key.ToString("MMMM d", CultureInfo.CurrentCulture) != current)
                 {
                     // On the first date there is no finished table to close yet; later dates
                     // append the previous date's table before starting a new one.
@@ -229,8 +227,8 @@ namespace Telvozo.MyFamilyTree
 
                         // Father is queued before mother, so the father lands on the even number
                         // and the mother on the odd one after it.
-                        people.Add(p.NaturalParents.Where(x => x.Gender == Gender.Male).FirstOrDefault());
-                        people.Add(p.NaturalParents.Where(x => x.Gender == Gender.Female).FirstOrDefault());
+                        people.Add(p.NaturalParents.Where(x => x.Biology.Gender == Gender.Male).FirstOrDefault());
+                        people.Add(p.NaturalParents.Where(x => x.Biology.Gender == Gender.Female).FirstOrDefault());
                     }
 
                     // Clears the photo for repeated people and null entries alike when photos are

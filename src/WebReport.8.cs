@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
 using System.Xml.Linq;
-using Telvozo.MyFamilyTreeLocalization.Languages;
+using static Telvozo.MyFamilyTreeLocalization.Languages;
 
 
 
@@ -27,8 +27,8 @@ namespace Telvozo.MyFamilyTree
 
             // people born after they died - Birth fact is after death fact
 
-            IEnumerable<Person> peopleBornAfterTheyDied = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterDeath != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null where person.LifeFacts.PrimaryMasterDeath.FactDate != null
-                                                          where person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > person.LifeFacts.PrimaryMasterDeath.FactDate.ValueForComparisons select person;
+            IEnumerable<Person> peopleBornAfterTheyDied = from person in Data.Instance.People where person.Birth != null where person.Death != null where person.Birth.FactDate.StartDate.HasValue where person.Death.FactDate.StartDate.HasValue
+                                                          where person.Birth.FactDate.StartDate > person.Death.FactDate.StartDate select person;
             // Each simple check passes its on/off setting, the shared "ul" root, the people found
             // and its localized heading to ExportMiniPeopleList.
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleBornAfterTheyDied, result, peopleBornAfterTheyDied, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleBornAfterTheyDied);
@@ -39,8 +39,8 @@ namespace Telvozo.MyFamilyTree
 
             // people who lived too long ...................................
 
-            IEnumerable<Person> peopleWhoLivedTooLong = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterDeath != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null where person.LifeFacts.PrimaryMasterDeath.FactDate != null
-                                                        where person.LifeFacts.PrimaryMasterDeath.FactDate.ValueForComparisons - person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_OldestHumanEver select person;
+            IEnumerable<Person> peopleWhoLivedTooLong = from person in Data.Instance.People where person.Birth != null where person.Death != null where person.Birth.FactDate.StartDate.HasValue where person.Death.FactDate.StartDate.HasValue
+                                                        where person.Death.FactDate.StartDate - person.Birth.FactDate.StartDate > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_OldestHumanEver select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleWhoLivedTooLong, result, peopleWhoLivedTooLong, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleWhoLivedTooLong);
 
 
@@ -58,11 +58,11 @@ namespace Telvozo.MyFamilyTree
 
             // parents born after having children - Child is born before biological parents
 
-            IEnumerable<Person> peopleWithParentsBornTooLate = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                               where person.Spouses.Count > 0 from spouse in person.Spouses where spouse.Spouse.LifeFacts.PrimaryMasterBirth != null where spouse.Spouse.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                               where person.NaturalChildren.Count > 0 from child in person.NaturalChildren where child.LifeFacts.PrimaryMasterBirth != null where child.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                               where child.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons < person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons
-                                                               where DataLookup.ChildIsTheBiologicalChildOfSpouses(child, person, spouse.Spouse)
+            IEnumerable<Person> peopleWithParentsBornTooLate = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue
+                                                               where person.Spouses.Count > 0 from spouse in person.Spouses where spouse.Birth != null where spouse.Birth.FactDate.StartDate.HasValue
+                                                               where person.NaturalChildren.Count > 0 from child in person.NaturalChildren where child.Birth != null where child.Birth.FactDate.StartDate.HasValue
+                                                               where child.Birth.FactDate.StartDate < person.Birth.FactDate.StartDate
+                                                               where DataLookup.ChildIsTheBiologicalChildOfSpouses(child, person, spouse)
                                                                select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesParentsBornAfterHavingChildren, result, peopleWithParentsBornTooLate, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_ParentsBornAfterHavingChildren);
 
@@ -72,9 +72,9 @@ namespace Telvozo.MyFamilyTree
 
             // mothers who died before having children ...................................
 
-            IEnumerable<Person> mothersWhoDiedBeforeHavingChildren = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterDeath != null where person.LifeFacts.PrimaryMasterDeath.FactDate != null where person.NaturalChildren.Count > 0
-                                                                     from child in person.NaturalChildren where child.LifeFacts.PrimaryMasterBirth != null && child.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                                     where child.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > person.LifeFacts.PrimaryMasterDeath.FactDate.ValueForComparisons
+            IEnumerable<Person> mothersWhoDiedBeforeHavingChildren = from person in Data.Instance.People where person.Death != null where person.Death.FactDate.StartDate.HasValue where person.NaturalChildren.Count > 0
+                                                                     from child in person.NaturalChildren where child.Birth != null && child.Birth.FactDate.StartDate.HasValue
+                                                                     where child.Birth.FactDate.StartDate > person.Death.FactDate.StartDate
                                                                      select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesMothersWhoDiedBeforeHavingChildren, result, mothersWhoDiedBeforeHavingChildren, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_MothersWhoDiedBeforeHavingChildren);
 
@@ -85,9 +85,9 @@ namespace Telvozo.MyFamilyTree
             // children born before their mother's birth ...................................
 
             IEnumerable<Person> childrenBornBeforeMothersBirth = from person in Data.Instance.People where person.NaturalChildren.Count > 0 from child in person.NaturalChildren
-                                                                 where person.LifeFacts.PrimaryMasterBirth != null && person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                                 where child.LifeFacts.PrimaryMasterBirth != null && child.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                                 where child.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons < person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons
+                                                                 where person.Birth != null && person.Birth.FactDate.StartDate.HasValue
+                                                                 where child.Birth != null && child.Birth.FactDate.StartDate.HasValue
+                                                                 where child.Birth.FactDate.StartDate < person.Birth.FactDate.StartDate
                                                                  select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesChildrenBornBeforeMothersBirth, result, childrenBornBeforeMothersBirth, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_ChildrenBornBeforeMothersBirth);
 
@@ -98,10 +98,10 @@ namespace Telvozo.MyFamilyTree
             // children born after their mother's death ..................................
 
             IEnumerable<Person> peopleWithChildrenBornTooOld = from person in Data.Instance.People where person.NaturalChildren.Count > 0 from child in person.NaturalChildren
-                                                               where person.LifeFacts.PrimaryMasterDeath != null
-                                                               where person.LifeFacts.PrimaryMasterDeath.FactDate != null
-                                                               where child.LifeFacts.PrimaryMasterBirth != null && child.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                               where child.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > person.LifeFacts.PrimaryMasterDeath.FactDate.ValueForComparisons
+                                                               where person.Death != null
+                                                               where person.Death.FactDate.StartDate.HasValue
+                                                               where child.Birth != null && child.Birth.FactDate.StartDate.HasValue
+                                                               where child.Birth.FactDate.StartDate > person.Death.FactDate.StartDate
                                                                select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesChildrenBornAfterMothersDeath, result, peopleWithChildrenBornTooOld, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_ChildrenBornAfterMothersDeath);
 
@@ -111,9 +111,9 @@ namespace Telvozo.MyFamilyTree
 
             // mothers who bore children who were born too young ...................................
 
-            IEnumerable<Person> mothersBoreChildrenTooYoung = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                              where person.NaturalChildren.Count > 0 where person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons != DateTime.MaxValue
-                                                              where person.NaturalChildren.Min(child => child.LifeFacts.PrimaryMasterBirth).FactDate.ValueForComparisons - person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons < Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_FertileAgeMother select person;
+            IEnumerable<Person> mothersBoreChildrenTooYoung = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue
+                                                              where person.NaturalChildren.Count > 0 where person.Birth.FactDate.StartDate.HasValue
+                                                              where person.NaturalChildren.Min(child => child.Birth.FactDate.StartDate) - person.Birth.FactDate.StartDate < Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_FertileAgeMother select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesMothersWhoBoreChildrenTooYoung, result, mothersBoreChildrenTooYoung, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_MothersWhoBoreChildrenTooYoung);
 
 
@@ -122,9 +122,9 @@ namespace Telvozo.MyFamilyTree
 
             // mothers who bore children who were born too old ...................................
 
-            IEnumerable<Person> mothersBoreChildrenTooOld = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                            where person.NaturalChildren.Count > 0 where person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons != DateTime.MaxValue
-                                                            where person.NaturalChildren.Max(child => child.LifeFacts.PrimaryMasterBirth).FactDate.ValueForComparisons - person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_FertileAgeMother select person;
+            IEnumerable<Person> mothersBoreChildrenTooOld = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue
+                                                            where person.NaturalChildren.Count > 0 where person.Birth.FactDate.StartDate.HasValue
+                                                            where person.NaturalChildren.Max(child => child.Birth.FactDate.StartDate) - person.Birth.FactDate.StartDate > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_FertileAgeMother select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesMothersWhoBoreChildrenTooOld, result, mothersBoreChildrenTooOld, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_MothersWhoBoreChildrenTooOld);
 
 
@@ -252,7 +252,7 @@ namespace Telvozo.MyFamilyTree
 
             // people missing parents ...........................................
 
-            IEnumerable<Person> peopleMissingParents = from person in Data.Instance.People where person.NaturalParents.Count.Equals(0) where !person.SharesParentsWithAnyoneWhoIsNamedAndOrHasKnownParents select person;
+            IEnumerable<Person> peopleMissingParents = from person in Data.Instance.People where person.NaturalParents.Count.Equals(0) where !(person.Siblings.Count > 0) select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleWithNoParents, result, peopleMissingParents, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleWithNoParents);
 
 
@@ -279,10 +279,10 @@ namespace Telvozo.MyFamilyTree
 
             // people whose partners are too old/young - Spouses at marriage differing in age by too much  ..............................
 
-            IEnumerable<Person> peopleWithExtremelyYoungOrOldSpouse = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                                      where person.Spouses.Count > 0 from spouse in person.Spouses where spouse.Spouse.LifeFacts.PrimaryMasterBirth != null where spouse.Spouse.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                                      where spouse.Spouse.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons != DateTime.MaxValue where spouse.Spouse.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons != DateTime.MinValue
-                                                                      where Math.Abs(person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons.Year - spouse.Spouse.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons.Year) >= Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_AgeDifferenceBetweenSpouses
+            IEnumerable<Person> peopleWithExtremelyYoungOrOldSpouse = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue
+                                                                      where person.Spouses.Count > 0 from spouse in person.Spouses where spouse.Birth != null where spouse.Birth.FactDate.StartDate.HasValue
+                                                                      where spouse.Birth.FactDate.StartDate.HasValue where spouse.Birth.FactDate.StartDate.HasValue
+                                                                      where Math.Abs(person.Birth.FactDate.StartDate.Value.Year - spouse.Birth.FactDate.StartDate.Value.Year) >= Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_AgeDifferenceBetweenSpouses
                                                                       select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleMuchOlderThanTheirSpouse, result, peopleWithExtremelyYoungOrOldSpouse, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleMuchOlderThanTheirSpouse);
 
@@ -292,8 +292,8 @@ namespace Telvozo.MyFamilyTree
 
             // people who married too young
 
-            IEnumerable<Person> peopleWhoMarriedTooYoung = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null where person.Spouses.Count > 0
-                                                           where person.Spouses.Min(spouse => spouse.MarriageDate).FactDate.ValueForComparisons - person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons < Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_MarryingTooYoung
+            IEnumerable<Person> peopleWhoMarriedTooYoung = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue where person.Spouses.Count > 0
+                                                           where person.SpouseRelationships.Where(relationship => relationship.Marriage != null).Min(relationship => relationship.Marriage.FactDate.StartDate) - person.Birth.FactDate.StartDate < Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_MarryingTooYoung
                                                            select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleMarriedTooYoung, result, peopleWhoMarriedTooYoung, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleMarriedTooYoung);
 
@@ -303,8 +303,8 @@ namespace Telvozo.MyFamilyTree
 
             // people who married too old
 
-            IEnumerable<Person> peopleWhoMarriedTooOld = from person in Data.Instance.People where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null where person.Spouses.Count > 0
-                                                         where person.Spouses.Min(spouse => spouse.MarriageDate).FactDate.ValueForComparisons - person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_MarryingTooOld
+            IEnumerable<Person> peopleWhoMarriedTooOld = from person in Data.Instance.People where person.Birth != null where person.Birth.FactDate.StartDate.HasValue where person.Spouses.Count > 0
+                                                         where person.SpouseRelationships.Where(relationship => relationship.Marriage != null).Min(relationship => relationship.Marriage.FactDate.StartDate) - person.Birth.FactDate.StartDate > Telvozo.MyFamilyTree.Properties.Settings.Default.RulesOfLife_MarryingTooOld
                                                          select person;
             ExportMiniPeopleList(Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesPeopleMarriedTooOld, result, peopleWhoMarriedTooOld, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Reports_PeopleMarriedTooOld);
 
@@ -314,9 +314,9 @@ namespace Telvozo.MyFamilyTree
 
             // people who have facts BEFORE their birth
 
-            IEnumerable<Person> peopleWithEventsBeforeBirth = from person in Data.Instance.People from fact in person.AllFacts where fact.FactDate != null
-                                                             where person.LifeFacts.PrimaryMasterBirth != null where person.LifeFacts.PrimaryMasterBirth.FactDate != null
-                                                             where fact.FactDate.ValueForComparisons < person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons
+            IEnumerable<Person> peopleWithEventsBeforeBirth = from person in Data.Instance.People from fact in person.AllFacts where fact.FactDate.StartDate.HasValue
+                                                             where person.Birth != null where person.Birth.FactDate.StartDate.HasValue
+                                                             where fact.FactDate.StartDate < person.Birth.FactDate.StartDate
                                                              select person;
             if (peopleWithEventsBeforeBirth.Count() > 0 && Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesEventsBeforeBirth)
             {
@@ -327,8 +327,8 @@ namespace Telvozo.MyFamilyTree
                     XElement xPersonWithEvents = GetElement("li", "", false);
                     // The facts are chosen again here to list them. This query also skips null
                     // facts, which the selection query above does not test.
-                    IEnumerable<Fact> factsBeforeBirth = from fact in person.AllFacts where fact != null where fact.FactDate != null
-                                                         where fact.FactDate.ValueForComparisons < person.LifeFacts.PrimaryMasterBirth.FactDate.ValueForComparisons
+                    IEnumerable<Fact> factsBeforeBirth = from fact in person.AllFacts where fact != null where fact.FactDate.StartDate.HasValue
+                                                         where fact.FactDate.StartDate < person.Birth.FactDate.StartDate
                                                          select fact;
 
                     xPersonWithEvents.Add(GetPersonNameElement(person));
@@ -357,9 +357,9 @@ namespace Telvozo.MyFamilyTree
 
             // people who have facts AFTER their (first) death
 
-            IEnumerable<Person> peopleWithEventsAfterDeath = from person in Data.Instance.People from fact  in person.AllFacts where fact.FactDate != null
-                                                             where person.RestrictedByDeathOfChain.Any()  where person.RestrictedByDeathOfChain.Min().FactDate != null
-                                                             where fact.FactDate.ValueForComparisons > person.RestrictedByDeathOfChain.Min().FactDate.ValueForComparisons
+            IEnumerable<Person> peopleWithEventsAfterDeath = from person in Data.Instance.People from fact  in person.AllFacts where fact.FactDate.StartDate.HasValue
+                                                             where person.Death != null  where person.Death.FactDate.StartDate.HasValue
+                                                             where fact.FactDate.StartDate > person.Death.FactDate.StartDate
                                                              select person;
             if (peopleWithEventsAfterDeath.Count() > 0 && Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesEventsAfterDeath)
             {
@@ -368,8 +368,8 @@ namespace Telvozo.MyFamilyTree
                 foreach (Person person in peopleWithEventsAfterDeath)
                 {
                     XElement xPersonWithEvents = GetElement("li", "", false);
-                    IEnumerable<Fact> factsAfterDeath = from fact in person.AllFacts where fact != null where fact.FactDate != null
-                                                        where fact.FactDate.ValueForComparisons > person.RestrictedByDeathOfChain.Min().FactDate.ValueForComparisons
+                    IEnumerable<Fact> factsAfterDeath = from fact in person.AllFacts where fact != null where fact.FactDate.StartDate.HasValue
+                                                        where fact.FactDate.StartDate > person.Death.FactDate.StartDate
                                                         select fact;
 
                     xPersonWithEvents.Add(GetPersonNameElement(person));
@@ -398,9 +398,9 @@ namespace Telvozo.MyFamilyTree
 
             // people whose DEATH events are prior to other deathlike events
 
-            IEnumerable<Person> peopleWithEventsAfterDeceasedEvents = from person in Data.Instance.People from fact  in person.AllFacts where fact.FactDate != null
-                                                                      where person.RestrictedByDeathOfChain.Any() where person.RestrictedByDeathOfChain.Min().FactDate != null
-                                                                      where fact.FactDate.ValueForComparisons > person.RestrictedByDeathOfChain.Min().FactDate.ValueForComparisons
+            IEnumerable<Person> peopleWithEventsAfterDeceasedEvents = from person in Data.Instance.People from fact  in person.AllFacts where fact.FactDate.StartDate.HasValue
+                                                                      where person.Death != null where person.Death.FactDate.StartDate.HasValue
+                                                                      where fact.FactDate.StartDate > person.Death.FactDate.StartDate
                                                                       select person;
             if (peopleWithEventsAfterDeceasedEvents.Count() > 0 && Telvozo.MyFamilyTree.Properties.Settings.Default.Reports_DiscrepanciesDeathEventsBeforeDeath)
             {
@@ -409,8 +409,8 @@ namespace Telvozo.MyFamilyTree
                 foreach (Person person in peopleWithEventsAfterDeceasedEvents)
                 {
                     XElement xPersonWithEvents = GetElement("li", "", false);
-                    IEnumerable<Fact> factsAfterDeceasedEvents = from fact in person.AllFacts where fact != null where fact.FactDate != null
-                                                                 where fact.FactDate.ValueForComparisons > person.RestrictedByDeathOfChain.Min().FactDate.ValueForComparisons
+                    IEnumerable<Fact> factsAfterDeceasedEvents = from fact in person.AllFacts where fact != null where fact.FactDate.StartDate.HasValue
+                                                                 where fact.FactDate.StartDate > person.Death.FactDate.StartDate
                                                                  select fact;
 
                     xPersonWithEvents.Add(GetPersonNameElement(person));

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Xml.Serialization;
 using WPFMessageBox;
-using MyFamilyTreeLocalization;
+using Telvozo.MyFamilyTreeLocalization;
 using System.Windows.Threading;
 
 namespace Microsoft.FamilyShowLib {

@@ -1,0 +1,12 @@
+namespace Microsoft.FamilyShowLib
+{
+    using System;
+
+    /// <summary>
+    /// Represents a sibling of a person.
+    /// </summary>
+    [Serializable]
+    public class SiblingRelationship : Relationship
+    {
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using Xunit;
+
+namespace Telvozo.MyFamilyTree.Tests
+{
+	public class ModelTests
+	{
+		[Fact]
+		public void ANewPersonCarriesTheGivenNamesAndLives()
+		{
+			var person = new Person("Anna Maria", "Berg");
+
+			Assert.Equal("Anna Maria", person.PrimaryName.Names);
+			Assert.Equal("Berg", person.PrimaryName.Surname);
+			Assert.True(person.PrimaryName.IsPrimary);
+			Assert.True(person.IsLiving);
+			Assert.NotEqual(person.Id, new Person("Anna Maria", "Berg").Id);
+		}
+
+		[Fact]
+		public void AChildAddedToBothSpousesIsTheirFamilysChildAndTheModifierCanChange()
+		{
+			var people = new PeopleCollection();
+			var husband = new Person("Carl", "Berg", Gender.Male);
+			var wife = new Person("Dora", "Berg", Gender.Female);
+			var child = new Person("Anna", "Berg", Gender.Female);
+			var sister = new Person("Frida", "Berg", Gender.Female);
+			people.Add(husband);
+			people.Add(wife);
+			husband.Relationships.Add(new SpouseRelationship(wife, SpouseModifier.Current));
+			wife.Relationships.Add(new SpouseRelationship(husband, SpouseModifier.Current));
+
+			// as the GEDCOM import joins a family record: each parent, then the siblings
+			people.AddChild(wife, child, ParentChildModifier.Natural);
+			people.AddChild(husband, child, ParentChildModifier.Natural);
+			people.AddChild(wife, sister, ParentChildModifier.Natural);
+			people.AddChild(husband, sister, ParentChildModifier.Natural);
+			people.AddSibling(child, sister);
+
+			Assert.Contains(child, people);
+			Assert.Equal(2, child.NaturalParents.Count);
+			Assert.Contains(wife, child.NaturalParents);
+			Assert.Contains(child, husband.NaturalChildren);
+			Assert.Contains(sister, child.Siblings);
+			Assert.Contains(child, sister.Siblings);
+			var family = new Family(husband, husband.GetSpouseRelationship(wife));
+			Assert.Equal(2, family.Children.Count);
+			Assert.Same(wife, family.Wife);
+
+			people.AddChild(husband, child, ParentChildModifier.Adopted);
+
+			Assert.Contains(husband, child.AdoptiveParents);
+			Assert.Contains(child, husband.AdoptedChildren);
+			Assert.Single(husband.Children, child);
+		}
+
+		[Fact]
+		public void DeletingAPersonRemovesTheLinksToThemAndMovesCurrent()
+		{
+			var people = new PeopleCollection();
+			var parent = new Person("Carl", "Berg");
+			var child = new Person("Anna", "Berg");
+			people.Add(parent);
+			people.AddChild(parent, child, ParentChildModifier.Natural);
+			people.Current = child;
+			bool everyoneDeleted = false;
+			people.EveryoneDeleted += (sender, e) => everyoneDeleted = true;
+
+			people.DeleteCurrentPerson();
+
+			Assert.DoesNotContain(child, people);
+			Assert.Empty(parent.Relationships);
+			Assert.Same(parent, people.Current);
+			Assert.Null(people.Find(child.Id));
+			Assert.False(everyoneDeleted);
+
+			people.DeleteCurrentPerson();
+
+			Assert.True(everyoneDeleted);
+			Assert.Null(people.Current);
+		}
+
+		[Fact]
+		public void RebuildTreesNumbersTheUnconnectedGroups()
+		{
+			var people = new PeopleCollection();
+			var parent = new Person("Carl", "Berg");
+			var child = new Person("Anna", "Berg");
+			var stranger = new Person("Emil", "Lund");
+			people.Add(parent);
+			people.Add(stranger);
+			people.AddChild(parent, child, ParentChildModifier.Natural);
+
+			people.RebuildTrees();
+
+			Assert.Equal(parent.Tree, child.Tree);
+			Assert.NotEqual(parent.Tree, stranger.Tree);
+		}
+
+		[Theory]
+		[InlineData("2001-01-31", "2001-03-01", 0, 1, 1)]
+		[InlineData("2000-12-31", "2001-01-01", 0, 0, 1)]
+		[InlineData("2001-02-28", "2001-03-01", 0, 0, 1)]
+		[InlineData("1950-01-15", "2000-01-14", 49, 11, 30)]
+		[InlineData("1950-06-15", "1975-06-15", 25, 0, 0)]
+		public void DateDifferenceSplitsIntoYearsMonthsAndDays(string earlier, string later, int years, int months, int days)
+		{
+			var difference = new DateDifference(DateTime.Parse(earlier), DateTime.Parse(later));
+
+			Assert.Equal(new[] { years, months, days }, new[] { difference.Years, difference.Months, difference.Days });
+		}
+
+		[Fact]
+		public void OnlyAReadOnlyDeadPersonIsReadOnlyAndDeceased()
+		{
+			var person = new Person("Anna", "Berg");
+			person.IsReadOnly = true;
+			Assert.False(person.IsReadOnlyAndDeceased);
+
+			person.IsLiving = false;
+			Assert.True(person.IsReadOnlyAndDeceased);
+
+			person.IsReadOnly = false;
+			Assert.False(person.IsReadOnlyAndDeceased);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Telvozo.MyFamilyTree.Properties;
+using Xunit;
+
+namespace Telvozo.MyFamilyTree.Tests
+{
+	public class ReportsTests
+	{
+		private static readonly XNamespace Kml = "http://www.opengis.net/kml/2.2";
+
+		private static Person PersonBornAt(string first, string last, int year, string latitude, string longitude)
+		{
+			Person person = new Person(first, last);
+			person.Birth.FactDate.StartDate = new DateTime(year, 1, 1);
+			person.Birth.PlaceDetails.Latitude = latitude;
+			person.Birth.PlaceDetails.Longitude = longitude;
+			return person;
+		}
+
+		// J20: the places map holds a mark for each place with coordinates; people's paths need
+		// two dated places.
+		[Fact]
+		public void KmlExportWritesPlacesAndMovements()
+		{
+			Person john = PersonBornAt("John", "Smith", 1900, "51.5", "-0.1");
+			john.Death.FactDate.StartDate = new DateTime(1970, 1, 1);
+			john.Death.PlaceDetails.Latitude = "48.8";
+			john.Death.PlaceDetails.Longitude = "2.3";
+			Person ann = PersonBornAt("Ann", "Smith", 1905, "51.5", "-0.1");
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
+
+			Assert.Equal(2, PlacesReport.ExportPlaces(new[] { john, ann }, file, PlacesReportType.Places));
+			XDocument map = XDocument.Load(file);
+			Assert.Contains(map.Descendants(Kml + "coordinates"), c => c.Value == "-0.1,51.5");
+
+			Assert.Equal(1, PlacesReport.ExportPlaces(new[] { john, ann }, file, PlacesReportType.PeopleMovements));
+			Assert.Equal("-0.1,51.5 2.3,48.8", XDocument.Load(file).Descendants(Kml + "coordinates").Single().Value);
+		}
+
+		private static void Married(PeopleCollection people, Person husband, Person wife, int year)
+		{
+			people.Add(husband);
+			people.Add(wife);
+			var relationship = new SpouseRelationship(wife, SpouseModifier.Current);
+			relationship.Marriage.FactDate.StartDate = new DateTime(year, 6, 1);
+			husband.Relationships.Add(relationship);
+			wife.Relationships.Add(new SpouseRelationship(husband, SpouseModifier.Current) { Marriage = relationship.Marriage });
+		}
+
+		// J24 and J17 share the one family of Data.Instance, so they run as one test.
+		[Fact]
+		public void StatisticsCountAMarriageOnceAndAFamilyReportNamesTheCouple()
+		{
+			// the parts of a new family the reports read (ResetDataCollection needs WPF)
+			Data.Instance.Family.FamilyProperties = new FamilyProperties();
+			PeopleCollection people = Data.Instance.People;
+			people.Clear();
+			var husband = new Person("Carl", "Berg", Gender.Male);
+			var wife = new Person("Dora", "Lind", Gender.Female);
+			Married(people, husband, wife, 1950);
+			people.Add(new Person("Erik", "Berg", Gender.Male));
+
+			// J24: a couple is one marriage, in its decade, whichever partner lists it.
+			Assert.Equal(1, MarriageStatistics.MarriagesCount);
+			NameCount decade = Assert.Single(MarriageStatistics.MarriagesByDecadeCount);
+			Assert.Equal(1, decade.Count);
+			Assert.Single(MarriageStatistics.MostMarriedMale);
+
+			// J17: the family report is written with both partners and its gender icons.
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string file = Path.Combine(folder, "family.html");
+			var options = new WebReportOptions { ReportType = WebReportType.Family, SelectedFamily = new Family(husband, husband.GetSpouseRelationship(wife)) };
+			WebReport.CreateReport(options, file);
+
+			string html = File.ReadAllText(file);
+			Assert.Contains("Carl", html);
+			Assert.Contains("Dora", html);
+			Assert.True(File.Exists(Path.Combine(folder, "family", "_M_.png")));
+		}
+
+		// J26: the shipped events file reads in the form OnThisDayManager reads it.
+		[Fact]
+		public void OnThisDayFileReadsAsEvents()
+		{
+			string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "src", "OnThisDay-en.xml");
+			if (!File.Exists(file))
+				file = Path.Combine("/work/main/src", "OnThisDay-en.xml");
+			var serializer = new XmlSerializer(typeof(ObservableCollection<OnThisDayEvent>));
+			using (XmlReader reader = XmlReader.Create(file))
+			{
+				var events = (ObservableCollection<OnThisDayEvent>)serializer.Deserialize(reader);
+				Assert.Contains(events, e => e.Date == new DateTime(1969, 7, 20) && e.Description.Contains("Moon"));
+			}
+		}
+
+		// J50: a check made within the last days is not repeated; an old one goes on to the
+		// network, which fails here and leaves no description.
+		[Fact]
+		public void UpdateCheckWaitsFourDaysAfterTheLastOne()
+		{
+			Settings.Default.UpdateCheckEnabled = true;
+			Settings.Default.LastCheckedForUpdate = DateTime.Now.AddDays(-10);
+			UpdateManager.CheckForProgramUpdate();
+			Assert.Null(UpdateManager.ProgramUpdateDescription);
+
+			Settings.Default.LastCheckedForUpdate = DateTime.Now;
+			UpdateManager.CheckForProgramUpdate();
+			Assert.Equal(string.Empty, UpdateManager.ProgramUpdateDescription);
+		}
+	}
+}
