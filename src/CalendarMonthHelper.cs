@@ -173,45 +173,45 @@ namespace Telvozo.MyFamilyTree
       switch (frenchMonth)
       {
         case "VENDEMIAIRE":
-        case "VENDEMIA":
+        case "VEND":
           return 1;   /// Vendemiaire
         case "BRUMAIRE":
-        case "BRUMAI":
+        case "BRUM":
           return 2;   /// Brumaire
         case "FRIMAIRE":
-        case "FRIMAI":
+        case "FRIM":
           return 3;   /// Frimaire
         case "NIVOSE":
-        case "NIVOS":
+        case "NIVO":
           return 4;   /// Nivose
         case "PLUVIOSE":
-        case "PLUVIOS":
+        case "PLUV":
           return 5;   /// Pluviose
         case "VENTOSE":
-        case "VENTOS":
+        case "VENT":
           return 6;   /// Ventose
         case "GERMINAL":
-        case "GERMIN":
+        case "GERM":
           return 7;   /// Germinal
         case "FLOREAL":
-        case "FLOREA":
+        case "FLOR":
           return 8;   /// Floreal
         case "PRAIRIAL":
-        case "PRAIRI":
+        case "PRAI":
           return 9;   /// Prairial
         case "MESSIDOR":
-        case "MESSID":
+        case "MESS":
           return 10;  /// Messidor
         case "THERMIDOR":
-        case "THERMID":
+        case "THER":
           return 11;  /// Thermidor
         case "FRUCTIDOR":
-        case "FRUCTI":
+        case "FRUC":
           return 12;  /// Fructidor
         // The thirteenth value covers the complementary days at the end of the year, so results
         // range from 1 to 13 even though the summary describes one to twelve.
         case "SANSCULOTTIDES":
-        case "SANSCULO":
+        case "COMP":
           return 13;
       }
       return 0;
@@ -238,43 +238,42 @@ namespace Telvozo.MyFamilyTree
       switch (gregorianMonth)
       {
         case "JANUARY":
-        case "JANUAR":
+        case "JAN":
           return 1;   /// January
         case "FEBRUARY":
-        case "FEBRU":
+        case "FEB":
           return 2;   /// February
         case "MARCH":
-        case "MARC":
+        case "MAR":
           return 3;   /// March
         case "APRIL":
-        case "APRI":
+        case "APR":
           return 4;   /// April
-        // May is accepted only as "MAI"; the input "MAY" matches no label and returns zero.
-        case "MAI":
+        case "MAY":
           return 5;   /// May
         case "JUNE":
-        case "JUNI":
+        case "JUN":
           return 6;   /// June
         case "JULY":
-        case "JULI":
+        case "JUL":
           return 7;   /// July
         case "AUGUST":
-        case "AUGUS":
+        case "AUG":
           return 8;   /// August
         // September has three accepted spellings; "SEPT" is the only four-letter short form in
         // this switch.
         case "SEPTEMBER":
-        case "SEPTEMBE":
+        case "SEP":
         case "SEPT":
           return 9;   /// September
         case "OCTOBER":
-        case "OCTOBE":
+        case "OCT":
           return 10;  /// October
         case "NOVEMBER":
-        case "NOVEMBE":
+        case "NOV":
           return 11;  /// November
         case "DECEMBER":
-        case "DECEMBE":
+        case "DEC":
           return 12;  /// December
       }
       return 0;

@@ -242,9 +242,8 @@ namespace Telvozo.MyFamilyTree
 		{
             if (!Alert.UnhandledExceptionReported)
 			{
-				// Only the plain XML name is checked here, but the data itself is read only from
-				// the encrypted file. If that file is missing, the empty new collection is copied
-				// instead.
+				// The encrypted data file is read when present; otherwise the plain XML the import
+				// writes, as in ExtractFileCompleted.
 				if (Directory.Exists(_tempFolder) && File.Exists(Path.Combine(_tempFolder, "MyFamilyTree.xml")))
 				{
                     var loadedDataCollection = new DataCollection();
@@ -263,6 +262,13 @@ namespace Telvozo.MyFamilyTree
                             {
                                 loadedDataCollection = (DataCollection)_xml.Deserialize(ds);
                             }
+                        }
+                    }
+                    else
+                    {
+                        using (Stream ds = new FileStream(Path.Combine(_tempFolder, Resources.F("MyFamilyTree.xml")), FileMode.Open, FileAccess.Read, FileShare.Read))
+                        {
+                            loadedDataCollection = (DataCollection)_xml.Deserialize(ds);
                         }
                     }
 

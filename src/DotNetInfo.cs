@@ -20,8 +20,9 @@ namespace Telvozo.MyFamilyTree
                 string sp = string.Empty;
 
                 // Right-to-left cultures use their own format string so the parts read in the
-                // right order.
-                if (LocalizationManager.CurrentUIFlowDirection == System.Windows.FlowDirection.RightToLeft)
+                // right order. The culture is asked directly, as CurrentUIFlowDirection does, so
+                // writing the log needs no WPF type.
+                if (LocalizationManager.CurrentUICulture.TextInfo.IsRightToLeft)
                 {
                     format = ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42088);
                 }

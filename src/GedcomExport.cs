@@ -128,10 +128,19 @@ public class GedcomExport
 			// generic export error. The writer has already been disposed by the using block at
 			// this point.
 			Logger.LogException(exception);
-			MessageBox.WPFMessageBox.Show(Telvozo.MyFamilyTreeLocalization.Properties.Resources.Gedcom_ExportFailedMessage, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Dialogs_Export, MessageBoxButton.OK, MessageBoxImage.Error);
+			ShowExportFailedMessage();
 		}
 	}
 		#endregion
+
+	/// <summary>
+	/// Shows the export error; kept apart so that Export itself loads no WPF type.
+	/// </summary>
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	static void ShowExportFailedMessage()
+	{
+		MessageBox.WPFMessageBox.Show(Telvozo.MyFamilyTreeLocalization.Properties.Resources.Gedcom_ExportFailedMessage, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Dialogs_Export, MessageBoxButton.OK, MessageBoxImage.Error);
+	}
 
 		#region Constructor
 	/// <summary>

@@ -116,9 +116,7 @@ namespace Telvozo.MyFamilyTree
                 // Reset at once, so a close that a later handler cancels does not leave the next
                 // close skipping the prompt.
                 forcedClose = false;
-                // This call has no null check, unlike the other two places that raise the event,
-                // so it assumes a handler is attached on the forced path.
-                FoldersManager.TemporaryDataFolderClearedEvent(null, null);
+                FoldersManager.TemporaryDataFolderClearedEvent?.Invoke(null, null);
                 FoldersManager.CleanUpTemporaryData();
                 base.OnClosing(e);
                 return;

@@ -136,7 +136,14 @@ namespace Telvozo.MyFamilyTree
             }
 
             if (updateJumpList)
-                TaskBarManager.AddRecentFiles();
+                UpdateJumpList();
+        }
+
+        // Kept apart so that saving the list loads no WPF type when the jump list is left alone.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void UpdateJumpList()
+        {
+            TaskBarManager.AddRecentFiles();
         }
     }
 }

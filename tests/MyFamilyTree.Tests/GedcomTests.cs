@@ -5,6 +5,9 @@ using System.Text;
 using System.Xml.Serialization;
 using Xunit;
 
+// The program keeps one temporary folder and its managers as singletons, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Telvozo.MyFamilyTree.Tests
 {
 	public class GedcomTests
@@ -16,8 +19,9 @@ namespace Telvozo.MyFamilyTree.Tests
 			return Path.Combine(folder, name);
 		}
 
-		// As FileManager.ImportGedcom: GedcomImport.Import, then the family that
-		// DataCollection.LoadGedcomComplete reads from the temporary folder.
+		// As FileManager.ImportGedcom: GedcomImport.Import, then the plain MyFamilyTree.xml that
+		// DataCollection.LoadGedcomComplete reads from the temporary folder when no encrypted file
+		// is there (LoadGedcomComplete itself holds a WPF MessageBox and cannot be compiled here).
 		private static DataCollection Import(string gedcomFile)
 		{
 			Assert.True(new GedcomImport().Import(new DataCollection(), gedcomFile, Encoding.UTF8));
@@ -165,7 +169,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Func<int, CustomDate> date = index => Even(family.PeopleCollection.Single(p => p.PrimaryName.Names == "P" + index)).FactDate;
 
 			Assert.Equal(new[] { SingleDateDescriptor.About, SingleDateDescriptor.Before, SingleDateDescriptor.After, SingleDateDescriptor.Calculated, SingleDateDescriptor.Estimated, SingleDateDescriptor.Interpreted },
-				Enumerable.Range(0, 6).Select(index => date(index).Descriptor));
+				Enumerable.Range(0, 6).Select(index => date(index).Descriptor).ToArray());
 			Assert.Equal(new DateTime(1900, 12, 31), date(2).StartDate);
 			Assert.Equal(FrenchDateHelper.FrenchToDateTime(3, 1, 30), date(6).StartDate);
 			Assert.Equal(new DateTime(1700, 1, 31, new System.Globalization.JulianCalendar()), date(7).StartDate);

@@ -85,6 +85,7 @@ namespace Telvozo.MyFamilyTreeLocalization.Properties
 		public static string Dialogs_AttemptedToSaveWork => ResourceManager.GetString("Dialogs_AttemptedToSaveWork", resourceCulture);
 		public static string Dialogs_AudioFiles => ResourceManager.GetString("Dialogs_AudioFiles", resourceCulture);
 		public static string Dialogs_AudioVideoFiles => ResourceManager.GetString("Dialogs_AudioVideoFiles", resourceCulture);
+		public static string Dialogs_Cancel => ResourceManager.GetString("Dialogs_Cancel", resourceCulture);
 		public static string Dialogs_CsvFiles => ResourceManager.GetString("Dialogs_CsvFiles", resourceCulture);
 		public static string Dialogs_EmailLog => ResourceManager.GetString("Dialogs_EmailLog", resourceCulture);
 		public static string Dialogs_Error => ResourceManager.GetString("Dialogs_Error", resourceCulture);
@@ -106,6 +107,7 @@ namespace Telvozo.MyFamilyTreeLocalization.Properties
 		public static string Dialogs_Save => ResourceManager.GetString("Dialogs_Save", resourceCulture);
 		public static string Dialogs_SaveAs => ResourceManager.GetString("Dialogs_SaveAs", resourceCulture);
 		public static string Dialogs_Scanner => ResourceManager.GetString("Dialogs_Scanner", resourceCulture);
+		public static string Dialogs_StoryFiles => ResourceManager.GetString("Dialogs_StoryFiles", resourceCulture);
 		public static string Dialogs_TxtFiles => ResourceManager.GetString("Dialogs_TxtFiles", resourceCulture);
 		public static string Dialogs_UnexpectedError => ResourceManager.GetString("Dialogs_UnexpectedError", resourceCulture);
 		public static string Dialogs_VideoFiles => ResourceManager.GetString("Dialogs_VideoFiles", resourceCulture);
