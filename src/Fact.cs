@@ -52,11 +52,12 @@ namespace Telvozo.MyFamilyTree
 		#region Constructors
 
 		/// <summary>
-		/// A new fact with its own id and an empty date, place, address list and citation list.
+		/// A new living fact with its own id and an empty date, place, address list and citation list.
 		/// </summary>
 		protected Fact()
 		{
 			_id = Guid.NewGuid().ToString();
+			_isLivingFact = true;
 			_date = new CustomDate();
 			_placeDetails = new Place();
 			_addressCollection = new AddressCollection();
