@@ -281,10 +281,9 @@ namespace Telvozo.MyFamilyTree
         public void ShowDiagramView()
         {
             // This push happens even when Chart is already on top, unlike the CurrentView setter.
-            // The notification name is "ShowDiagramView", so listeners on CurrentView are not
-            // told.
+            // The views bind to CurrentView, so that is the change announced.
             _currentView.Push(ApplicationView.Chart);
-            OnPropertyChanged("ShowDiagramView");
+            OnPropertyChanged("CurrentView");
         }
     } //ApplicationViewManager
 }

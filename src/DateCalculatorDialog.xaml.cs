@@ -32,8 +32,8 @@ namespace Telvozo.MyFamilyTree
         /// Adds the subtract_ selection changed.
         /// </summary>
         /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="SelectionChangedEventArgs"/> instance containing the event data.</param>
-        private void AddSubtractComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
+        private void AddSubtractComboBox_SelectionChanged(object sender, RoutedEventArgs e)
         {
             this.CalculateAddSubtract();
         }

@@ -56,9 +56,12 @@ namespace Telvozo.MyFamilyTree
             {
                 ApplicationViewManager.Instance.CurrentView = ApplicationViewManager.ApplicationView.NewFamily;
             }
-            // Reset right after the prompt. A save that finishes later sees None and falls through
-            // to the chart view rather than the new-family view.
-            Status = FileManagerStatus.None;
+            // As in Backup, only Yes keeps the status, so FileSaved opens the new-family view
+            // once the save finishes.
+            if (result != MessageBoxResult.Yes)
+            {
+                Status = FileManagerStatus.None;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -136,12 +139,13 @@ namespace Telvozo.MyFamilyTree
 
             // Files with this extension need a password. The name and options are kept in FileName
             // and Options, and without a password the create-password view finishes the save.
-            // SaveOption None marks a plain whole-family save.
+            // SaveOption AllPeople marks a plain whole-family save (the password view saves
+            // nothing for None).
             if (FileExtensions.FileHasExtension(filename, "." + AllConstants.WebsiteFileExtension))
             {
                 FileName = filename;
                 SaveAsDialog.SaveAsOptions options = default(SaveAsDialog.SaveAsOptions);
-                options.SaveOption = SaveAsDialog.SaveAsType.None;
+                options.SaveOption = SaveAsDialog.SaveAsType.AllPeople;
                 Options = options;
                 if (!Data.Instance.Family.HasPassword)
                 {
@@ -422,7 +426,11 @@ namespace Telvozo.MyFamilyTree
             {
                 ApplicationViewManager.Instance.CurrentView = ApplicationViewManager.ApplicationView.ImportGedcom;
             }
-            Status = FileManagerStatus.None;
+            // Only Yes keeps the status, for FileSaved to open the import view after the save.
+            if (result != MessageBoxResult.Yes)
+            {
+                Status = FileManagerStatus.None;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

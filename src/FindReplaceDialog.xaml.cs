@@ -186,8 +186,8 @@ namespace Telvozo.MyFamilyTree
             FindMatches(baseId, fact.Cause, modifier + "FactCause", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Cause.ToLower(CultureInfo.CurrentCulture)));
             FindMatches(baseId, fact.ResponsibleAgency, modifier + "FactResponsibleAgency", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_ResponsibleAgency.ToLower(CultureInfo.CurrentCulture)));
             FindMatches(baseId, fact.Note, modifier + "FactNote", String.Format(CultureInfo.CurrentCulture, "{0}: {1}", fact.LocalizedTag, Res.PersonEvents_Note.ToLower(CultureInfo.CurrentCulture)));
-            FindAddressMatch(fact.Addresses, baseId, "Fact");
-            FindCitationMatches(fact.Citations, baseId, "Fact");
+            FindAddressMatch(fact.Addresses, baseId, modifier + "Fact");
+            FindCitationMatches(fact.Citations, baseId, modifier + "Fact");
         }
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace Telvozo.MyFamilyTree
             // handle possible LDS fact change
             if (lbi.Name.StartsWith("LdsFact", StringComparison.OrdinalIgnoreCase))
             {
-                Fact ldsFact = person.Facts.Find(enumItems[1]);
+                Fact ldsFact = person.LDSFacts.Find(enumItems[1]);
                 string ldsModifier = lbi.Name.Replace("LdsFact", string.Empty);
                 switch (ldsModifier)
                 {

@@ -317,7 +317,7 @@ namespace Telvozo.MyFamilyTree
 					total,
 					1.0,
 					item.Name.Split(new char[] { '|' }).Last(),
-					"/images/sign-" + item.Name.Split(new char[] { '|' }).First() + ".xaml");
+					"images/sign-" + item.Name.Split(new char[] { '|' }).First() + ".png");
 
 				// add
 				stackPanel.Children.Add(bar);

@@ -53,7 +53,7 @@ namespace Telvozo.MyFamilyTree
                 Bar.Width = (scaleFactor * percentage) + 2;
                 // In right-to-left layouts the count comes before the percent, so the text still
                 // reads next to the bar.
-                TextRight.Text = LocalizationManager.CurrentUIFlowDirection == FlowDirection.RightToLeft ? string.Format(CultureInfo.CurrentCulture, "({0}) {1}%", value, Math.Round(percentage, 0)) : string.Format(CultureInfo.CurrentCulture, "{1}% ({0})", value, Math.Round(percentage, 0));
+                TextRight.Text = LocalizationManager.CurrentUIFlowDirection == FlowDirection.RightToLeft ? string.Format(CultureInfo.CurrentCulture, "({0}) {1}%", value, Math.Round(percentage, 0, MidpointRounding.AwayFromZero)) : string.Format(CultureInfo.CurrentCulture, "{1}% ({0})", value, Math.Round(percentage, 0, MidpointRounding.AwayFromZero));
             }
             else
             {

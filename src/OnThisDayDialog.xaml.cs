@@ -23,6 +23,9 @@ namespace Telvozo.MyFamilyTree
             // EventList and EventsOnTitle, which are null until then.
             InitializeComponent();
             LoadEventsForSelectedDate();
+            // The dialog is made once with the main window, so the family's events are read again
+            // each time it is shown.
+            IsVisibleChanged += (sender, e) => { if (IsVisible) LoadEventsForSelectedDate(); };
         }
 
         #region UI Handling
@@ -98,7 +101,7 @@ namespace Telvozo.MyFamilyTree
                     familyEvent.Date = fact.FactDate.StartDate.Value;
                     // The text is the tag, the Of resource and the name, then optionally the In
                     // resource and the place, and always ends with a full stop.
-                    familyEvent.Description = String.Format("{0}{1} {2}", fact.LocalizedTag, MyFamilyTreeLocalization.Properties.Resources.Of, person.PrimaryName.FirstLast);
+                    familyEvent.Description = String.Format("{0} {1} {2}", fact.LocalizedTag, MyFamilyTreeLocalization.Properties.Resources.Of, person.PrimaryName.FirstLast);
                     if (!String.IsNullOrWhiteSpace(fact.PlaceDetails.Description))
                         familyEvent.Description += String.Format(" {0} {1}", MyFamilyTreeLocalization.Properties.Resources.In, fact.PlaceDetails.Description);
                     familyEvent.Description += ".";

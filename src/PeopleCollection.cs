@@ -199,7 +199,8 @@ namespace Telvozo.MyFamilyTree
 
         /// <summary>
         /// Removes a person together with every relationship that points at them. When the person
-        /// was the current one, a relative (or else the first person left) becomes current.
+        /// was the current one, a relative (or else the first person left) becomes current; with
+        /// nobody left Current stays, as the CurrentChanged handlers read Current.Id.
         /// </summary>
         public void DeletePerson(Person person)
         {
@@ -218,8 +219,8 @@ namespace Telvozo.MyFamilyTree
 
             this.Remove(person);
 
-            if ((object)Current == (object)person)
-                Current = relatives.FirstOrDefault(r => this.Contains(r)) ?? (this.Count > 0 ? this[0] : null);
+            if ((object)Current == (object)person && this.Count > 0)
+                Current = relatives.FirstOrDefault(r => this.Contains(r)) ?? this[0];
 
             OnContentChanged();
             RebuildTrees();

@@ -76,7 +76,7 @@ namespace Telvozo.MyFamilyTree
 
 		private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			if (ApplicationViewManager.Instance.CurrentView == ApplicationViewManager.ApplicationView.PersonEvent)
+			if (ApplicationViewManager.Instance.CurrentView == ApplicationViewManager.ApplicationView.PersonLDSEvent)
 			{
 				this.UpdatePersonEventEditorItemsSource();
 			}

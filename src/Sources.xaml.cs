@@ -20,6 +20,9 @@ namespace Telvozo.MyFamilyTree
         {
             // Must be called before any UI elements are accessed 
             InitializeComponent();
+            // The lists show the family's sources and repositories; the selected source is the
+            // current one.
+            DataContext = Data.Instance;
         }
 
         /// <summary>

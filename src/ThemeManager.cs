@@ -28,6 +28,7 @@ namespace Telvozo.MyFamilyTree
 
         private static string _currentTheme;
         private static readonly Dictionary<string, ResourceDictionary> _dictionaries = new Dictionary<string, ResourceDictionary>();
+        private static ResourceDictionary _systemTheme;
 
         #endregion
 
@@ -94,10 +95,35 @@ namespace Telvozo.MyFamilyTree
             return dictionary;
         }
 
+        /// <summary>
+        /// The WPF system theme dictionary for a name the Options dialog offers: Aero and
+        /// AeroNormalColor give Aero.NormalColor, Royale gives Royale.NormalColor, Classic and
+        /// Luna.* stand as named.
+        /// </summary>
+        private static string SystemThemePath(string name)
+        {
+            string assembly = name.Split('.')[0].Replace("NormalColor", string.Empty);
+            string file = name.Contains(".") || name == "Classic" ? name : assembly + ".NormalColor";
+            return "/PresentationFramework." + assembly + ";V4.0.0.0;31bf3856ad364e35;component/themes/" + file + ".xaml";
+        }
+
         internal static void LoadTheme(string theme)
         {
-            if (string.IsNullOrEmpty(theme))
+            if (theme == null || (_isInitializing && theme.Length == 0))
                 return;
+
+            // The Options dialog passes a WPF system theme name ("" for Default). Its dictionary
+            // goes in beneath the program's own theme, which stays loaded and saved as it is.
+            if (!theme.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+            {
+                if (_systemTheme != null)
+                    Application.Current.Resources.MergedDictionaries.Remove(_systemTheme);
+                _systemTheme = theme.Length == 0 ? null : GetDictionary(SystemThemePath(theme));
+                if (_systemTheme != null)
+                    Application.Current.Resources.MergedDictionaries.Insert(0, _systemTheme);
+                OnThemeChanged(theme);
+                return;
+            }
 
             // The first successful call replaces the whole application resource set. Anything
             // merged into it before this point is dropped.

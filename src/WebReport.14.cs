@@ -296,7 +296,7 @@ namespace Telvozo.MyFamilyTree
         }
 
         /// <summary>
-        /// The sources of the family file.
+        /// The sources of the family file; a source names its repository by the repository's id.
         /// </summary>
         private static XElement ExportSources()
         {
@@ -307,7 +307,7 @@ namespace Telvozo.MyFamilyTree
             table.Add(GetHeaderRow(new[] { Resources.Sources_Title, Resources.Sources_Author, Resources.Sources_Publisher, Resources.Sources_Place, Resources.Sources_Repository }, null));
             foreach (Source source in Data.Instance.Sources)
             {
-                table.Add(GetRow(new object[] { source.Title ?? string.Empty, source.Author ?? string.Empty, source.Publisher ?? string.Empty, source.Place ?? string.Empty, source.Repository ?? string.Empty }, null));
+                table.Add(GetRow(new object[] { source.Title ?? string.Empty, source.Author ?? string.Empty, source.Publisher ?? string.Empty, source.Place ?? string.Empty, Data.Instance.Repositories.Find(source.Repository) == null ? string.Empty : Data.Instance.Repositories.Find(source.Repository).Title }, null));
             }
             return table;
         }

@@ -132,5 +132,18 @@ namespace Telvozo.MyFamilyTree.Tests
 
 			Assert.Equal(file, RecentFilesManager.Instance.RecentFiles[0]);
 		}
+
+		// J5, J9-J11, J15: the dialogs close through ShowDiagramView; the views bind to CurrentView.
+		[Fact]
+		public void ShowDiagramViewTellsTheViewsOfTheChart()
+		{
+			string changed = null;
+			ApplicationViewManager.Instance.PropertyChanged += (sender, e) => changed = e.PropertyName;
+
+			ApplicationViewManager.Instance.ShowDiagramView();
+
+			Assert.Equal(ApplicationViewManager.ApplicationView.Chart, ApplicationViewManager.Instance.CurrentView);
+			Assert.Equal("CurrentView", changed);
+		}
 	}
 }

@@ -73,11 +73,12 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Same(parent, people.Current);
 			Assert.Null(people.Find(child.Id));
 			Assert.False(everyoneDeleted);
+			// as DetailsHeader does on every change
+			people.CurrentChanged += (sender, e) => Assert.NotNull(people.Current.Id);
 
 			people.DeleteCurrentPerson();
 
 			Assert.True(everyoneDeleted);
-			Assert.Null(people.Current);
 		}
 
 		[Fact]
@@ -106,8 +107,41 @@ namespace Telvozo.MyFamilyTree.Tests
 		public void DateDifferenceSplitsIntoYearsMonthsAndDays(string earlier, string later, int years, int months, int days)
 		{
 			var difference = new DateDifference(DateTime.Parse(earlier), DateTime.Parse(later));
+			var reversed = new DateDifference(DateTime.Parse(later), DateTime.Parse(earlier));
 
 			Assert.Equal(new[] { years, months, days }, new[] { difference.Years, difference.Months, difference.Days });
+			Assert.Equal(new[] { years, months, days }, new[] { reversed.Years, reversed.Months, reversed.Days });
+		}
+
+		[Fact]
+		public void DatesParseIntoQualifiedSingleDatesAndRanges()
+		{
+			CustomDate about = GedcomDateHelper.GetDate("abt 12 mar 1900");
+			CustomDate range = GedcomDateHelper.GetDate("BET 1900 AND 1910");
+
+			Assert.Equal(SingleDateDescriptor.About, about.Descriptor);
+			Assert.Equal(new DateTime(1900, 3, 12), about.StartDate);
+			Assert.True(range.IsDateRange);
+			Assert.Equal(1900, range.StartDate.Value.Year);
+			Assert.Equal(1910, range.EndDate.Value.Year);
+		}
+
+		[Fact]
+		public void NamesFollowTheDisplayOption()
+		{
+			var name = new Name("John", "Smith", true);
+			var option = Properties.Settings.Default.NameDisplayOption;
+			try
+			{
+				Properties.Settings.Default.NameDisplayOption = NameDisplayOption.LastCommaFirst;
+				Assert.Equal("Smith, John", name.FullName);
+				Properties.Settings.Default.NameDisplayOption = NameDisplayOption.LastFirst;
+				Assert.Equal("Smith John", name.FullName);
+			}
+			finally
+			{
+				Properties.Settings.Default.NameDisplayOption = option;
+			}
 		}
 
 		[Fact]

@@ -85,6 +85,37 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(File.Exists(Path.Combine(folder, "family", "_M_.png")));
 		}
 
+		// J18: the source report names each source's repository by its title.
+		[Fact]
+		public void SourceReportNamesTheRepository()
+		{
+			Data.Instance.Family.FamilyProperties = new FamilyProperties();
+			var archive = new Repository("County Archive", string.Empty);
+			Data.Instance.Repositories.Add(archive);
+			Data.Instance.Sources.Add(new Source("Anders", "Parish Book", string.Empty, string.Empty, string.Empty) { Repository = archive.Id });
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html");
+
+			WebReport.CreateReport(new WebReportOptions { ReportType = WebReportType.Sources }, file);
+
+			Assert.Contains("<td>County Archive</td>", File.ReadAllText(file));
+		}
+
+		// J24: every star sign a birth date gives has the icon the star-sign bars load
+		// (Images/Logos/images/sign-<name>.png).
+		[Fact]
+		public void EveryStarSignHasItsIcon()
+		{
+			string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "src", "Images", "Logos", "images");
+			if (!Directory.Exists(folder))
+				folder = "/work/main/src/Images/Logos/images";
+			for (DateTime day = new DateTime(2001, 1, 1); day.Year == 2001; day = day.AddDays(1))
+			{
+				Person person = new Person("Ann", "Lee");
+				person.Birth.FactDate.StartDate = day;
+				Assert.True(File.Exists(Path.Combine(folder, "sign-" + person.StarSign + ".png")), day.ToString("M"));
+			}
+		}
+
 		// J26: the shipped events file reads in the form OnThisDayManager reads it.
 		[Fact]
 		public void OnThisDayFileReadsAsEvents()
