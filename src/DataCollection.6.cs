@@ -226,10 +226,10 @@ namespace Telvozo.MyFamilyTree
             {
                 List<String> names = new List<String>();
 
-                names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.FileName).Distinct());
+                names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.RelativePath).Distinct());
                 names.AddRange(PeopleCollection.SelectMany(pc => pc.Photos).Where(photo => photo.IsAvailable).Select(photo => photo.ThumbnailRelativePath).Distinct());
 
-                names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.FileName).Distinct());
+                names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.RelativePath).Distinct());
                 names.AddRange(PhotoCollection.Where(photo => photo.IsAvailable).Select(photo => photo.ThumbnailRelativePath).Distinct());
 
                 return names.Distinct().ToList();
@@ -264,9 +264,9 @@ namespace Telvozo.MyFamilyTree
             {
                 List<String> names = new List<String>();
 
-                names.AddRange(PeopleCollection.SelectMany(pc => pc.Attachments).Where(a => a.IsAvailable).Select(a => a.FileName).Distinct());
+                names.AddRange(PeopleCollection.SelectMany(pc => pc.Attachments).Where(a => a.IsAvailable).Select(a => a.RelativePath).Distinct());
 
-                names.AddRange(AttachmentCollection.Where(a => a.IsAvailable).Select(a => a.FileName).Distinct());
+                names.AddRange(AttachmentCollection.Where(a => a.IsAvailable).Select(a => a.RelativePath).Distinct());
 
                 return names.Distinct().ToList();
             }
@@ -300,9 +300,9 @@ namespace Telvozo.MyFamilyTree
             {
                 List<String> names = new List<String>();
 
-                names.AddRange(PeopleCollection.SelectMany(pc => pc.AudioVideo).Where(av => av.IsAvailable).Select(av => av.FileName).Distinct());
+                names.AddRange(PeopleCollection.SelectMany(pc => pc.AudioVideo).Where(av => av.IsAvailable).Select(av => av.RelativePath).Distinct());
 
-                names.AddRange(AudioVideoCollection.Where(av => av.IsAvailable).Select(av => av.FileName).Distinct());
+                names.AddRange(AudioVideoCollection.Where(av => av.IsAvailable).Select(av => av.RelativePath).Distinct());
 
                 return names.Distinct().ToList();
             }

@@ -31,7 +31,7 @@ namespace Telvozo.MyFamilyTree
 
 		[SuppressMessage("Microsoft.Usage", "CA2235:MarkAllNonSerializableFieldsSerializable",
 			Justification = "Tags is serialized in a separate file")]
-		private ObservableCollection<string> _tags;
+		private ObservableCollection<string> _tags = new ObservableCollection<string>();
 
 		/// <summary>
 		/// Relative path to file from FoldersManager.Instance.TemporaryDataFolderPath.

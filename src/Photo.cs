@@ -275,10 +275,10 @@ namespace Telvozo.MyFamilyTree
             string fileName = Path.GetFileNameWithoutExtension(src);
             string tempFolderPath = FoldersManager.Instance.TemporaryDataFolderPath;
             string extension = Path.GetExtension(FullyQualifiedPath);
-            // For example, "Grandma.png" with edit type "Crop" becomes "Edits\Grandma_Crop.png"
-            // under the temporary data folder.
+            // For example, "Grandma.png" with edit type "Crop" becomes "Images\Grandma_Crop.png"
+            // under the temporary data folder: the folder the photo's new RelativePath names.
             string tempFileName = fileName + "_" + editType + extension;
-            string fullTempName = Path.Combine(tempFolderPath, Path.Combine("Edits", tempFileName));
+            string fullTempName = Path.Combine(tempFolderPath, Path.Combine(PhotosFolderName, tempFileName));
             return fullTempName;
         }
 

@@ -429,6 +429,9 @@ namespace Telvozo.MyFamilyTree
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateUI()
         {
+            // The file's properties (tags, Open) show while "Show Properties" of the list's menu is checked.
+            var showProperties = (MenuItem)LogicalTreeHelper.FindLogicalNode(AudioVideoListBox.ContextMenu, "ShowPropertiesMenuItem");
+            DisplayAudioVideoProperties.Visibility = showProperties.IsChecked ? Visibility.Visible : Visibility.Collapsed;
         }
 
         #region Notification

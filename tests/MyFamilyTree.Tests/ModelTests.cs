@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace Telvozo.MyFamilyTree.Tests
@@ -156,6 +157,35 @@ namespace Telvozo.MyFamilyTree.Tests
 
 			person.IsReadOnly = false;
 			Assert.False(person.IsReadOnlyAndDeceased);
+		}
+
+		// J39: an attachment added for a person is copied into the family's Attachments folder,
+		// linked with a saved tag, and named by the family in the form the viewer and the save
+		// check before deleting a file.
+		[Fact]
+		public void AnAttachmentIsCopiedIntoTheFamilyDataAndLinkedToThePerson()
+		{
+			string source = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(source, "letter");
+			var person = new Person("Anna", "Berg");
+			Data.Instance.People.Add(person);
+			try
+			{
+				var attachment = new Attachment(source);
+				attachment.Link(person);
+
+				Assert.Equal("letter", File.ReadAllText(Path.Combine(FoldersManager.Instance.TemporaryDataFolderPath,
+					Attachment.AttachmentsFolderName, Path.GetFileName(source))));
+				Assert.Contains(attachment, person.Attachments);
+				Assert.Contains(attachment.RelativePath, Data.Instance.Family.AllAttachmentNames);
+				var reloaded = new Attachment { RelativePath = attachment.RelativePath };
+				reloaded.LoadProperties();
+				Assert.Contains(person.Id, reloaded.Tags);
+			}
+			finally
+			{
+				Data.Instance.People.Remove(person);
+			}
 		}
 	}
 }
