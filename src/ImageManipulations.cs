@@ -32,6 +32,31 @@ namespace Telvozo.MyFamilyTree
 
         static ImageManipulations _instance;
 
+        /// <summary>
+        /// Luminance weights for grey, the usual sepia weights, an inversion offset by one and a
+        /// high-contrast grey for black and white. Rows are the red, green, blue, alpha and offset
+        /// inputs.
+        /// </summary>
+        ImageManipulations()
+        {
+            _greyScaleMatrix = Matrix(new[] { .3f, .3f, .3f }, new[] { .59f, .59f, .59f }, new[] { .11f, .11f, .11f }, new[] { 0f, 0f, 0f });
+            _sepiaToneMatrix = Matrix(new[] { .393f, .349f, .272f }, new[] { .769f, .686f, .534f }, new[] { .189f, .168f, .131f }, new[] { 0f, 0f, 0f });
+            _inversionMatrix = Matrix(new[] { -1f, 0f, 0f }, new[] { 0f, -1f, 0f }, new[] { 0f, 0f, -1f }, new[] { 1f, 1f, 1f });
+            _blackWhiteMatrix = Matrix(new[] { 1.5f, 1.5f, 1.5f }, new[] { 1.5f, 1.5f, 1.5f }, new[] { 1.5f, 1.5f, 1.5f }, new[] { -1f, -1f, -1f });
+        }
+
+        static ColorMatrix Matrix(float[] red, float[] green, float[] blue, float[] offset)
+        {
+            return new ColorMatrix(new[]
+            {
+                new[] { red[0], red[1], red[2], 0f, 0f },
+                new[] { green[0], green[1], green[2], 0f, 0f },
+                new[] { blue[0], blue[1], blue[2], 0f, 0f },
+                new[] { 0f, 0f, 0f, 1f, 0f },
+                new[] { offset[0], offset[1], offset[2], 0f, 1f }
+            });
+        }
+
         #endregion
 
         #region Public Members

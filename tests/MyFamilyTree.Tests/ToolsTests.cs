@@ -147,5 +147,28 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(new DateTime(1990, 1, 2), anna.Death.FactDate.StartDate);
 			Assert.Equal("Carl", anna.NaturalParents.Single().PrimaryName.FirstName);
 		}
+			// J36: the photo filters draw the picture through their colour matrix.
+		[Fact]
+		public void GreyscaleAndNegativeFiltersChangeThePixels()
+		{
+			string source = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+			string grey = Path.ChangeExtension(source, ".grey.png"), negative = Path.ChangeExtension(source, ".neg.png");
+			using (var bitmap = new System.Drawing.Bitmap(1, 1))
+			{
+				bitmap.SetPixel(0, 0, System.Drawing.Color.FromArgb(200, 100, 0));
+				bitmap.Save(source, System.Drawing.Imaging.ImageFormat.Png);
+			}
+
+			ImageManipulations.ColorTransform(source, grey, ImageManipulations.Instance.GreyScaleMatrix);
+			ImageManipulations.ColorTransform(source, negative, ImageManipulations.Instance.InversionMatrix);
+
+			using (var result = new System.Drawing.Bitmap(grey))
+			{
+				var pixel = result.GetPixel(0, 0);
+				Assert.True(pixel.R == pixel.G && pixel.G == pixel.B && pixel.R > 100 && pixel.R < 130);
+			}
+			using (var result = new System.Drawing.Bitmap(negative))
+				Assert.Equal(System.Drawing.Color.FromArgb(55, 155, 255).ToArgb(), result.GetPixel(0, 0).ToArgb());
+		}
 	}
 }
