@@ -167,7 +167,8 @@ namespace Telvozo.MyFamilyTree
 
         private void AttachmentListBox_SelectionChanged(object sender, EventArgs e)
         {
-            OnPropertyChanged("SelectedAttachment");
+            // The preview panel reads IsPreviewAvailable, which follows the selection.
+            OnPropertyChanged("IsPreviewAvailable");
         }
 
         private void AttachmentListBoxBorder_MouseDown(object sender, MouseButtonEventArgs e)
