@@ -19,7 +19,8 @@ namespace Telvozo.MyFamilyTree
 
         private void DoneEditButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            DetailsViewManager.Instance.CurrentView = DetailsViewManager.DetailsView.Edit;
+            // Edit is answered by this view itself, so Done returns to the details list.
+            DetailsViewManager.Instance.CurrentView = DetailsViewManager.DetailsView.Normal;
             Data.Instance.People.OnContentChanged();
         }
 

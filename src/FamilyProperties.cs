@@ -83,6 +83,15 @@ namespace Telvozo.MyFamilyTree
             }
         }
 
+        /// <summary>
+        /// Full path of the crest image, or null without a crest; the properties dialog shows it.
+        /// </summary>
+        [XmlIgnore]
+        public string FamilyCrestPath
+        {
+            get { return HasFamilyCrest ? FamilyCrest.FullyQualifiedPath : null; }
+        }
+
         public string CurrentPersonId { get; set; }
         public string HomePersonId { get; set; }
 

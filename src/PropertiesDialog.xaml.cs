@@ -143,15 +143,15 @@ namespace Telvozo.MyFamilyTree
                 if (FileExtensions.IsImageFileSupported(filename))
                 {
                     Photo photo = new Photo(filename);
-                    // The crest is stored under a Crest folder using the original file name, so
-                    // two images with the same name map to the same relative path.
-                    photo.RelativePath = System.IO.Path.Combine("Crest", System.IO.Path.GetFileName(filename));
+                    // The crest is copied into a Crest folder of the data, so its relative path
+                    // names a file that is there.
+                    photo.Copy(filename, "Crest");
                     Data.Instance.Family.FamilyProperties.FamilyCrest = photo;
                 }
             }
-            // Raised even when nothing was chosen, so the image binding re-reads the current crest
-            // path either way.
-            Data.Instance.Family.OnPropertyChanged("FamilyCrestPath");
+            // Raised even when nothing was chosen, on the family properties the image binds to, so
+            // it re-reads the current crest path either way.
+            Data.Instance.Family.FamilyProperties.OnPropertyChanged("FamilyCrestPath");
         }
 
         #endregion
