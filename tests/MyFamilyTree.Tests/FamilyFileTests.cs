@@ -25,7 +25,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			return folder;
 		}
 
-		private static DataCollection NewFamily(params Person[] people)
+		internal static DataCollection NewFamily(params Person[] people)
 		{
 			// As ResetDataCollection leaves a family.
 			DataCollection family = new DataCollection();

@@ -45,19 +45,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			return File.ReadAllLines(file);
 		}
 
-		private static DataCollection NewFamily(params Person[] people)
-		{
-			DataCollection family = new DataCollection();
-			family.FileProperties = new FileProperties();
-			family.FamilyProperties = new FamilyProperties();
-			family.Author = new Author();
-			foreach (Person person in people)
-			{
-				family.PeopleCollection.Add(person);
-			}
-			family.PeopleCollection.Current = people[0];
-			return family;
-		}
+		private static DataCollection NewFamily(params Person[] people) => FamilyFileTests.NewFamily(people);
 
 		private static Fact Even(Person person)
 		{
