@@ -57,8 +57,11 @@ namespace Telvozo.MyFamilyTree
 
         private static bool HasKeys(string netVersion)
         {
-            // OpenSubKey returns null when the key is absent, which gives false below.
-            RegistryKey componentsKey = Registry.LocalMachine.OpenSubKey(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42850));
+            // OpenSubKey returns null when the key is absent, which gives false below. An empty name
+            // would open HKEY_LOCAL_MACHINE itself, whose sub-keys an ordinary user may not read, so
+            // it finds no installation either.
+            string componentsKeyName = ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42850);
+            RegistryKey componentsKey = componentsKeyName.Length == 0 ? null : Registry.LocalMachine.OpenSubKey(componentsKeyName);
 
             if (componentsKey != null)
             {

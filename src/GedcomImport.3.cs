@@ -21,6 +21,8 @@ namespace Telvozo.MyFamilyTree
 		{
 			if (!ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eiHO8S4Gj(868))
 			{
+				LogUnsupportedLine();
+				GetNextLine();
 				return;
 			}
 
@@ -201,6 +203,8 @@ namespace Telvozo.MyFamilyTree
 		{
 			if (!ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eiHO8S4Gj(872))
 			{
+				LogUnsupportedLine();
+				GetNextLine();
 				return;
 			}
 
@@ -284,6 +288,8 @@ namespace Telvozo.MyFamilyTree
 		{
 			if (!ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eiHO8S4Gj(876))
 			{
+				LogUnsupportedLine();
+				GetNextLine();
 				return;
 			}
 

@@ -54,6 +54,15 @@ namespace Telvozo.MyFamilyTree
             // element is built without the XHTML namespace attribute.
             var body = GetElement("html", null, false, new[] { namespaceAttribute });
             body.Add(GetHeadElement(), GetContent());
+            if (namespaceAttribute != null)
+            {
+                // The attribute declares the XHTML namespace as the default one, so every element of
+                // the preview page is put in it; an element outside it could not be written.
+                foreach (var element in body.DescendantsAndSelf())
+                {
+                    element.Name = XNamespace.Get(namespaceAttribute.Value) + element.Name.LocalName;
+                }
+            }
 
             TextWriter writer = null;
             XmlWriter htmlWriter = null;

@@ -86,6 +86,30 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("Diocese", source.Publisher);
 		}
 
+		// Family, note and multimedia records are read behind hidden flags: each is skipped like an
+		// unknown record, and the import ends (the test fails rather than hangs if it loops).
+		[Fact]
+		public void ImportSkipsFamilyNoteAndMultimediaRecords()
+		{
+			var import = System.Threading.Tasks.Task.Run(() => ImportText(
+				"0 HEAD",
+				"0 @I1@ INDI",
+				"1 NAME John /Smith/",
+				"1 FAMS @F1@",
+				"0 @F1@ FAM",
+				"1 HUSB @I1@",
+				"0 @N1@ NOTE A note",
+				"1 CONT more",
+				"0 @M1@ OBJE",
+				"1 FILE photo.jpg",
+				"0 @I2@ INDI",
+				"1 NAME Mary /Jones/",
+				"0 TRLR"));
+
+			Assert.True(import.Wait(TimeSpan.FromSeconds(30)), "the import did not end");
+			Assert.Equal(new[] { "John", "Mary" }, import.Result.PeopleCollection.Select(person => person.PrimaryName.Names).OrderBy(name => name));
+		}
+
 		// J11: the export writes a GEDCOM file with header, individual and trailer records.
 		[Fact]
 		public void ExportWritesHeaderIndividualAndTrailer()

@@ -100,6 +100,19 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Contains("<td>County Archive</td>", File.ReadAllText(file));
 		}
 
+		// J17: the preview page, which Print goes through too, is written in the XHTML namespace.
+		[Fact]
+		public void PreviewPageIsWrittenInTheXhtmlNamespace()
+		{
+			Data.Instance.Family.FamilyProperties = new FamilyProperties();
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html");
+
+			WebReport.CreateReport(new WebReportOptions { ReportType = WebReportType.Sources, IsPreview = true }, file);
+
+			XNamespace xhtml = "http://www.w3.org/1999/xhtml";
+			Assert.NotEmpty(XDocument.Load(file).Root.Elements(xhtml + "body"));
+		}
+
 		// J24: every star sign a birth date gives has the icon the star-sign bars load
 		// (Images/Logos/images/sign-<name>.png).
 		[Fact]
