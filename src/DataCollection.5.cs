@@ -272,6 +272,10 @@ namespace Telvozo.MyFamilyTree
                         }
                     }
 
+                    // The import's data files leave the temporary folder, which Save packs whole.
+                    FoldersManager.TryDeleteFile(Path.Combine(_tempFolder, "MyFamilyTree.xml"));
+                    FoldersManager.TryDeleteFile(Path.Combine(FoldersManager.Instance.TemporaryDataFolderPath, "data.bin"));
+
                     this.FileProperties = loadedDataCollection.FileProperties;
 					this.FamilyProperties = loadedDataCollection.FamilyProperties;
 					this.Author = loadedDataCollection.Author;
@@ -319,10 +323,18 @@ namespace Telvozo.MyFamilyTree
 				else
 				{
 					// No data file found...?
-					MessageBox.Show(MyFamilyTreeLocalization.Properties.Resources.DataCollection_FileCouldNotBeExtracted, MyFamilyTreeLocalization.Properties.Resources.Dialogs_Error, MessageBoxButton.OK, MessageBoxImage.Error);
+					ShowFileCouldNotBeExtracted();
 					LoadFailed();
 				}
 			}
+		}
+
+		// Kept apart so that LoadGedcomComplete names no WPF type and the import can be followed
+		// without WPF.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void ShowFileCouldNotBeExtracted()
+		{
+			MessageBox.Show(MyFamilyTreeLocalization.Properties.Resources.DataCollection_FileCouldNotBeExtracted, MyFamilyTreeLocalization.Properties.Resources.Dialogs_Error, MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]

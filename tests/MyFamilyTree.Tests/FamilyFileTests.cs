@@ -86,6 +86,20 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(File.Exists(Path.Combine(extracted, DataCollection.OpcContentFileNameV3)));
 		}
 
+		// J6, J8: the plain data file an import leaves is not packed into the next save.
+		[Fact]
+		public void SaveAfterImportPacksNoImportDataFile()
+		{
+			DataCollection family = GedcomTests.ImportText("0 HEAD", "0 @I1@ INDI", "1 NAME Ann /Smith/", "0 TRLR");
+			string file = Path.Combine(NewFolder(), "tree." + AllConstants.ZipFileExtension);
+
+			SaveAndWait(family, () => family.Save(file, false));
+
+			string extracted = NewFolder();
+			OPCUtility.ExtractPackage(file, extracted);
+			Assert.False(File.Exists(Path.Combine(extracted, "MyFamilyTree.xml")));
+		}
+
 		// J9: Save As with a subset leaves the open family whole.
 		[Fact]
 		public void SaveAsCurrentPersonLeavesTheOpenFamilyWhole()

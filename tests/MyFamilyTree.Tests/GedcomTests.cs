@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Xml.Serialization;
 using Xunit;
 
 // The program keeps one temporary folder and its managers as singletons, so tests run one at a time.
@@ -19,19 +18,16 @@ namespace Telvozo.MyFamilyTree.Tests
 			return Path.Combine(folder, name);
 		}
 
-		// As FileManager.ImportGedcom: GedcomImport.Import, then the plain MyFamilyTree.xml that
-		// DataCollection.LoadGedcomComplete reads from the temporary folder when no encrypted file
-		// is there (LoadGedcomComplete itself holds a WPF MessageBox and cannot be compiled here).
+		// As FileManager.ImportGedcom: GedcomImport.Import, then DataCollection.LoadGedcomComplete.
 		private static DataCollection Import(string gedcomFile)
 		{
-			Assert.True(new GedcomImport().Import(new DataCollection(), gedcomFile, Encoding.UTF8));
-			using (FileStream stream = File.OpenRead(Path.Combine(FoldersManager.Instance.TemporaryDataFolderPath, "MyFamilyTree.xml")))
-			{
-				return (DataCollection)new XmlSerializer(typeof(DataCollection)).Deserialize(stream);
-			}
+			DataCollection family = new DataCollection();
+			Assert.True(new GedcomImport().Import(family, gedcomFile, Encoding.UTF8));
+			family.LoadGedcomComplete();
+			return family;
 		}
 
-		private static DataCollection ImportText(params string[] lines)
+		internal static DataCollection ImportText(params string[] lines)
 		{
 			string file = NewFile("import.ged");
 			File.WriteAllLines(file, lines);
