@@ -67,13 +67,18 @@ namespace Telvozo.MyFamilyTree
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Close()
         {
-            // Uses New rather than Closing, so a save started from this prompt also subscribes
-            // FileSaved and updates the recent files.
-            Status = FileManagerStatus.New;
+            // Uses None rather than Closing, so a save started from this prompt also subscribes
+            // FileSaved, which updates the recent files and shows the chart again.
+            Status = FileManagerStatus.None;
             MessageBoxResult result = PromptToSave("");
-            // Yes and No both clear the data and release the file lock. Only Cancel keeps the
-            // family open.
-            if (result == MessageBoxResult.Yes || result == MessageBoxResult.No)
+            // After Yes the family is closed once the save has finished, by Close again, which then
+            // finds nothing to save. No clears the data and releases the file lock at once. Only
+            // Cancel keeps the family open.
+            if (result == MessageBoxResult.Yes)
+            {
+                AfterSave(Close);
+            }
+            else if (result == MessageBoxResult.No)
             {
                 Data.Instance.Family.ResetDataCollection();
                 LockHandler.UnlockFile();
@@ -104,27 +109,47 @@ namespace Telvozo.MyFamilyTree
             }
 
             // Yes saves first and then returns Yes. The caller then leaves the next step to
-            // FileSaved, driven by Status. No means go on without saving. Cancel means stop.
+            // FileSaved, driven by Status, or to AfterSave. No means go on without saving. Cancel
+            // means stop, and so does a save dialog closed without a file.
             MessageBoxResult result = MessageBox.WPFMessageBox.Show(messageBoxText, Resources.Dialogs_Save, MessageBoxButton.YesNoCancel, MessageBoxImage.Exclamation);
-            if (result == MessageBoxResult.Yes)
+            if (result == MessageBoxResult.Yes && !Save())
             {
-                Save();
+                result = MessageBoxResult.Cancel;
             }
             return result;
         }
 
+        /// <summary>
+        /// Runs next once the save that a prompt started has finished, after FileSaved, so that
+        /// nothing clears the temporary folder while the save packs it.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Save()
+        public static void AfterSave(Action next)
+        {
+            EventHandler<EventArgs> saved = null;
+            saved = (sender, e) =>
+            {
+                Data.Instance.Family.FileSaved -= saved;
+                next();
+            };
+            Data.Instance.Family.FileSaved += saved;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Save()
         {
             if (FoldersManager.TemporaryDataFolderClearedEvent != null)
             {
                 FoldersManager.TemporaryDataFolderClearedEvent.Invoke(null, null);
             }
-            Save(Data.Instance.Family.FullyQualifiedFileName);
+            return Save(Data.Instance.Family.FullyQualifiedFileName);
         }
 
+        /// <summary>
+        /// Returns false when no file was chosen, so nothing is saved.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Save(string filename)
+        public static bool Save(string filename)
         {
             if (string.IsNullOrEmpty(filename) || FileExtensions.FileHasExtension(filename, "." + AllConstants.FamilyFileExtension))
             {
@@ -134,7 +159,7 @@ namespace Telvozo.MyFamilyTree
 
             if (string.IsNullOrEmpty(filename))
             {
-                return;
+                return false;
             }
 
             // Files with this extension need a password. The name and options are kept in FileName
@@ -151,7 +176,7 @@ namespace Telvozo.MyFamilyTree
                 {
                     ApplicationViewManager.Instance.CurrentView = ApplicationViewManager.ApplicationView.Password;
                     PasswordViewManager.Instance.CurrentView = PasswordViewManager.PasswordView.CreatePassword;
-                    return;
+                    return true;
                 }
             }
 
@@ -166,6 +191,7 @@ namespace Telvozo.MyFamilyTree
                 Data.Instance.Family.FileSaved += new EventHandler<EventArgs>(FileSaved);
             }
             Data.Instance.Family.Save(filename, false);
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -293,9 +319,15 @@ namespace Telvozo.MyFamilyTree
         public static void OpenFamily()
         {
             // Only Cancel aborts. After Yes the save has already been started, and opening goes
-            // on.
-            if (PromptToSave("") == MessageBoxResult.Cancel)
+            // on once it has finished, by OpenFamily again, which then finds nothing to save.
+            MessageBoxResult result = PromptToSave("");
+            if (result == MessageBoxResult.Cancel)
             {
+                return;
+            }
+            if (result == MessageBoxResult.Yes)
+            {
+                AfterSave(OpenFamily);
                 return;
             }
 

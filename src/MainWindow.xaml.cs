@@ -591,8 +591,15 @@ namespace Telvozo.MyFamilyTree
                     }
                     break;
                 case ApplicationLoadingMode.LoadFile:
-                    // If the user cancels the save prompt, the requested file is not loaded.
-                    if (FileManager.PromptToSave("") == MessageBoxResult.Cancel) return;
+                    // If the user cancels the save prompt, the requested file is not loaded. After
+                    // Yes it is loaded once the save has finished.
+                    MessageBoxResult result = FileManager.PromptToSave("");
+                    if (result == MessageBoxResult.Cancel) return;
+                    if (result == MessageBoxResult.Yes)
+                    {
+                        FileManager.AfterSave(() => ProcessCommandLine(loadingMode, fileToLoad));
+                        return;
+                    }
                     // A .ged file is imported as GEDCOM. Any other file is opened as a family
                     // file.
                     if (FileExtensions.FileHasExtension(fileToLoad, ".ged"))
