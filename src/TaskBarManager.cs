@@ -129,9 +129,9 @@ namespace Telvozo.MyFamilyTree
 
             foreach (string current in RecentFilesManager.Instance.RecentFiles)
             {
-                // The path is the command-line argument, and the file name alone is the visible
-                // title.
-                CreateJumpTask(JumpList, Resources.JumpList_RecentFiles, Path.GetFileName(current), current, string.Format(CultureInfo.InvariantCulture, "{0}", current), 4);
+                // The quoted path is the command-line argument, and the file name alone is the
+                // visible title.
+                CreateJumpTask(JumpList, Resources.JumpList_RecentFiles, Path.GetFileName(current), current, string.Format(CultureInfo.InvariantCulture, "\"{0}\"", current), 4);
             }
 
             JumpList.Apply();
