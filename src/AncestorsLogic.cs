@@ -127,8 +127,8 @@ namespace Telvozo.MyFamilyTree
 
         /// <summary>
         /// Builds one parent pair for each node in the column, in column order, so the next column
-        /// lines up with this one. A node with one parent gets a new empty-named person with a
-        /// fixed id as the second parent. A node with no parents gets two such persons.
+        /// lines up with this one. A node with one parent gets a new person named "Unknown" as the
+        /// second parent, drawn as an unknown node. A node with no parents gets two such persons.
         /// </summary>
         public static List<ParentSet> GetParents(AncestorsColumn column)
         {
@@ -150,14 +150,14 @@ namespace Telvozo.MyFamilyTree
 
                         if (node.Person.NaturalParents.Count == 1 && node.Person.Id != node.Person.NaturalParents[0].Id)
                         {
-                            var subPair = new ParentSet(node.Person.NaturalParents[0], new Person("b5cc90fc-8664-4160-9667-02e8ec0faa8c", string.Empty));
+                            var subPair = new ParentSet(node.Person.NaturalParents[0], new Person("Unknown", string.Empty));
 
                             pairs.Add(subPair);
                         }
 
                         if (node.Person.NaturalParents.Count < 1)
                         {
-                            var subPair = new ParentSet(new Person("478b2d42-0609-479b-96ed-83665250cca4", string.Empty), new Person("48c52d4b-483b-49f8-bb45-5fcf701b578a", string.Empty));
+                            var subPair = new ParentSet(new Person("Unknown", string.Empty), new Person("Unknown", string.Empty));
 
                             pairs.Add(subPair);
                         }

@@ -16,7 +16,7 @@ namespace Telvozo.MyFamilyTree
 
             var collectionView = new ListCollectionView(Data.Instance.People);
             // Names sort Z to A when the list first appears.
-            collectionView.SortDescriptions.Add(new SortDescription("VisibleName", ListSortDirection.Descending)); // Add initial sorting.
+            collectionView.SortDescriptions.Add(new SortDescription("PrimaryName.FullName", ListSortDirection.Descending)); // Add initial sorting.
             StoriesListBox.ItemsSource = collectionView;
         }
 
