@@ -126,6 +126,8 @@ namespace Telvozo.MyFamilyTree
             InitializeComponent();
             // The XAML bindings resolve against this control's own properties.
             DataContext = this;
+            // In person mode the shown files follow the current person, refreshed as on showing.
+            Data.Instance.People.CurrentChanged += (sender, e) => { if (Mode == AttachmentView.Person && IsVisible) UserControl_IsVisibleChanged(sender, default(DependencyPropertyChangedEventArgs)); };
         }
         #endregion
 

@@ -16,6 +16,8 @@ namespace Telvozo.MyFamilyTree
         public DateCalculatorDialog()
         {
             this.InitializeComponent();
+            // The number boxes start at 0, as after Close.
+            this.Reset();
         }
 
         /// <summary>

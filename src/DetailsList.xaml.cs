@@ -112,6 +112,11 @@ namespace Telvozo.MyFamilyTree
 
         void PeopleOnCurrentChanged(object sender, EventArgs e)
         {
+            // The list follows a current person chosen elsewhere (Back/Next, the chart); one the
+            // filter hides is left unselected.
+            PeopleListView.SelectedItem = Data.Instance.People.Current;
+            if (PeopleListView.SelectedItem != null)
+                PeopleListView.ScrollIntoView(PeopleListView.SelectedItem);
         }
         
         void PeopleListView_KeyUp(object sender, KeyEventArgs e)

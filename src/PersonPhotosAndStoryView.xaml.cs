@@ -15,6 +15,7 @@ namespace Telvozo.MyFamilyTree {
       // A null current person leaves the editor on the previous one.
       if(person!=null) {
         this.StoryEditor.Person=person;
+        this.StoryEditor.Update();
       }
     }
 

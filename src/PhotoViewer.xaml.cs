@@ -156,6 +156,8 @@ namespace Telvozo.MyFamilyTree
 
             // Bind DataContext to this instance
             DataContext = this;
+            // In person mode the shown photos follow the current person, refreshed as on showing.
+            Data.Instance.People.CurrentChanged += (sender, e) => { if (IsPersonMode && IsVisible) UserControl_IsVisibleChanged(sender, default(DependencyPropertyChangedEventArgs)); };
         }
 
         #region Event handlers

@@ -22,7 +22,7 @@ namespace Telvozo.MyFamilyTree
             // outranks every other rule.
             if (Properties.Settings.Default.Chart_FullScreenMode)
             {
-                return 0;
+                return 0d;
             }
             // The right sidebar gets a fixed 296 only in the Chart view, and is hidden elsewhere.
             if (para != null && para == "RightSidebar")
@@ -50,6 +50,15 @@ namespace Telvozo.MyFamilyTree
             }
             // An unknown or missing parameter leaves the column width as it was.
             return Binding.DoNothing;
+        }
+
+        /// <summary>
+        /// The same width, for a binding that also follows the full-screen setting: only the
+        /// first value is passed on.
+        /// </summary>
+        public override object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Convert(values[0], targetType, parameter, culture);
         }
 
         /// <summary>

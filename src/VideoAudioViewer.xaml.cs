@@ -117,6 +117,8 @@ namespace Telvozo.MyFamilyTree
         {
             InitializeComponent();
             DataContext = this;
+            // In person mode the shown files follow the current person, refreshed as on showing.
+            Data.Instance.People.CurrentChanged += (sender, e) => { if (Mode == AudioVideoView.Person && IsVisible) UserControl_IsVisibleChanged(sender, default(DependencyPropertyChangedEventArgs)); };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
