@@ -108,7 +108,7 @@ namespace Telvozo.MyFamilyTree
 		[XmlIgnore]
 		public string TextSummary => string.Format(CultureInfo.CurrentCulture, "{0}: {1}; {2}: {3}; {4}: {5}; {6}: {7}; {8}: {9}; {10}: {11}",
 
-			Resources.PersonDetails_EyeColor, LeftEyeColor.LocalizedValue(), RightEyeColor.LocalizedValue(),
+			Resources.PersonDetails_EyeColor, EyeColorSummary,
 			Resources.PersonDetails_HairColor, HairColor.LocalizedValue(),
 			Resources.PersonDetails_BloodGroup, BloodGroup.LocalizedValue(),
 			Resources.PersonDetails_HaplogroupY, HaplogroupY.LocalizedValue(),
