@@ -120,8 +120,8 @@ namespace Telvozo.MyFamilyTree
         }
 
         /// <summary>
-        /// Runs next once the save that a prompt started has finished, after FileSaved, so that
-        /// nothing clears the temporary folder while the save packs it.
+        /// Runs next once the save that a prompt started has finished, after every handler of
+        /// FileSaved, so that nothing clears the temporary folder while the save packs it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AfterSave(Action next)
@@ -130,7 +130,7 @@ namespace Telvozo.MyFamilyTree
             saved = (sender, e) =>
             {
                 Data.Instance.Family.FileSaved -= saved;
-                next();
+                Application.Current.Dispatcher.BeginInvoke(next);
             };
             Data.Instance.Family.FileSaved += saved;
         }
