@@ -30,15 +30,15 @@ namespace Telvozo.MyFamilyTree
 	/// <summary>Medium of a source.</summary>
 	public enum SourceMediaType { Blank, photo, audio, video }
 
-	public enum EyeColor { Unknown }
+	public enum EyeColor { Unknown, Amber, Blue, Brown, Gray, Green, Hazel }
 
-	public enum HairColor { Unknown }
+	public enum HairColor { Unknown, Black, Brown, Auburn, Red, Blond, Gray, White }
 
-	public enum BloodGroup { Unknown }
+	public enum BloodGroup { Unknown, APositive, ANegative, BPositive, BNegative, ABPositive, ABNegative, OPositive, ONegative }
 
-	public enum HaplogroupY { Unknown }
+	public enum HaplogroupY { Unknown, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T }
 
-	public enum HaplogroupM { Unknown }
+	public enum HaplogroupM { Unknown, L0, L1, L2, L3, M, N, R, A, B, C, D, E, F, G, H, I, J, K, T, U, V, W, X, Y, Z }
 
 	/// <summary>Whether a person's details may be shown; see Privacy.GetVisibilityStatus.</summary>
 	public enum VisibilityType { Visible, Confidential }

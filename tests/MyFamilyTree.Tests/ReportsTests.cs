@@ -85,6 +85,25 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(File.Exists(Path.Combine(folder, "family", "_M_.png")));
 		}
 
+		// Genetics: a blood group and a Y haplogroup chosen for a person are counted under the
+		// localized names of their values, and people with none are left out.
+		[Fact]
+		public void GeneticStatisticsCountAChosenValueUnderItsName()
+		{
+			PeopleCollection people = Data.Instance.People;
+			people.Clear();
+			var carl = new Person("Carl", "Berg", Gender.Male);
+			carl.Biology.BloodGroup = BloodGroup.ABNegative;
+			carl.Biology.HaplogroupY = HaplogroupY.R;
+			people.Add(carl);
+			people.Add(new Person("Dora", "Lind", Gender.Female));
+
+			NameCount bloodGroup = Assert.Single(GeneticStatistics.BloodGroupDistribution);
+			Assert.Equal("AB-", bloodGroup.Name);
+			Assert.Equal(1, bloodGroup.Count);
+			Assert.Equal("R", Assert.Single(GeneticStatistics.HaplogroupYDistribution).Name);
+		}
+
 		// J18: the source report names each source's repository by its title.
 		[Fact]
 		public void SourceReportNamesTheRepository()
