@@ -34,8 +34,10 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         private void DoneEditButton_Click(object sender, RoutedEventArgs e)
         {
-            // Go back to the details view
+            // Go back to the details view; the edits mark the family as changed, as Done of the
+            // names view does.
             DetailsViewManager.Instance.CurrentView = DetailsViewManager.DetailsView.Normal;
+            Data.Instance.People.OnContentChanged();
         }
 
         #endregion
