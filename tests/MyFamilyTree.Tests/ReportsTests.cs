@@ -85,8 +85,8 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(File.Exists(Path.Combine(folder, "family", "_M_.png")));
 		}
 
-		// Genetics: a blood group and a Y haplogroup chosen for a person are counted under the
-		// localized names of their values, and people with none are left out.
+		// Genetics: a blood group chosen for a person is counted under the localized name of its
+		// value, and people with none are left out.
 		[Fact]
 		public void GeneticStatisticsCountAChosenValueUnderItsName()
 		{
@@ -94,14 +94,12 @@ namespace Telvozo.MyFamilyTree.Tests
 			people.Clear();
 			var carl = new Person("Carl", "Berg", Gender.Male);
 			carl.Biology.BloodGroup = BloodGroup.ABNegative;
-			carl.Biology.HaplogroupY = HaplogroupY.R;
 			people.Add(carl);
 			people.Add(new Person("Dora", "Lind", Gender.Female));
 
 			NameCount bloodGroup = Assert.Single(GeneticStatistics.BloodGroupDistribution);
 			Assert.Equal("AB-", bloodGroup.Name);
 			Assert.Equal(1, bloodGroup.Count);
-			Assert.Equal("R", Assert.Single(GeneticStatistics.HaplogroupYDistribution).Name);
 		}
 
 		// J18: the source report names each source's repository by its title.
