@@ -120,8 +120,8 @@ namespace Telvozo.MyFamilyTree
         private static object LastNameSortKey(Person person) { return person.PrimaryName.Surname; }
         private static object BirthDateSortKey(Person person) { return person.Birth.FactDate.StartDate; }
         private static object DeathDateSortKey(Person person) { return person.Death.FactDate.StartDate; }
-        private static object BirthPlaceSortKey(Person person) { return person.Birth.Place; }
-        private static object DeathPlaceSortKey(Person person) { return person.Death.Place; }
+        private static object BirthPlaceSortKey(Person person) { return person.Birth.PlaceDetails.Description; }
+        private static object DeathPlaceSortKey(Person person) { return person.Death.PlaceDetails.Description; }
         private static object DefaultSortKey(Person person) { return person.PrimaryName.ExtendedFullName; }
 
         #endregion People list sort keys

@@ -117,6 +117,29 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Contains("<td>County Archive</td>", File.ReadAllText(file));
 		}
 
+		// J17: the people list sorted by birth place follows the places its column shows.
+		[Fact]
+		public void PeopleReportSortedByBirthPlaceFollowsTheShownPlaces()
+		{
+			Data.Instance.Family.FamilyProperties = new FamilyProperties();
+			PeopleCollection people = Data.Instance.People;
+			people.Clear();
+			foreach (string[] entry in new[] { new[] { "Carl", "York" }, new[] { "Dora", "Bath" }, new[] { "Erik", "Leeds" } })
+			{
+				var person = new Person(entry[0], "Berg");
+				person.Birth.PlaceDetails.Description = entry[1];
+				people.Add(person);
+			}
+			Settings.Default.Reports_PeopleListSortOrder = PeopleListColumnSort.BirthPlace;
+			Settings.Default.Reports_HideLivingPeople = false;
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".html");
+
+			WebReport.CreateReport(new WebReportOptions { ReportType = WebReportType.People }, file);
+
+			string html = File.ReadAllText(file);
+			Assert.True(html.IndexOf("Bath") < html.IndexOf("Leeds") && html.IndexOf("Leeds") < html.IndexOf("York"));
+		}
+
 		// J17: the preview page, which Print goes through too, is written in the XHTML namespace.
 		[Fact]
 		public void PreviewPageIsWrittenInTheXhtmlNamespace()
