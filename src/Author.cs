@@ -18,7 +18,7 @@ namespace Telvozo.MyFamilyTree
         /// DepreciatedFullAddress.
         /// </summary>
         private Address _fullAddress;
-        private AddressCollection _addressCollection;
+        private AddressCollection _addressCollection = new AddressCollection();
         private string _email;
         private string _phone;
 

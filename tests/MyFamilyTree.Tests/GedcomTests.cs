@@ -106,16 +106,20 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(new[] { "John", "Mary" }, import.Result.PeopleCollection.Select(person => person.PrimaryName.Names).OrderBy(name => name));
 		}
 
-		// J11: the export writes a GEDCOM file with header, individual and trailer records.
+		// J11: the export writes a GEDCOM file with header, individual, submitter and trailer
+		// records; a new family's author, named in the properties view, has no address yet.
 		[Fact]
 		public void ExportWritesHeaderIndividualAndTrailer()
 		{
-			string[] lines = Export(NewFamily(new Person("Ann Mary", "Smith")), NewFile("export.ged"));
+			DataCollection family = NewFamily(new Person("Ann Mary", "Smith"));
+			family.Author.Name = "Eva Berg";
+			string[] lines = Export(family, NewFile("export.ged"));
 
 			Assert.Equal("0 HEAD", lines.First());
 			Assert.Matches(@"^2 TIME \d\d:\d\d:\d\d$", lines.Single(line => line.StartsWith("2 TIME", StringComparison.Ordinal)));
 			Assert.Contains("0 @I1@ INDI", lines);
 			Assert.Contains("1 NAME Ann Mary /Smith/", lines);
+			Assert.Contains("1 NAME Eva Berg", lines);
 			Assert.Equal("0 TRLR", lines.Last());
 		}
 
