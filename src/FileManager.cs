@@ -13,6 +13,7 @@ namespace Telvozo.MyFamilyTree
         private static FileManagerStatus _status;
         private static string _fileName;
         private static SaveAsDialog.SaveAsOptions _options;
+        private static EventHandler<EventArgs> _afterSave;
 
         public static FileManagerStatus Status
         { 
@@ -132,7 +133,20 @@ namespace Telvozo.MyFamilyTree
                 Data.Instance.Family.FileSaved -= saved;
                 Application.Current.Dispatcher.BeginInvoke(next);
             };
+            _afterSave = saved;
             Data.Instance.Family.FileSaved += saved;
+        }
+
+        /// <summary>
+        /// Answers a prompt's save as Cancel when the create-password view that was to finish it is
+        /// cancelled: what waited for the save is dropped and the status cleared.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void CancelSave()
+        {
+            Data.Instance.Family.FileSaved -= _afterSave;
+            _afterSave = null;
+            Status = FileManagerStatus.None;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

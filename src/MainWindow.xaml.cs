@@ -135,9 +135,9 @@ namespace Telvozo.MyFamilyTree
             Settings.Default.Save();
             FileManager.Status = FileManager.FileManagerStatus.Closing;
             // Subscribed before the prompt so that a save started from the prompt can trigger
-            // CloseApp. The Cancel branch removes it again, and the Yes branch leaves it in place
-            // until the save completes.
-            Data.Instance.Family.FileSaved += CloseApp;
+            // CloseApp. The Cancel branch removes it again (so does a cancelled create-password
+            // view), and the Yes branch leaves it in place until the save completes.
+            FileManager.AfterSave(() => CloseApp(null, null));
             var messageBoxResult = FileManager.PromptToSave("");
             // Yes means a save has been started, so the close is deferred until FileSaved calls
             // CloseApp.
@@ -147,8 +147,7 @@ namespace Telvozo.MyFamilyTree
             }
             else if (messageBoxResult == MessageBoxResult.Cancel)
             {
-                FileManager.Status = FileManager.FileManagerStatus.None;
-                Data.Instance.Family.FileSaved -= CloseApp;
+                FileManager.CancelSave();
                 e.Cancel = true;
             }
             else if (messageBoxResult == MessageBoxResult.No)

@@ -159,6 +159,8 @@ namespace Telvozo.MyFamilyTree
         {
             Reset();
             ApplicationViewManager.Instance.CurrentAction = ApplicationViewManager.ApplicationAction.None;
+            // A prompt's save that was to finish here is answered as Cancel.
+            FileManager.CancelSave();
 
             // With no people loaded there is no diagram to go back to, so the welcome view is
             // shown instead.
