@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -26,6 +27,9 @@ namespace Telvozo.MyFamilyTree
         static AddressEditor()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(AddressEditor), new FrameworkPropertyMetadata(typeof(AddressEditor)));
+            // Edits made in the template's fields mark the family changed, so Close asks to save them.
+            EventManager.RegisterClassHandler(typeof(AddressEditor), Binding.SourceUpdatedEvent,
+                new EventHandler<DataTransferEventArgs>((sender, e) => Data.Instance.People.OnContentChanged()));
 
             ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<object>), typeof(AddressEditor));
 
@@ -61,11 +65,13 @@ namespace Telvozo.MyFamilyTree
             // Nothing is deleted when no address is selected or the selection is not an Address.
             if (address != null)
                 Value.DeleteAddress(address);
+            Data.Instance.People.OnContentChanged();
         }
         private void AddButton_Click(object sender, RoutedEventArgs e)
         {
             // Requires Value to be set; a null collection throws here.
             this.Value.AddAddress(new Address());
+            Data.Instance.People.OnContentChanged();
         }
 
         public bool IsReadOnly

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -29,6 +30,9 @@ namespace Telvozo.MyFamilyTree
 			// The control's template comes from the theme style keyed to this type.
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(CitationEditor),
 				new FrameworkPropertyMetadata(typeof(CitationEditor)));
+			// Edits made in the template's fields mark the family changed, so Close asks to save them.
+			EventManager.RegisterClassHandler(typeof(CitationEditor), Binding.SourceUpdatedEvent,
+				new EventHandler<DataTransferEventArgs>((sender, e) => Data.Instance.People.OnContentChanged()));
 
 			IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly",
 				typeof(bool), typeof(CitationEditor),
@@ -97,6 +101,7 @@ namespace Telvozo.MyFamilyTree
 			// Only the source is cleared, to an empty string rather than null. The citation stays
 			// in the collection.
 			citation.Source = string.Empty;
+			Data.Instance.People.OnContentChanged();
 		}
 
 		private void RemoveButton_Click(object sender, RoutedEventArgs e)
@@ -108,6 +113,7 @@ namespace Telvozo.MyFamilyTree
 			// click does nothing.
 			if (citation != null)
 				Value.DeleteCitation(citation);
+			Data.Instance.People.OnContentChanged();
 
 		}
 
@@ -115,6 +121,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// Each click appends a new default Citation to the current collection.
 			Value.AddCitation(new Citation());
+			Data.Instance.People.OnContentChanged();
 		}
 
 		public bool IsReadOnly

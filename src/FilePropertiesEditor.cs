@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -16,6 +18,9 @@ namespace Telvozo.MyFamilyTree
             // Makes the control look up a default style keyed by its own type. Without this it
             // would keep the base Control style and have no template of its own.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(FilePropertiesEditor), new FrameworkPropertyMetadata(typeof(FilePropertiesEditor)));
+            // Edits made in the template's fields mark the family changed, so Close asks to save them.
+            EventManager.RegisterClassHandler(typeof(FilePropertiesEditor), Binding.SourceUpdatedEvent,
+                new EventHandler<DataTransferEventArgs>((sender, e) => Data.Instance.People.OnContentChanged()));
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Telvozo.MyFamilyTree
 {
@@ -18,6 +20,9 @@ namespace Telvozo.MyFamilyTree
             // Without this override the control would use the Control base style and show no
             // template.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(PlaceEditor), new FrameworkPropertyMetadata(typeof(PlaceEditor)));
+            // Edits made in the template's fields mark the family changed, so Close asks to save them.
+            EventManager.RegisterClassHandler(typeof(PlaceEditor), Binding.SourceUpdatedEvent,
+                new EventHandler<DataTransferEventArgs>((sender, e) => Data.Instance.People.OnContentChanged()));
 
             ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<object>), typeof(PlaceEditor));
 
