@@ -409,6 +409,7 @@ namespace Telvozo.MyFamilyTree
             OnPropertyChanged("PersonMode");
             OnPropertyChanged("AudioVideo");
             OnPropertyChanged("HasAudioVideo");
+            OnPropertyChanged("IsReadOnly");
             SetDisplayAudioVideo();
         }
 
