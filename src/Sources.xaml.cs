@@ -118,6 +118,23 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
+        /// <summary>
+        /// An edit of the current source's fields marks the sources changed, so Close asks to save it.
+        /// </summary>
+        private void SourceFields_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            Data.Instance.Sources.OnContentChanged();
+        }
+
+        /// <summary>
+        /// An edit of the chosen repository's fields marks the repositories changed.
+        /// </summary>
+        private void RepositoryFields_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            Data.Instance.Repositories.OnContentChanged();
+            e.Handled = true;
+        }
+
         private void SourceRepositoryComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Enable the delete repository button only when something is selected
