@@ -97,6 +97,15 @@ namespace Telvozo.MyFamilyTree
         }
 
         /// <summary>
+        /// An edit of the family's or the author's properties marks the family changed, so Close
+        /// asks to save it.
+        /// </summary>
+        private void Properties_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            Data.Instance.People.OnContentChanged();
+        }
+
+        /// <summary>
         /// Handles the AddHomePerson event of the FilterTextBox control.
         /// </summary>
         private void FilterTextBox_AddHomePerson(object sender, RoutedEventArgs e)
