@@ -114,11 +114,6 @@ namespace Telvozo.MyFamilyTree
         }
 
         /// <summary>
-        /// Invoked when a different Repository is selected.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        /// <summary>
         /// An edit of the current source's fields marks the sources changed, so Close asks to save it.
         /// </summary>
         private void SourceFields_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
@@ -135,6 +130,11 @@ namespace Telvozo.MyFamilyTree
             e.Handled = true;
         }
 
+        /// <summary>
+        /// Invoked when a different Repository is selected.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
         private void SourceRepositoryComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Enable the delete repository button only when something is selected
