@@ -198,7 +198,7 @@ namespace Telvozo.MyFamilyTree
                 }
                 _unicodeSpacingCharacter.Push(u);
             }
-            if (bytes[charCount - 1] >= 31)
+            if (_unicodeSpacingCharacter.Count == 0)
                 return bytesUsed;
             // Writes out whatever base byte is still held when the input ends.
             while (_unicodeSpacingCharacter.Count > 0)
