@@ -105,6 +105,8 @@ namespace Telvozo.MyFamilyTree
 
             // The tag is removed and saved before the person's list changes, so the stored tags no
             // longer name this person.
+            LoadProperties(); // load previously saved tag if any
+
             Tags.Remove(person.Id);
 
             SaveProperties(); // save the tags, if any
