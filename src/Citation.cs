@@ -69,6 +69,7 @@ namespace Telvozo.MyFamilyTree
                 {
                     _source = value;
                     OnPropertyChanged("Source");
+                    OnPropertyChanged("TextSummary");
                     OnPropertyChanged("Valid");
                 }
             }
@@ -83,6 +84,7 @@ namespace Telvozo.MyFamilyTree
                 {
                     _page = value;
                     OnPropertyChanged("Page");
+                    OnPropertyChanged("TextSummary");
                     OnPropertyChanged("Valid");
                 }
             }
