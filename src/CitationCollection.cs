@@ -87,7 +87,7 @@ namespace Telvozo.MyFamilyTree
                     var source = Data.Instance.Sources.Find(_citation.Source);
                     // Removing the source text from the citation summary leaves "[] page", for
                     // example "[S1] 12" becomes "[] 12".
-                    string textSummarySingle = string.Format(CultureInfo.CurrentCulture, "{0}{2}{3}{2}{1}",
+                    string textSummarySingle = string.Format(CultureInfo.CurrentCulture, "{0}, {1}, {2}, {3}",
                         source.Author, source.Title, source.Publisher,
                         _citation.TextSummary.Replace(_citation.Source, string.Empty));
 
