@@ -8,9 +8,9 @@ namespace Telvozo.MyFamilyTree
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-	  		string fullID = value as string;
+	  		string fullID = value as string ?? string.Empty;
 			string last = parameter as string;
-			// A null value makes Split throw here. Text before the first '|' is the source id; the
+			// A null value is treated as an empty string. Text before the first '|' is the source id; the
 			// remainder becomes the citation detail.
 			string id = fullID.Split('|').FirstOrDefault();
 			// Replace removes every occurrence of "id|", not only the leading one.
