@@ -83,7 +83,10 @@ namespace Telvozo.MyFamilyTree
             if (family.PeopleCollection == null || family.PeopleCollection.Count == 0)
             {
                 FullyQualifiedFileName = string.Empty;
-                FileSaved(null, null);
+                if (FileSaved != null)
+                {
+                    FileSaved(null, null);
+                }
                 return;
             }
             if (privacy)
