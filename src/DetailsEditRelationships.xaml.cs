@@ -43,7 +43,7 @@ namespace Telvozo.MyFamilyTree
             // Repeats the pass once the data context points at the new person, so the spouse panel
             // is loaded from that person's relationship; it returns early while no spouse is
             // selected.
-            UpdateRelationships(true, false);
+            UpdateRelationships(false, false);
 
             // Set while the modifier listboxes are repositioned for the new person, so
             // ParentChildListbox_SelectionChanged returns early and does not write the shown value
