@@ -48,7 +48,7 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         private void PeopleOnCurrentChanged(object sender, System.EventArgs e)
         {
-            if (canAdd)
+            if (canAdd && Data.Instance.People.Current != null)
             {
                 nextPeople.Clear();
                 if (previousPeople.Count() == 0)
