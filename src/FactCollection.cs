@@ -31,8 +31,8 @@ namespace Telvozo.MyFamilyTree
 
         }
         /// <summary>
-        /// Keyed by Fact.Id and kept in step only by Add, Clear and RebuildLookup, so removing or
-        /// replacing through the base collection leaves stale entries.
+        /// Keyed by Fact.Id and kept in step by Add, Clear, RebuildLookup and the item remove and
+        /// replace overrides.
         /// </summary>
         private Dictionary<string, Fact> lookup;
 
@@ -180,6 +180,33 @@ namespace Telvozo.MyFamilyTree
             // fact stays in the list without a lookup entry.
             base.Add(f);
             lookup.Add(f.Id, f);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            Fact old = this[index];
+            base.RemoveItem(index);
+            RemoveFromLookup(old);
+        }
+
+        protected override void SetItem(int index, Fact item)
+        {
+            Fact old = this[index];
+            base.SetItem(index, item);
+            RemoveFromLookup(old);
+            if ((item != null) && (item.Id != null) && (!lookup.ContainsKey(item.Id)))
+            {
+                lookup.Add(item.Id, item);
+            }
+        }
+
+        private void RemoveFromLookup(Fact f)
+        {
+            Fact entry;
+            if ((f != null) && (f.Id != null) && lookup.TryGetValue(f.Id, out entry) && (entry == f))
+            {
+                lookup.Remove(f.Id);
+            }
         }
 
         /// <summary>
