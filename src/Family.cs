@@ -124,10 +124,10 @@ namespace Telvozo.MyFamilyTree
             {
                 // A child counts only when both spouses are natural parents, so children of either
                 // spouse with someone else are left out.
-                IEnumerable<Person> huskidsInWifeskid = this.Husband.NaturalChildren.Where(child => child.NaturalParents.Contains(this.Wife));
+                IEnumerable<Person> huskidsInWifeskid = this.Husband?.NaturalChildren.Where(child => child.NaturalParents.Contains(this.Wife)) ?? Enumerable.Empty<Person>();
                 // The same check from the wife's side catches children whose links are recorded on
                 // her side only.
-                IEnumerable<Person> wifekidsInHuskid = this.Wife.NaturalChildren.Where(child => child.NaturalParents.Contains(this.Husband));
+                IEnumerable<Person> wifekidsInHuskid = this.Wife?.NaturalChildren.Where(child => child.NaturalParents.Contains(this.Husband)) ?? Enumerable.Empty<Person>();
 
                 // Union keeps husband-side children first, then adds any wife-side children not
                 // already present.
