@@ -138,9 +138,7 @@ namespace Telvozo.MyFamilyTree {
             FrameworkElement element = e.Source as FrameworkElement;
 
             if (element != null) {
-                MatrixTransform transform = element.RenderTransform as MatrixTransform;
-
-                Matrix matrix = transform.Matrix;
+                Matrix matrix = element.RenderTransform.Value;
                 ManipulationDelta delta = e.DeltaManipulation;
 
                 // Scaling about the element's centre, mapped through its current matrix, keeps a
