@@ -143,7 +143,12 @@ namespace Telvozo.MyFamilyTree
 		{
 			// ListCollectionView.Refresh throws while an AddNew or EditItem transaction is open,
 			// so a pending row edit is dropped before filtering.
-			if (_collection.IsAddingNew || _collection.IsEditingItem)
+			if (_collection.IsAddingNew)
+			{
+				_collection.CancelNew();
+			}
+
+			if (_collection.IsEditingItem)
 			{
 				_collection.CancelEdit();
 			}
