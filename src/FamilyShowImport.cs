@@ -39,7 +39,7 @@ namespace Telvozo.MyFamilyTree
 
             foreach (string c in files)
             {
-              if (File.Exists(c))
+              if (File.Exists(c) && !File.Exists(Path.Combine(newPhotoLocation, Path.GetFileName(c))))
                 File.Copy(c, Path.Combine(newPhotoLocation, Path.GetFileName(c)));
             }
           }
