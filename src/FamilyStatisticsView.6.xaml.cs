@@ -105,14 +105,14 @@ namespace Telvozo.MyFamilyTree
             // list therefore sets the order of children that Item_Click indexes into.
             AddHistogram(Double.MinValue, Double.MaxValue, g(Strings.FORMAT_TOTALAVG));
             AddHistogram(0, 0, g(Strings.FORMAT_LESSTHAN18YRS));
-            AddHistogram(0, 18, g(Strings.FORMAT_BETWEEN18AND24YRS));
-            AddHistogram(19, 24, g(Strings.FORMAT_BETWEEN25AND39YRS));
-            AddHistogram(25, 39, g(Strings.FORMAT_BETWEEN40AND49YRS));
-            AddHistogram(40, 49, g(Strings.FORMAT_BETWEEN50AND59YRS));
-            AddHistogram(50, 59, g(Strings.FORMAT_BETWEEN60AND64YRS));
-            AddHistogram(60, 64, g(Strings.FORMAT_BETWEEN65AND84YRS));
-            AddHistogram(65, 84, g(Strings.FORMAT_OVER85YRS));
-            AddHistogram(85, Double.MaxValue, g(Strings.FORMAT_TotalDeath));
+            AddHistogram(18, 24, g(Strings.FORMAT_BETWEEN18AND24YRS));
+            AddHistogram(25, 39, g(Strings.FORMAT_BETWEEN25AND39YRS));
+            AddHistogram(40, 49, g(Strings.FORMAT_BETWEEN40AND49YRS));
+            AddHistogram(50, 59, g(Strings.FORMAT_BETWEEN50AND59YRS));
+            AddHistogram(60, 64, g(Strings.FORMAT_BETWEEN60AND64YRS));
+            AddHistogram(65, 84, g(Strings.FORMAT_BETWEEN65AND84YRS));
+            AddHistogram(85, Double.MaxValue, g(Strings.FORMAT_OVER85YRS));
+            AddHistogram(0, Double.MaxValue, g(Strings.FORMAT_TotalDeath));
         }
 
         /// <summary>
