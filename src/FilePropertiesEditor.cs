@@ -71,7 +71,6 @@ namespace Telvozo.MyFamilyTree
         /// <param name="newValue">The new value of the <see cref="Value"/> property</param>
         protected virtual void OnValueChanged(PackagedFile oldValue, PackagedFile newValue)
         {
-            Value = newValue;
             // The old and new files go out as object to match the event's handler type. Either one
             // may be null, since the default value is null.
             RoutedPropertyChangedEventArgs<object> e = new RoutedPropertyChangedEventArgs<object>(oldValue, newValue);
