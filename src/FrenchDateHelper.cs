@@ -35,7 +35,7 @@ namespace Telvozo.MyFamilyTree
          
          string shortMonth;
 
-         if (totalDays > 366)
+         if (totalDays >= DaysPerYear)
          {
             do
             {
@@ -45,7 +45,7 @@ namespace Telvozo.MyFamilyTree
                   totalDays--;
                year++;
             }
-            while (totalDays >= 366 || (totalDays >= DaysPerYear && year != 2 && year != 7 && year != 10));
+            while (totalDays >= 366 || (totalDays >= DaysPerYear && year != 3 && year != 8 && year != 11));
          }
 
          int month = 1;
@@ -57,7 +57,7 @@ namespace Telvozo.MyFamilyTree
                totalDays -= DaysPerMonth;
                month++;
             }
-            while (totalDays >= 0 && month <= 12);
+            while (totalDays >= DaysPerMonth && month <= 12);
          }
 
          shortMonth = CalendarMonthHelper.ShortFrenchMonths[month - 1];
@@ -99,13 +99,13 @@ namespace Telvozo.MyFamilyTree
          if (year > 11)
             totalDays++;
 
-         // For example, year 5, month 2, day 3 gives 1 + 4*365 + 30 + 3 = 1494 days.
+         // For example, year 5, month 2, day 3 gives 1 + 4*365 + 30 + 2 = 1493 days.
          totalDays += (year - 1) * DaysPerYear;
 
-         if (month < 13)
+         if (month > 1)
             totalDays += (month - 1) * DaysPerMonth;
 
-         totalDays += day;
+         totalDays += day - 1;
 
          return first.AddDays((double)totalDays);
       }
