@@ -18,8 +18,8 @@ namespace Telvozo.MyFamilyTree
             string path = value as string;
             if (path == null)
             {
-                // Non-string input leaves the bound target unchanged.
-                return Binding.DoNothing;
+                // Non-string input yields an empty extension.
+                return string.Empty;
             }
             
             return Path.GetExtension(path);
