@@ -151,7 +151,7 @@ namespace Telvozo.MyFamilyTree
 			using (FileStream writer = new FileStream(tempFileName, FileMode.Create))
 			{
 				// Open file for reading
-				using (FileStream reader = new FileStream(pathToFile, FileMode.Open))
+				using (FileStream reader = new FileStream(pathToFile, FileMode.Open, FileAccess.Read))
 				{
 					long maxID = reader.Length;
 					byte[] bufferLoad = new byte[3];
