@@ -424,7 +424,7 @@ namespace Telvozo.MyFamilyTree
 			{
 				string blobTempName = FoldersManager.GetTempFileName(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(38224))
 					+ ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(38236)
-					+ tempMediaLink.MultimediaFormat;
+					+ System.IO.Path.GetFileName(tempMediaLink.MultimediaFormat);
 				GedcomBlob.ConvertBlobToFile(tempMediaLink.MultimediaFileReference, blobTempName);
 				tempMediaLink.MultimediaFileReference = blobTempName;
 			}
