@@ -11,9 +11,9 @@ namespace Telvozo.MyFamilyTree
     {
 
         /// <summary>
-        /// Counts how many generations of natural parents lie above the person, walking one
-        /// generation per loop pass. Returns 0 when the person has no natural parents, 2 when
-        /// grandparents are the deepest known level.
+        /// Counts the generations from the person up to the deepest known natural ancestors, the
+        /// person's own included, walking one generation per loop pass. Returns 1 when the person
+        /// has no natural parents, 3 when grandparents are the deepest known level.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetGenerationSet(Person currentPerson)
@@ -42,7 +42,7 @@ namespace Telvozo.MyFamilyTree
                         treatedPerson.Add(person.Id);
                         personGenerationsList.Add(new GenerationSet(loopCounter, person.Id));
                     }
-                    else
+                    else if (personGenerationsList.Any(g => g.ParentId == person.Id && g.Level < loopCounter))
                     {
                         nextPersonsList.Remove(person);
                     }
@@ -54,8 +54,8 @@ namespace Telvozo.MyFamilyTree
                 loopCounter++;
             } while (currentPersonsList.Count > 0);
 
-            // The counter is one past the last level that produced parents, because the final pass
-            // finds nobody and still increments it.
+            // The counter is two past the last level that produced parents, because the final pass
+            // finds nobody and still increments it, so one less counts levels 0 to that level.
             return loopCounter - 1;
         }
 
@@ -87,7 +87,7 @@ namespace Telvozo.MyFamilyTree
                         treatedPerson.Add(person.Id);
                         personGenerationsList.Add(new GenerationSet(loopCounter, person.Id));
                     }
-                    else
+                    else if (personGenerationsList.Any(g => g.ParentId == person.Id && g.Level < loopCounter))
                     {
                         nextPersonsList.Remove(person);
                     }
