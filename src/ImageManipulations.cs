@@ -151,7 +151,7 @@ namespace Telvozo.MyFamilyTree
         {
             using (System.IO.Stream bitStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                new Bitmap(bitStream);
+                new Bitmap(bitStream).Dispose();
 
                 Image source = new Bitmap(filePath);
 
