@@ -183,7 +183,7 @@ namespace Telvozo.MyFamilyTree
 
             // ANSEL has no framework encoding, so a dedicated class handles it.
             if (encodingDescription == "ANSEL (Not in the official GEDCOM specification)") return new AnselEncoding();
-            if (encodingDescription == "ISO-10646-UCS-2") return Encoding.Default;
+            if (encodingDescription == "ISO-10646-UCS-2") return Encoding.Unicode;
 
             // Display names are matched to find the framework encoding. The first match wins, and
             // Encoding.Default is used when none match.
