@@ -19,8 +19,11 @@ namespace Telvozo.MyFamilyTree
 
         int IEqualityComparer<List<Person>>.GetHashCode(List<Person> obj)
         {
-            // Ids are sorted first, so lists in any order hash alike; Aggregate throws on an empty
-            // list.
+            // Ids are sorted first, so lists in any order hash alike; an empty list hashes to zero.
+            if (obj.Count == 0)
+            {
+                return 0;
+            }
             string a = obj.OrderBy(p => p.Id).Select(p => p.Id).Aggregate((i, j) => i + j);
             return a.GetHashCode();
         }
