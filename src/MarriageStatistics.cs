@@ -171,7 +171,7 @@ namespace Telvozo.MyFamilyTree
 			}
 		}
 		/// <summary>
-		/// Unlike the oldest lists, this list does not filter out private people. ToList takes a
+		/// Like the oldest lists, this list filters out private people. ToList takes a
 		/// snapshot.
 		/// </summary>
 		internal static IEnumerable<Person> YoungestMaleWhenMarried
@@ -181,6 +181,7 @@ namespace Telvozo.MyFamilyTree
 				return
 				(
 					from p in Data.Instance.People
+					where p.Privacy.IsPrivate != true
 					where p.Biology.Gender == Gender.Male
 					where p.AgeAtFirstMarriage.HasValue
 					orderby p.AgeAtFirstMarriage
@@ -196,6 +197,7 @@ namespace Telvozo.MyFamilyTree
 				return
 				(
 					from p in Data.Instance.People
+					where p.Privacy.IsPrivate != true
 					where p.Biology.Gender == Gender.Female
 					where p.AgeAtFirstMarriage.HasValue
 					orderby p.AgeAtFirstMarriage
