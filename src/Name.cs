@@ -321,11 +321,11 @@ namespace Telvozo.MyFamilyTree
                         result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}{1}{2} {3} {4}", preFix, firstName, surNamePre, lastName, suffix);
                         break;
                     case NameDisplayOption.LastCommaFirst:
-                        // The comma goes in the sixth argument, which sits after the suffix. Every
-                        // part already ends in its own trailing space or ", ", so the literal
-                        // spaces in the format can leave double spaces inside the result; only the
-                        // ends are trimmed.
-                        result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}{1}{2} {3}{4} {5}", preFix, firstName, surNamePre, lastName, suffix, !string.IsNullOrEmpty(lastName + surNamePre + suffix) && !string.IsNullOrEmpty(firstName + preFix) ? Localization.Resources.COMMA : string.Empty);
+                        // The surname part comes first and the comma follows it, before the
+                        // prefix and given names. Every part already ends in its own trailing
+                        // space or ", ", so the surname part has those removed before the comma;
+                        // only the ends of the result are trimmed.
+                        result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}{1} {2}{3}", string.Concat(surNamePre, lastName, suffix).TrimEnd(' ', ','), !string.IsNullOrEmpty(lastName + surNamePre + suffix) && !string.IsNullOrEmpty(firstName + preFix) ? Localization.Resources.COMMA : string.Empty, preFix, firstName);
                         break;
                     case NameDisplayOption.LastFirst:
                         // This branch uses the same format as FirstLast, so the LastFirst setting
