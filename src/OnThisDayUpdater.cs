@@ -131,7 +131,8 @@ namespace Telvozo.MyFamilyTree
 				{
 					// The language-specific removal runs first, so the shared clean-ups below act
 					// on already stripped text.
-					string last = Regex.Replace(o.ToString(), download.RegexRemoval, "");
+					var group = ((Match)o).Groups["Match"];
+					string last = Regex.Replace(group.Success ? group.Value : o.ToString(), download.RegexRemoval, "");
 
 					// Eliminate multiple non space characters
 					last = Regex.Replace(last, nonspaceRegexRemoval, string.Empty);
@@ -144,8 +145,12 @@ namespace Telvozo.MyFamilyTree
 					last = Regex.Replace(last, spaceRegexRemoval, string.Empty);
 					last = last.Replace("[[", string.Empty);
 
-					// Substring(0, 4) throws if the cleaned text is shorter than four characters.
-					string year = last.ToString().Substring(0, 4);
+					// Leading symbols such as a bullet are skipped; the year is read from up to four
+					// characters after them.
+					int offset = 0;
+					while (offset < last.Length && !char.IsLetterOrDigit(last[offset]))
+						offset++;
+					string year = last.Substring(offset, Math.Min(4, last.Length - offset));
 					string digits = string.Empty;
 					string yearText = year;
 
@@ -156,10 +161,10 @@ namespace Telvozo.MyFamilyTree
 							digits = digits + c;
 					}
 
-					// The digit count is used as the offset where the description starts. For
+					// The skipped symbols plus the digit count give the offset where the description starts. For
 					// "1066 Battle", the digits are "1066", start is 4, and the description
 					// becomes "Battle".
-					int start = digits.Length;
+					int start = offset + digits.Length;
 
 					// Entries whose first four characters hold no digit are skipped.
 					if (digits.Length <= 0)
@@ -170,8 +175,12 @@ namespace Telvozo.MyFamilyTree
 					while (digits.Length < 4)
 						digits = "0" + digits;
 
+					int eventYear = int.Parse(digits);
+					if (date.Month == 2 && date.Day == 29 && !DateTime.IsLeapYear(eventYear))
+						continue;
+
 					// Leading spaces, brackets, § and † are stripped from the description.
-					list.Add(new OnThisDayEvent() { Date = new DateTime(int.Parse(digits), date.Month, date.Day), Description = last.ToString().Substring(start).Trim().TrimStart(leadingChars).Trim() });
+					list.Add(new OnThisDayEvent() { Date = new DateTime(eventYear, date.Month, date.Day), Description = last.ToString().Substring(start).Trim().TrimStart(leadingChars).Trim() });
 				}
 
 				date = date.AddDays(1);
