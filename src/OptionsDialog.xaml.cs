@@ -283,7 +283,7 @@ namespace Telvozo.MyFamilyTree
 			Telvozo.MyFamilyTree.Properties.Settings.Default.CapitalizeSurnames = Telvozo.MyFamilyTree.Properties.Settings.Default.CapitalizeSurnames;
 
 			Telvozo.MyFamilyTree.Properties.Settings.Default.FocusTreeOnLastViewedPersonOnLoad = Telvozo.MyFamilyTree.Properties.Settings.Default.FocusTreeOnLastViewedPersonOnLoad;
-			Telvozo.MyFamilyTree.Properties.Settings.Default.MaxGedcomAge = Telvozo.MyFamilyTree.Properties.Settings.Default.MaxLivingAge;
+			Telvozo.MyFamilyTree.Properties.Settings.Default.MaxGedcomAge = Telvozo.MyFamilyTree.Properties.Settings.Default.MaxGedcomAge;
 
 			Telvozo.MyFamilyTree.Properties.Settings.Default.PhotoCompressionThreshold = Telvozo.MyFamilyTree.Properties.Settings.Default.PhotoCompressionThreshold;
 			Telvozo.MyFamilyTree.Properties.Settings.Default.PhotoCompressionLevel = Telvozo.MyFamilyTree.Properties.Settings.Default.PhotoCompressionLevel;
