@@ -26,7 +26,7 @@ namespace Telvozo.MyFamilyTree
         {
             // Text that does not split into exactly two ';'-separated numbers gives the origin
             // point (0,0) rather than an error.
-            var al_n = Array.ConvertAll(s.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries), v => int.Parse(v, System.Globalization.CultureInfo.InvariantCulture));
+            var al_n = Array.ConvertAll(s.Split(new[] { ';', '(', ')' }, StringSplitOptions.RemoveEmptyEntries), v => int.Parse(v, System.Globalization.CultureInfo.InvariantCulture));
 
             if (al_n.Length == 2)
             {
