@@ -133,7 +133,7 @@ namespace Telvozo.MyFamilyTree
             }
 
             // If the new password is incorrectly entered or confirmed give a warning.
-            if (!FileEncryption.ArePasswordsEqual(ChangedPassword.SecurePassword, ChangedConfirmation.SecurePassword))
+            if (!FileEncryption.ArePasswordsEqual(ChangedPassword.SecurePassword, ChangedConfirmation.SecurePassword) || ChangedPassword.SecurePassword.Length == 0)
             {
                 ShowWarnings();
                 return;
