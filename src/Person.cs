@@ -812,7 +812,7 @@ namespace Telvozo.MyFamilyTree
 			{ 
 				list.AddRange(parent.Children.Where(child => (child != this && Siblings.Contains(child))).Distinct());
 			}
-			return list;
+			return list.Distinct().ToList();
 		} }
 		
 		[XmlIgnore]
