@@ -82,6 +82,7 @@ namespace Telvozo.MyFamilyTree
 			}
 			else
 			{
+				this.PersonEventEditorGrid.CommitEdit();
 				this.PersonEventEditorGrid.ItemsSource = null;
 			}
 		}
@@ -194,7 +195,11 @@ namespace Telvozo.MyFamilyTree
 
 			// A refresh is not allowed while an item is being edited or added, so a pending edit
 			// is cancelled before the filter is applied.
-			if (this._collection.IsEditingItem || this._collection.IsAddingNew)
+			if (this._collection.IsAddingNew)
+			{
+				this._collection.CancelNew();
+			}
+			if (this._collection.IsEditingItem)
 			{
 				this._collection.CancelEdit();
 			}
