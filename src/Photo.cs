@@ -123,7 +123,7 @@ namespace Telvozo.MyFamilyTree
                 // JPEG encoder expects for Encoder.Quality.
                 encoderParameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)Settings.Default.PhotoCompressionLevel);
                 imageCodecInfo = ImageManipulations.GetEncoderInfo("image/jpeg");   //Content Type
-                string fileName = ".jpg" + FileName;
+                string fileName = FileName + ".jpg";
                 // RelativePath is changed before saving so that FullyQualifiedPath points at the
                 // new file when Save runs; swapping these two lines would write over the source
                 // file instead.
