@@ -771,9 +771,12 @@ namespace Telvozo.MyFamilyTree
             photo.RelativePath = Path.Combine(Data.Instance.Family.RelativePhotosPath, Path.GetFileName(newFilePath));
 
             photo.OnPropertyChanged("IsValid");
-            // This expects a current person; in the family view with no person selected it would
-            // throw.
-            Data.Instance.People.Current.OnPropertyChanged("ImageGUIDs");
+            // This notifies the current person only when one is set; in the family view no person
+            // may be selected.
+            if (Data.Instance.People.Current != null)
+            {
+                Data.Instance.People.Current.OnPropertyChanged("ImageGUIDs");
+            }
             OnPropertyChanged("Photos");
         }
 
