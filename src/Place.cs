@@ -59,6 +59,7 @@ namespace Telvozo.MyFamilyTree
                         this._longitude = "-" + value.Trim(new char[]
                         {
                             'W',
+                            'w',
                             '+',
                             '-'
                         });
@@ -68,6 +69,7 @@ namespace Telvozo.MyFamilyTree
                         this._longitude = "+" + value.Trim(new char[]
                         {
                             'E',
+                            'e',
                             '+',
                             '-'
                         });
@@ -104,6 +106,7 @@ namespace Telvozo.MyFamilyTree
                         this._latitude = "-" + value.Trim(new char[]
                         {
                             'S',
+                            's',
                             '+',
                             '-'
                         });
@@ -113,6 +116,7 @@ namespace Telvozo.MyFamilyTree
                         this._latitude = "+" + value.Trim(new char[]
                         {
                             'N',
+                            'n',
                             '+',
                             '-'
                         });
@@ -212,11 +216,10 @@ namespace Telvozo.MyFamilyTree
             num3 /= 3600.0;
             // Only the minute/second fraction is rounded to four places; the whole degrees are
             // added unrounded.
-            num += Math.Round(num2 + num3, 4, MidpointRounding.AwayFromZero);
-            string text = "+";
-            // Only a W or S after the seconds mark makes the value negative; a sign typed before
-            // the degrees is kept in num, so "-10°..." with no letter stays negative but is
-            // written after a "+".
+            num = Math.Abs(num) + Math.Round(num2 + num3, 4, MidpointRounding.AwayFromZero);
+            string text = text2.StartsWith("-", StringComparison.Ordinal) ? "-" : "+";
+            // A W or S after the seconds mark makes the value negative; a minus sign typed before
+            // the degrees also makes it negative.
             bool flag = text8.EndsWith("W", StringComparison.OrdinalIgnoreCase) || text8.EndsWith("S", StringComparison.OrdinalIgnoreCase);
             if (flag)
             {
