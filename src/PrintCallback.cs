@@ -109,6 +109,7 @@ namespace Telvozo.MyFamilyTree
             // changes below never touch the source text.
             MemoryStream ms = new MemoryStream();
             PrintableTextRange.Save(ms, DataFormats.Xaml);
+            ms.Position = 0;
             FlowDocument story = new FlowDocument();
             TextRange trSource = new TextRange(story.ContentStart, story.ContentEnd);
             trSource.Load(ms, DataFormats.Xaml);
