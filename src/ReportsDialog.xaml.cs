@@ -170,9 +170,22 @@ namespace Telvozo.MyFamilyTree
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
             // The preview is rebuilt first so that the printed page matches the current report
-            // type and selection and not an earlier preview.
-            CreatePreview();
-            PrintReport();
+            // type and selection and not an earlier preview. Printing waits until it has loaded.
+            if (AllOptionsSet())
+            {
+                System.Windows.Navigation.LoadCompletedEventHandler handler = null;
+                handler = (s, args) =>
+                {
+                    this.ReportPreviewBrowser.LoadCompleted -= handler;
+                    PrintReport();
+                };
+                this.ReportPreviewBrowser.LoadCompleted += handler;
+                CreatePreview();
+            }
+            else
+            {
+                PrintReport();
+            }
         }
 
         /// <summary>
