@@ -74,7 +74,7 @@ namespace Telvozo.MyFamilyTree
         {
             // With a single photo nothing changes, so the photo is not reloaded and the fade does
             // not replay.
-            if (Photos.Count == 1)
+            if (Photos.Count <= 1)
             {
                 return;
             }
@@ -93,7 +93,7 @@ namespace Telvozo.MyFamilyTree
         // Next photo
         private void NextButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Photos.Count == 1)
+            if (Photos.Count <= 1)
             {
                 return;
             }
