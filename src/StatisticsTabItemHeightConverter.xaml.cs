@@ -17,29 +17,29 @@ namespace Telvozo.MyFamilyTree
         // At design time there is no running main window, so a fixed height is used.
         if (DesignerProperties.GetIsInDesignMode(new System.Windows.DependencyObject()))
         {
-          return 200;
+          return 200.0;
         }
         double actualHeight = (System.Windows.Application.Current as System.Windows.Application).MainWindow.ActualHeight;
         // Zero, infinite or NaN heights happen before the window is measured; each falls back to
         // 200.
         if (actualHeight == 0)
         {
-          return 200;
+          return 200.0;
         }
         if (double.IsInfinity(actualHeight))
         {
-          return 200;
+          return 200.0;
         }
         if (double.IsNaN(actualHeight))
         {
-          return 200;
+          return 200.0;
         }
         // Never below 50, so a 220-high window still gives 50 rather than 20.
         return Math.Max(50, actualHeight - 200);
       }
       catch
       {
-        return 200;
+        return 200.0;
       }
     }
   }
