@@ -428,10 +428,10 @@ namespace Telvozo.MyFamilyTree
             TextRange range = new TextRange(StoryRichTextBox.Document.ContentStart, StoryRichTextBox.Document.ContentEnd);
 
             // A new Story replaces the old one on each save, and the file name is built from the
-            // full name and id, for example "Ann Lee (12).xml".
+            // full name and id, for example "Ann Lee (12).xaml".
             this.Person.Story = new Story();
 
-            string indexFileName = new StringBuilder(this.Person.PrimaryName.FullName + @" (" + this.Person.Id + @")").Append(@".xml").ToString();
+            string indexFileName = new StringBuilder(this.Person.PrimaryName.FullName + @" (" + this.Person.Id + @")").Append(@".xaml").ToString();
             this.Person.Story.Save(range, indexFileName);
 
             // Raised on the person so views bound to the story document refresh after a save.
