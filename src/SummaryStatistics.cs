@@ -318,6 +318,11 @@ namespace Telvozo.MyFamilyTree
 					totalProgressPercentage = 1;
 				}
 
+				if (double.IsNaN(totalProgressPercentage))
+				{
+					totalProgressPercentage = 0;
+				}
+
 				if (LocalizationManager.CurrentUIFlowDirection == System.Windows.FlowDirection.RightToLeft)
 				{
 					return String.Format(CultureInfo.CurrentCulture, "{0}%", Math.Round(totalProgressPercentage*100, 1));
