@@ -54,6 +54,7 @@ namespace Telvozo.MyFamilyTree
                 // Drops path entries from the top until it reaches one on the visited stack.
                 path.TrimTo(visited.Contains);
                 path.Push(node);
+                visited.Push(node);
 
                 IEnumerable<T> unvisitedNeighbours =
                     from neighbour in getNeighbours(node)
