@@ -96,12 +96,11 @@ namespace Telvozo.MyFamilyTree
                     }
                     else
                     {
-                        // Strips ".<current minor>" from the downloaded text before parsing. For
-                        // example, with minor 5 the text "3.5" becomes "3". Any text that still
-                        // holds a dot after this makes the parse throw, and the outer catch leaves
-                        // the description as it was.
-                        int Major = Int32.Parse(AvailableVersion.Replace("." + version.Minor, string.Empty), CultureInfo.InvariantCulture);
-                        if (Major > Int32.Parse(versionNumber, CultureInfo.InvariantCulture))
+                        // Parses the downloaded text as a full version and compares it with the
+                        // running version. Text that is not a valid version makes the parse throw,
+                        // and the outer catch leaves the description as it was.
+                        Version Major = new Version(AvailableVersion);
+                        if (Major > new Version(versionNumber))
                         {
                             // you need an update
                             ProgramUpdateDescription = String.Format(CultureInfo.CurrentCulture, MyFamilyTreeLocalization.Properties.Resources.About_UpdateAvailable, AvailableVersion);
