@@ -34,9 +34,9 @@ namespace Telvozo.MyFamilyTree
             // kept at its 1-pixel minimum and the tooltip shows zeros.
             if (value == 0 || total == 0 || maximum == 0)
             {
-                // In this branch the left label is never set, so it keeps whatever text it had
-                // before.
+                // In this branch the left label is set too, so it never keeps text from before.
                 Total.Text = value.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                TextLeft.Text = label;
 
                 Bar.Height = 1;
 
