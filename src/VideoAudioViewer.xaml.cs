@@ -406,7 +406,7 @@ namespace Telvozo.MyFamilyTree
         {
             // Raises notifications so bindings re-read the list and count, then reloads the player
             // from the current selection.
-            OnPropertyChanged("PersonMode");
+            OnPropertyChanged("IsPersonMode");
             OnPropertyChanged("AudioVideo");
             OnPropertyChanged("HasAudioVideo");
             OnPropertyChanged("IsReadOnly");
