@@ -132,12 +132,14 @@ namespace Telvozo.MyFamilyTree
 			if (verb == "printto")
 			{
 				bool? result = printDialog.ShowDialog();
-				// If the dialog is cancelled, printto still runs, but with no printer argument.
+				// If the dialog is cancelled, nothing is printed.
 				if (result.GetValueOrDefault() && result.HasValue)
 				{
 					// The queue name is quoted because it may contain spaces.
 					info.Arguments = "\"" + printDialog.PrintQueue.FullName + "\"";
 				}
+				else
+					return;
 			}
 
 			info.Verb = verb;
