@@ -174,8 +174,8 @@ namespace Telvozo.MyFamilyTree
 
         private static XElement GetHeaderRow(string[] data, bool[] display)
         {
-            XElement ta = GetElement("th", "", false, new HTMLAttribute[0]);
-            XElement th = GetElement("td", "", false, new HTMLAttribute[0]);
+            XElement ta = GetElement("thead", "", false, new HTMLAttribute[0]);
+            XElement th = GetElement("tr", "", false, new HTMLAttribute[0]);
             int count = 0;
             for (int i = 0; i < data.Length; i++)
             {
