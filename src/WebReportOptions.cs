@@ -66,8 +66,11 @@ namespace Telvozo.MyFamilyTree
 						// null and this throws.
 						return this.SelectedPerson.PrimaryName.FirstLast;
 					case WebReportType.Family:
-						// Both Husband and Wife must be present, as their names are read without a
-						// null check.
+						// When only one spouse is recorded, that spouse's name alone is the focus.
+						if (this.SelectedFamily.Husband == null)
+							return this.SelectedFamily.Wife.PrimaryName.FirstLast;
+						if (this.SelectedFamily.Wife == null)
+							return this.SelectedFamily.Husband.PrimaryName.FirstLast;
 						return String.Format(Properties.Resources.WebReport_Family0And1, this.SelectedFamily.Husband.PrimaryName.FirstLast, this.SelectedFamily.Wife.PrimaryName.FirstLast);
 					default:
 						// Tree-wide reports take the title of the loaded family file instead of a
