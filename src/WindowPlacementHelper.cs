@@ -85,7 +85,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// Invariant culture keeps the numbers readable on any locale.
 			return string.Format(CultureInfo.InvariantCulture,
-				"{0};{1};{2};{3};{4};{5}",
+				"{0}|{1}|{2}|{3}|{4}|{5}",
 				this.Length,
 				this.Flags,
 				this.ShowCmd,
@@ -128,7 +128,7 @@ namespace Telvozo.MyFamilyTree
 				int width = (int)(monitor.WorkingArea.Width - left - left);
 				int height = (int)(monitor.WorkingArea.Height - top - top);
 
-				normalPosition = new RECT(left, top, width, height);
+				normalPosition = new RECT(left, top, left + width, top + height);
 			}
 
 			return new WINDOWPLACEMENT
