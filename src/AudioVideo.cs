@@ -215,6 +215,8 @@ namespace Telvozo.MyFamilyTree
                 return;
             }
 
+            LoadProperties(); // load previously saved tag if any
+
             Tags.Remove(person.Id);
 
             SaveProperties(); // save the tags, if any

@@ -232,6 +232,7 @@ namespace Telvozo.MyFamilyTree
             {
                 // The tag is removed and saved before the person's list changes, keeping the
                 // stored tags in step with the link.
+                LoadProperties();
                 Tags.Remove(person.Id);
                 SaveProperties();
                 person.Photos.Remove(this);
