@@ -51,7 +51,7 @@ namespace Telvozo.MyFamilyTree
 
             foreach (string c in files)
             {
-              if (File.Exists(c))
+              if (File.Exists(c) && !File.Exists(Path.Combine(newStoryLocation, Path.GetFileName(c))))
                 File.Copy(c, Path.Combine(newStoryLocation, Path.GetFileName(c)));
             }
           }
