@@ -155,6 +155,7 @@ namespace Telvozo.MyFamilyTree
             }
             else
             {
+                PersonEventEditorGrid.CommitEdit();
                 PersonEventEditorGrid.ItemsSource = null;
             }
         }
