@@ -328,9 +328,8 @@ namespace Telvozo.MyFamilyTree
                         result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}{1} {2}{3}", string.Concat(surNamePre, lastName, suffix).TrimEnd(' ', ','), !string.IsNullOrEmpty(lastName + surNamePre + suffix) && !string.IsNullOrEmpty(firstName + preFix) ? Localization.Resources.COMMA : string.Empty, preFix, firstName);
                         break;
                     case NameDisplayOption.LastFirst:
-                        // This branch uses the same format as FirstLast, so the LastFirst setting
-                        // does not reorder the extended name.
-                        result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}{1}{2} {3} {4}", preFix, firstName, surNamePre, lastName, suffix);
+                        // The surname part comes first, as in LastCommaFirst but with no comma.
+                        result = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} {1}{2}", string.Concat(surNamePre, lastName, suffix).TrimEnd(' ', ','), preFix, firstName);
                         break;
                 }
 
