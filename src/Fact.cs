@@ -465,8 +465,7 @@ namespace Telvozo.MyFamilyTree
 					return true;
 				if (!string.IsNullOrEmpty(ResponsibleAgency))
 					return true;
-				// FullAddress always returns null, so reaching this line dereferences null.
-				if (!string.IsNullOrEmpty(FullAddress.TextSummary))
+				if (!string.IsNullOrEmpty(Addresses.TextSummary))
 					return true;
 				if (!string.IsNullOrEmpty(Cause))
 					return true;
