@@ -170,11 +170,12 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("John /Smith/", line.Data);
 		}
 
-		// Date qualifiers, the end of a French month after AFT and day 31 of a Julian month.
+		// Date qualifiers, the end of a French month after AFT, day 31 of a Julian month and the
+		// calendar's first day.
 		[Fact]
 		public void ImportedDatesKeepQualifiersAndCalendarDays()
 		{
-			string[] dates = { "ABT 3 MAY 1900", "BEF 3 MAY 1900", "AFT 1900", "CAL 3 MAY 1900", "EST 3 MAY 1900", "INT 3 MAY 1900", "AFT @#DFRENCH R@ VEND 3", "@#DJULIAN@ 31 JAN 1700" };
+			string[] dates = { "ABT 3 MAY 1900", "BEF 3 MAY 1900", "AFT 1900", "CAL 3 MAY 1900", "EST 3 MAY 1900", "INT 3 MAY 1900", "AFT @#DFRENCH R@ VEND 3", "@#DJULIAN@ 31 JAN 1700", "@#DFRENCH R@ 1 VEND 1" };
 			DataCollection family = ImportText(new[] { "0 HEAD" }
 				.Concat(dates.SelectMany((date, index) => new[] { "0 @I" + index + "@ INDI", "1 NAME P" + index + " /Dates/", "1 EVEN", "2 DATE " + date }))
 				.Concat(new[] { "0 TRLR" }).ToArray());
@@ -185,6 +186,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(new DateTime(1900, 12, 31), date(2).StartDate);
 			Assert.Equal(FrenchDateHelper.FrenchToDateTime(3, 1, 30), date(6).StartDate);
 			Assert.Equal(new DateTime(1700, 1, 31, new System.Globalization.JulianCalendar()), date(7).StartDate);
+			Assert.Equal(new DateTime(1792, 9, 22), date(8).StartDate);
 		}
 
 		// A long value is cut into CONC parts at no space, and a blank line is kept as CONT.

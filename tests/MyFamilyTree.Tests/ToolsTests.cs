@@ -33,6 +33,16 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(2, GenerationSetHelper.GetDistance(olleSet, annaSet));
 			Assert.Equal(1, GenerationSetHelper.GetDistance(annaSet, fatherSet));
 			Assert.Equal(0, GenerationSetHelper.GetDistance(fatherSet, annaSet));
+
+			// The cousins' child reaches the grandfather through both parents and still walks on
+			// to his father.
+			var greatGrandfather = new Person("Nils", "Berg", Gender.Male);
+			var kim = new Person("Kim", "Lund", Gender.Male);
+			family.Add(greatGrandfather);
+			family.AddChild(greatGrandfather, grandfather, ParentChildModifier.Natural);
+			family.AddChild(anna, kim, ParentChildModifier.Natural);
+			family.AddChild(olle, kim, ParentChildModifier.Natural);
+			Assert.Equal(4, GenerationSetHelper.GetDistance(GenerationSetHelper.GetGenerationSetList(kim), GenerationSetHelper.GetGenerationSetList(greatGrandfather)));
 		}
 
 		// J45: the task filter picks tasks from the collection by their summary.
