@@ -68,20 +68,18 @@ namespace Telvozo.MyFamilyTree
             get
             {
                 string text = string.Empty;
-                int num = 1;
+                int number = 1;
                 // Throws if Addresses is null, as do HasItems and Current.
                 foreach (Address address in Addresses)
                 {
-                    bool flag = address != null && !string.IsNullOrWhiteSpace(address.TextSummary);
-                    if (flag)
+                    if (address != null && !string.IsNullOrWhiteSpace(address.TextSummary))
                     {
-                        bool flag2 = Addresses.Count == 1;
-                        if (flag2)
+                        if (Addresses.Count == 1)
                         {
                             return address.TextSummary;
                         }
-                        text += string.Format("Address {0}: {1}", num, address.TextSummary);
-                        num++;
+                        text += string.Format("Address {0}: {1}", number, address.TextSummary);
+                        number++;
                     }
                 }
                 return text;
@@ -95,9 +93,8 @@ namespace Telvozo.MyFamilyTree
             get
             {
                 // Index is not range-checked here, so a stale Index past the end throws.
-                bool flag = Addresses.Count > 0;
                 string result;
-                if (flag)
+                if (Addresses.Count > 0)
                 {
                     result = Addresses[Index].TextSummary;
                 }
@@ -115,16 +112,15 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         public void DeleteAddress(Address address)
         {
-            int num = this._addresses.IndexOf(address);
+            int index = this._addresses.IndexOf(address);
             this.Addresses.Remove(address);
-            bool flag = num == 0;
-            if (flag)
+            if (index == 0)
             {
                 this.Index = 0;
             }
             else
             {
-                this.Index = num - 1;
+                this.Index = index - 1;
             }
             // Current and TextSummary raise no change notice here.
             this.OnPropertyChanged("HasItems");
@@ -135,8 +131,7 @@ namespace Telvozo.MyFamilyTree
         /// </summary>
         public void AddAddress(Address address)
         {
-            bool flag = address != null;
-            if (flag)
+            if (address != null)
             {
                 this.Addresses.Add(address);
                 // IndexOf finds the first equal item, so adding a duplicate selects the earlier

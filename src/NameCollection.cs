@@ -27,8 +27,7 @@ namespace Telvozo.MyFamilyTree
             }
             set
             {
-                bool flag = this._names != value;
-                if (flag)
+                if (this._names != value)
                 {
                     this._names = value;
                     this.OnPropertyChanged("Names");

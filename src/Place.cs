@@ -24,8 +24,7 @@ namespace Telvozo.MyFamilyTree
             }
             set
             {
-                bool flag = this._description != value;
-                if (flag)
+                if (this._description != value)
                 {
                     this._description = value;
                     this.OnPropertyChanged("Description");
@@ -41,14 +40,12 @@ namespace Telvozo.MyFamilyTree
             }
             set
             {
-                bool flag = this._longitude != value;
-                if (flag)
+                if (this._longitude != value)
                 {
                     // A value with a degree sign is treated as degrees/minutes/seconds and
                     // converted; otherwise a trailing W becomes a minus sign and E a plus sign,
                     // e.g. "12.5W" gives "-12.5". Setting null throws here.
-                    bool flag2 = value.Contains("°");
-                    if (flag2)
+                    if (value.Contains("°"))
                     {
                         this._longitude = ParseDecimalCoordinates(value);
                     }
@@ -92,12 +89,10 @@ namespace Telvozo.MyFamilyTree
             }
             set
             {
-                bool flag = this._latitude != value;
-                if (flag)
+                if (this._latitude != value)
                 {
                     // Same rules as Longitude, with S negative and N positive.
-                    bool flag2 = value.Contains("°");
-                    if (flag2)
+                    if (value.Contains("°"))
                     {
                         this._latitude = ParseDecimalCoordinates(value);
                     }
@@ -156,16 +151,16 @@ namespace Telvozo.MyFamilyTree
             {
                 '°'
             });
-            string text2;
+            string degreesText;
             // Split always returns at least one element; a missing minute or second part leaves
             // its text empty and counts as zero.
             if (array.Length >= 1)
             {
-                text2 = array[0].Trim();
+                degreesText = array[0].Trim();
             }
             else
             {
-                text2 = string.Empty;
+                degreesText = string.Empty;
             }
             if (array.Length >= 2)
             {
@@ -178,10 +173,10 @@ namespace Telvozo.MyFamilyTree
             {
                 array = null;
             }
-            string text4 = string.Empty;
+            string minutesText = string.Empty;
             if (array != null && array.Length >= 1)
             {
-                text4 = array[0].Trim();
+                minutesText = array[0].Trim();
             }
             if (array != null && array.Length >= 2)
             {
@@ -194,41 +189,40 @@ namespace Telvozo.MyFamilyTree
             {
                 array = null;
             }
-            string text6 = string.Empty;
+            string secondsText = string.Empty;
             if (array != null && array.Length >= 1)
             {
-                text6 = array[0].Trim();
+                secondsText = array[0].Trim();
             }
-            string text8 = string.Empty;
+            string hemisphereText = string.Empty;
             if (array != null && array.Length >= 2)
             {
-                text8 = array[1].Trim();
+                hemisphereText = array[1].Trim();
             }
-            double num = 0.0;
+            double degrees = 0.0;
             // Parse failures are ignored and count as zero, using the current culture's number
             // format.
-            double.TryParse(text2, out num);
-            double num2 = 0.0;
-            double.TryParse(text4, out num2);
-            num2 /= 60.0;
-            double num3 = 0.0;
-            double.TryParse(text6, out num3);
-            num3 /= 3600.0;
+            double.TryParse(degreesText, out degrees);
+            double minutes = 0.0;
+            double.TryParse(minutesText, out minutes);
+            minutes /= 60.0;
+            double seconds = 0.0;
+            double.TryParse(secondsText, out seconds);
+            seconds /= 3600.0;
             // Only the minute/second fraction is rounded to four places; the whole degrees are
             // added unrounded.
-            num = Math.Abs(num) + Math.Round(num2 + num3, 4, MidpointRounding.AwayFromZero);
-            string text = text2.StartsWith("-", StringComparison.Ordinal) ? "-" : "+";
+            degrees = Math.Abs(degrees) + Math.Round(minutes + seconds, 4, MidpointRounding.AwayFromZero);
+            string sign = degreesText.StartsWith("-", StringComparison.Ordinal) ? "-" : "+";
             // A W or S after the seconds mark makes the value negative; a minus sign typed before
             // the degrees also makes it negative.
-            bool flag = text8.EndsWith("W", StringComparison.OrdinalIgnoreCase) || text8.EndsWith("S", StringComparison.OrdinalIgnoreCase);
-            if (flag)
+            if (hemisphereText.EndsWith("W", StringComparison.OrdinalIgnoreCase) || hemisphereText.EndsWith("S", StringComparison.OrdinalIgnoreCase))
             {
-                text = "-";
+                sign = "-";
             }
             return string.Format(CultureInfo.CurrentCulture, "{0}{1}", new object[]
             {
-                text,
-                num
+                sign,
+                degrees
             });
         }
     }
