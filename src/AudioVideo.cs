@@ -225,7 +225,7 @@ namespace Telvozo.MyFamilyTree
 
             person.OnPropertyChanged("AudioVideo");
 
-            // Unlinking media also clears the person's primary image.
+            // Assigning PrimaryImage only raises its change events; the image comes from the photos.
             person.PrimaryImage = string.Empty;
 
             person.OnPropertyChanged("HasAudioVideo");

@@ -14,9 +14,9 @@ namespace Telvozo.MyFamilyTree
 
 		private void CalculateChildrenPerFamily()
 		{
-			// The second argument selects this size and every larger one, so num1 counts couples
+			// The second argument selects this size and every larger one, so num1 counts people
 			// with at least one child. It is the shared denominator for all eight bars below.
-			// Couples with no children never enter the chart.
+			// People with no children never enter the chart.
 			double num1 = ChildrenStatistics.GetChildrenCount(1, true);
 
 			#region Calculate children per couple

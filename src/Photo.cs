@@ -237,8 +237,8 @@ namespace Telvozo.MyFamilyTree
                 SaveProperties();
                 person.Photos.Remove(this);
                 person.OnPropertyChanged("Photos");
-                // The primary image is cleared on every unlink, even when a different picture was
-                // primary.
+                // Assigning PrimaryImage only raises its change events, so views read the primary
+                // image again from the remaining photos.
                 person.PrimaryImage = string.Empty;
                 person.OnPropertyChanged("Tags");
                 OnPropertyChanged("Tags");
