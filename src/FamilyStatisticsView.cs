@@ -14,26 +14,26 @@ namespace Telvozo.MyFamilyTree
 
 		private void CalculateChildrenPerFamily()
 		{
-			// The second argument selects this size and every larger one, so num1 counts people
+			// The second argument selects this size and every larger one, so parentCount counts people
 			// with at least one child. It is the shared denominator for all eight bars below.
 			// People with no children never enter the chart.
-			double num1 = ChildrenStatistics.GetChildrenCount(1, true);
+			double parentCount = ChildrenStatistics.GetChildrenCount(1, true);
 
 			#region Calculate children per couple
 
-			Children1.UpdateBar(ChildrenStatistics.GetChildrenCount(1, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children2.UpdateBar(ChildrenStatistics.GetChildrenCount(2, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children3.UpdateBar(ChildrenStatistics.GetChildrenCount(3, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children4.UpdateBar(ChildrenStatistics.GetChildrenCount(4, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children5.UpdateBar(ChildrenStatistics.GetChildrenCount(5, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children6.UpdateBar(ChildrenStatistics.GetChildrenCount(6, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
-			Children7.UpdateBar(ChildrenStatistics.GetChildrenCount(7, false), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children1.UpdateBar(ChildrenStatistics.GetChildrenCount(1, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children2.UpdateBar(ChildrenStatistics.GetChildrenCount(2, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children3.UpdateBar(ChildrenStatistics.GetChildrenCount(3, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children4.UpdateBar(ChildrenStatistics.GetChildrenCount(4, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children5.UpdateBar(ChildrenStatistics.GetChildrenCount(5, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children6.UpdateBar(ChildrenStatistics.GetChildrenCount(6, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children7.UpdateBar(ChildrenStatistics.GetChildrenCount(7, false), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
 			// Only this last bar passes true, so couples with eight or more children all fall into
 			// it. If it passed false, couples with nine or more would appear in no bar.
-			Children8Plus.UpdateBar(ChildrenStatistics.GetChildrenCount(8, true), num1, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
+			Children8Plus.UpdateBar(ChildrenStatistics.GetChildrenCount(8, true), parentCount, 1, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_XCouplesWith, ChildrenAverage.Margin.Left);
 
 			//average
-			ChildrenAverage.Text = GetAverage(num1, Data.Instance.People.Aggregate(0d, (age, p) => age + p.Children.Count()));
+			ChildrenAverage.Text = GetAverage(parentCount, Data.Instance.People.Aggregate(0d, (children, p) => children + p.Children.Count()));
 
 			#endregion
 
