@@ -72,7 +72,7 @@ namespace Telvozo.MyFamilyTree
 		{
 			// Every flag is reset so a previous relation's filters never carry over. With no
 			// selection, all stay off.
-			_filter.FilterGender = false;
+			_filter.AnyGender = false;
 			_filter.FilterParents = false;
 			_filter.FilterChildren = false;
 			_filter.FilterSiblings = false;
@@ -107,7 +107,7 @@ namespace Telvozo.MyFamilyTree
 						_filter.FilterChildren = true;
 						break;
 					case ExistingFamilyMemberComboBoxValue.Spouse:
-						_filter.FilterGender = true;
+						_filter.AnyGender = true;
 						_filter.FilterSpouses = true;
 						break;
 				}

@@ -109,7 +109,7 @@ namespace Telvozo.MyFamilyTree
         Func<Person, IEnumerable<Person>> getChildren = item => item.NaturalChildren;
 
         private Gender gender;
-        private bool filterGender;
+        private bool anyGender;
         private bool filterParents;
         private bool filterChildren;
         private bool filterSiblings;
@@ -126,15 +126,15 @@ namespace Telvozo.MyFamilyTree
             }
         }
 
-        public bool FilterGender
+        public bool AnyGender
         {
     	    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return filterGender;
+                return anyGender;
             }
     	    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
-                filterGender = value;
+                anyGender = value;
             }
         }
 
@@ -225,9 +225,9 @@ namespace Telvozo.MyFamilyTree
                     return false;
             }
 
-            // When FilterGender is true, gender is not checked at all and only the name is
+            // When AnyGender is true, gender is not checked at all and only the name is
             // matched.
-            if (FilterGender)
+            if (AnyGender)
                 return Matches(person.PrimaryName.FullName);
 
             // With no filter text, any person of the chosen Gender passes.
