@@ -50,7 +50,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			}
 		}
 
-		// J3, J5, J8: the package Save writes with a password opens with it, and another is refused.
+		// The package Save writes with a password opens with it, and another is refused.
 		[Fact]
 		public void PackageWithPasswordOpensWithItAndRefusesAnother()
 		{
@@ -72,7 +72,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("photo", File.ReadAllText(Path.Combine(right, "Photos", "a b.jpg")));
 		}
 
-		// J7, J8: Save writes the data file that Merge reads from the package.
+		// Save writes the data file that Merge reads from the package.
 		[Fact]
 		public void SavedPackageHoldsTheDataFileMergeReads()
 		{
@@ -86,7 +86,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(File.Exists(Path.Combine(extracted, DataCollection.OpcContentFileNameV3)));
 		}
 
-		// J6, J8: the plain data file an import leaves is not packed into the next save.
+		// The plain data file an import leaves is not packed into the next save.
 		[Fact]
 		public void SaveAfterImportPacksNoImportDataFile()
 		{
@@ -100,7 +100,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.False(File.Exists(Path.Combine(extracted, "MyFamilyTree.xml")));
 		}
 
-		// J9: Save As with a subset leaves the open family whole.
+		// Save As with a subset leaves the open family whole.
 		[Fact]
 		public void SaveAsCurrentPersonLeavesTheOpenFamilyWhole()
 		{
@@ -119,7 +119,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Same(ann, family.PeopleCollection.Current);
 		}
 
-		// J10: protection is removed only with the password that set it.
+		// Protection is removed only with the password that set it.
 		[Fact]
 		public void ProtectionIsRemovedOnlyWithItsPassword()
 		{
@@ -135,7 +135,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.False(family.IsProtected);
 		}
 
-		// J4: the recent files list the family files Save writes.
+		// The recent files list the family files Save writes.
 		[Fact]
 		public void RecentFilesListTheFileSaveWrites()
 		{
@@ -147,7 +147,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(file, RecentFilesManager.Instance.RecentFiles[0]);
 		}
 
-		// J5, J9-J11, J15: the dialogs close through ShowDiagramView; the views bind to CurrentView.
+		// The dialogs close through ShowDiagramView; the views bind to CurrentView.
 		[Fact]
 		public void ShowDiagramViewTellsTheViewsOfTheChart()
 		{

@@ -48,7 +48,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			return person.Facts.First(fact => fact.Tag == "EVEN");
 		}
 
-		// J6: header, individual and source records reach the family the loader opens.
+		// Header, individual and source records reach the family the loader opens.
 		[Fact]
 		public void ImportReadsHeaderPeopleAndSources()
 		{
@@ -106,7 +106,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(new[] { "John", "Mary" }, import.Result.PeopleCollection.Select(person => person.PrimaryName.Names).OrderBy(name => name));
 		}
 
-		// J11: the export writes a GEDCOM file with header, individual, submitter and trailer
+		// The export writes a GEDCOM file with header, individual, submitter and trailer
 		// records; a new family's author, named in the properties view, has no address yet.
 		[Fact]
 		public void ExportWritesHeaderIndividualAndTrailer()
@@ -123,7 +123,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("0 TRLR", lines.Last());
 		}
 
-		// J6 + J11: names, a dated event and its address come back from an exported file.
+		// Names, a dated event and its address come back from an exported file.
 		// Gender, family links and most facts pass through hidden tags and do not come back.
 		[Fact]
 		public void ExportedFamilyImportsBack()

@@ -159,7 +159,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.False(person.IsReadOnlyAndDeceased);
 		}
 
-		// J7: the merge view compares two people's genetics through this summary; each part keeps its label.
+		// The merge view compares two people's genetics through this summary; each part keeps its label.
 		[Fact]
 		public void GeneticsSummaryPairsEachLabelWithItsValue()
 		{
@@ -168,7 +168,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.EndsWith("Haplogroup (mtDNA): Unknown; Note: Twin", biology.TextSummary);
 		}
 
-		// J39: an attachment added for a person is copied into the family's Attachments folder,
+		// An attachment added for a person is copied into the family's Attachments folder,
 		// linked with a saved tag, and named by the family in the form the viewer and the save
 		// check before deleting a file.
 		[Fact]

@@ -23,7 +23,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			return person;
 		}
 
-		// J20: the places map holds a mark for each place with coordinates; people's paths need
+		// The places map holds a mark for each place with coordinates; people's paths need
 		// two dated places.
 		[Fact]
 		public void KmlExportWritesPlacesAndMovements()
@@ -53,7 +53,8 @@ namespace Telvozo.MyFamilyTree.Tests
 			wife.Relationships.Add(new SpouseRelationship(husband, SpouseModifier.Current) { Marriage = relationship.Marriage });
 		}
 
-		// J24 and J17 share the one family of Data.Instance, so they run as one test.
+		// The marriage statistics and the family report share the one family of Data.Instance, so
+		// they run as one test.
 		[Fact]
 		public void StatisticsCountAMarriageOnceAndAFamilyReportNamesTheCouple()
 		{
@@ -66,13 +67,13 @@ namespace Telvozo.MyFamilyTree.Tests
 			Married(people, husband, wife, 1950);
 			people.Add(new Person("Erik", "Berg", Gender.Male));
 
-			// J24: a couple is one marriage, in its decade, whichever partner lists it.
+			// A couple is one marriage, in its decade, whichever partner lists it.
 			Assert.Equal(1, MarriageStatistics.MarriagesCount);
 			NameCount decade = Assert.Single(MarriageStatistics.MarriagesByDecadeCount);
 			Assert.Equal(1, decade.Count);
 			Assert.Single(MarriageStatistics.MostMarriedMale);
 
-			// J17: the family report is written with both partners and its gender icons.
+			// The family report is written with both partners and its gender icons.
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			string file = Path.Combine(folder, "family.html");
@@ -102,7 +103,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(1, bloodGroup.Count);
 		}
 
-		// J18: the source report names each source's repository by its title.
+		// The source report names each source's repository by its title.
 		[Fact]
 		public void SourceReportNamesTheRepository()
 		{
@@ -117,7 +118,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Contains("<td>County Archive</td>", File.ReadAllText(file));
 		}
 
-		// J17: the people list sorted by birth place follows the places its column shows.
+		// The people list sorted by birth place follows the places its column shows.
 		[Fact]
 		public void PeopleReportSortedByBirthPlaceFollowsTheShownPlaces()
 		{
@@ -140,7 +141,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.True(html.IndexOf("Bath") < html.IndexOf("Leeds") && html.IndexOf("Leeds") < html.IndexOf("York"));
 		}
 
-		// J17: the preview page, which Print goes through too, is written in the XHTML namespace.
+		// The preview page, which Print goes through too, is written in the XHTML namespace.
 		[Fact]
 		public void PreviewPageIsWrittenInTheXhtmlNamespace()
 		{
@@ -153,7 +154,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.NotEmpty(XDocument.Load(file).Root.Elements(xhtml + "body"));
 		}
 
-		// J24: every star sign a birth date gives has the icon the star-sign bars load
+		// Every star sign a birth date gives has the icon the star-sign bars load
 		// (Images/Logos/images/sign-<name>.png).
 		[Fact]
 		public void EveryStarSignHasItsIcon()
@@ -169,7 +170,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			}
 		}
 
-		// J26: the shipped events file reads in the form OnThisDayManager reads it.
+		// The shipped events file reads in the form OnThisDayManager reads it.
 		[Fact]
 		public void OnThisDayFileReadsAsEvents()
 		{
@@ -184,7 +185,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			}
 		}
 
-		// J50: a check made within the last days is not repeated; an old one goes on to the
+		// A check made within the last days is not repeated; an old one goes on to the
 		// network, which fails here and leaves no description.
 		[Fact]
 		public void UpdateCheckWaitsFourDaysAfterTheLastOne()

@@ -9,7 +9,7 @@ namespace Telvozo.MyFamilyTree.Tests
 {
 	public class ToolsTests
 	{
-		// J43: cousins share grandparents two generations up on both sides; a parent is one up.
+		// Cousins share grandparents two generations up on both sides; a parent is one up.
 		[Fact]
 		public void RelationshipCalculatorFindsCousinsAndParent()
 		{
@@ -45,7 +45,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(4, GenerationSetHelper.GetDistance(GenerationSetHelper.GetGenerationSetList(kim), GenerationSetHelper.GetGenerationSetList(greatGrandfather)));
 		}
 
-		// J45: the task filter picks tasks from the collection by their summary.
+		// The task filter picks tasks from the collection by their summary.
 		[Fact]
 		public void TaskFilterPicksTasksBySummary()
 		{
@@ -61,7 +61,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Same(archive, tasks.Find(archive.Id));
 		}
 
-		// J28: an age range keeps only the people whose age lies in it.
+		// An age range keeps only the people whose age lies in it.
 		[Fact]
 		public void FamilyFilterKeepsPeopleInTheAgeRange()
 		{
@@ -77,7 +77,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.False(filter.FilterCallback(old));
 		}
 
-		// J33: for a living current person only living facts pass, matched on their place.
+		// For a living current person only living facts pass, matched on their place.
 		[Fact]
 		public void FactFilterShowsOnlyLivingFactsOfALivingPerson()
 		{
@@ -100,7 +100,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			}
 		}
 
-		// J42: the name filter matches similar spellings only when the setting asks for it.
+		// The name filter matches similar spellings only when the setting asks for it.
 		[Fact]
 		public void NameFilterMatchesSimilarSpellingsOnlyWhenAsked()
 		{
@@ -122,7 +122,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			}
 		}
 
-		// J49: only web and ftp addresses are opened.
+		// Only web and ftp addresses are opened.
 		[Fact]
 		public void OnlyWebAndFtpLinksAreValid()
 		{
@@ -131,7 +131,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.False(InternetHelper.IsValidLink("file:///etc/passwd"));
 		}
 
-		// J3: an old-format family file is read into people and relationships.
+		// An old-format family file is read into people and relationships.
 		[Fact]
 		public void OldFormatFileImportsPeopleAndRelationships()
 		{
@@ -157,7 +157,7 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(new DateTime(1990, 1, 2), anna.Death.FactDate.StartDate);
 			Assert.Equal("Carl", anna.NaturalParents.Single().PrimaryName.FirstName);
 		}
-			// J36: the photo filters draw the picture through their colour matrix.
+			// The photo filters draw the picture through their colour matrix.
 		[Fact]
 		public void GreyscaleAndNegativeFiltersChangeThePixels()
 		{
