@@ -107,7 +107,7 @@ namespace Telvozo.MyFamilyTree
 
          totalDays += day - 1;
 
-         return first.AddDays((double)totalDays);
+         return first.AddDays(totalDays);
       }
    }
 }

@@ -180,7 +180,7 @@ namespace Telvozo.MyFamilyTree
 						continue;
 
 					// Leading spaces, brackets, § and † are stripped from the description.
-					list.Add(new OnThisDayEvent() { Date = new DateTime(eventYear, date.Month, date.Day), Description = last.ToString().Substring(start).Trim().TrimStart(leadingChars).Trim() });
+					list.Add(new OnThisDayEvent() { Date = new DateTime(eventYear, date.Month, date.Day), Description = last.Substring(start).Trim().TrimStart(leadingChars).Trim() });
 				}
 
 				date = date.AddDays(1);
