@@ -89,7 +89,7 @@ namespace Telvozo.MyFamilyTree
       return fact;
     }
 
-    // The string tests and joins that GedcomImport.5.cs calls by these names.
+    // The string tests and joins that GedcomImport.NamesAndCitations.cs calls by these names.
     private static bool eau(string text) => string.IsNullOrEmpty(text);
 
     private static object eav(object first, object second, object third) => string.Concat(first, second, third);
