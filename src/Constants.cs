@@ -9,7 +9,7 @@ namespace Telvozo.MyFamilyTree
     {
         /// <summary>
         /// Appended to a report's folder to give the path its images are saved under; the icon
-        /// names are appended to it directly (WebReport.2.cs), so it ends with a separator.
+        /// names are appended to it directly (WebReport.CreateReport.cs), so it ends with a separator.
         /// </summary>
         public static readonly string ImagePath = Path.DirectorySeparatorChar.ToString();
     }
