@@ -218,7 +218,7 @@ namespace Telvozo.MyFamilyTree
         }
 
 #if FAMILYSTATISTICS_SECOND_COPY
-        // A second copy of the tab loaders; the built copy is FamilyStatisticsView.2.xaml.cs.
+        // A second copy of the tab loaders; the built copy is FamilyStatisticsView.Loaders.xaml.cs.
         private void CalculateEarliestBirth()
         {
             Person possible1 = BirthStatistics.MostEarlyMalePerson;
