@@ -14,9 +14,9 @@ namespace Telvozo.MyFamilyTree
 
 		private void CalculateChildrenPerFamily()
 		{
-			// The second argument selects this size and every larger one, so parentCount counts people
-			// with at least one child. It is the shared denominator for all eight bars below.
-			// People with no children never enter the chart.
+			// The second argument selects this size and every larger one, so parentCount counts
+			// people with at least one child. It is the shared denominator for all eight bars
+			// below. People with no children never enter the chart.
 			double parentCount = ChildrenStatistics.GetChildrenCount(1, true);
 
 			#region Calculate children per couple
