@@ -122,8 +122,8 @@ namespace Telvozo.MyFamilyTree
         case "SHEVAT":
         case "SHEV":
           return 5;
-        // Three Adar labels map to distinct values: "ADAR1" gives 6, "ADAR2" gives 7 and plain
-        // "ADAR" gives 8.
+        // The numbers follow LongHebrewMonthNames, as HebrewCalendar numbers a leap year's
+        // months: plain "ADAR" and "ADAR1" give 6, "ADAR2" gives 7 and Nisan 8.
         case "ADAR1":
         case "ADA1":
           return 6;
@@ -132,21 +132,21 @@ namespace Telvozo.MyFamilyTree
           return 7;
         case "ADAR":
         case "ADA":
-          return 8;
+          return 6;
         case "NISAN":
         case "NIS":
-          return 9;
+          return 8;
         case "IYAR":
         case "IYA":
-          return 10;
+          return 9;
         case "SIVAN":
         case "SIV":
-          return 11;
+          return 10;
         case "TAMMUZ":
         case "TAM":
-          return 12;
-        // Both "AV" and "ELLUL" return 13, so the result alone cannot tell these two names apart.
+          return 11;
         case "AV":
+          return 12;
         case "ELLUL":
           return 13;
       }

@@ -848,7 +848,7 @@ namespace Telvozo.MyFamilyTree
 		}
 
 		/// <summary>
-		/// Parses a time string (HH:mm:ss).
+		/// Parses a time string (HH:mm, HH:mm:ss or HH:mm:ss.fs).
 		/// </summary>
 		/// <param name="timeString">The time string.</param>
 		/// <returns>The parsed time.</returns>
@@ -861,14 +861,14 @@ namespace Telvozo.MyFamilyTree
 				return new TimeSpan();
 			}
 
-			// Milliseconds are dropped only when they are exactly ".000". Exactly three ':' parts
-			// (hours, minutes, seconds) are expected.
+			// Hours and minutes are required; seconds, with or without a fraction, may follow
+			// (hh:mm[:ss[.fs]]).
 			var parts = timeString.Replace(".000", string.Empty).Split(':');
 			var hours = int.Parse(parts[0], CultureInfo.InvariantCulture);
 			var minutes = int.Parse(parts[1], CultureInfo.InvariantCulture);
-			var seconds = int.Parse(parts[2], CultureInfo.InvariantCulture);
+			var seconds = parts.Length > 2 ? double.Parse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture) : 0d;
 
-			return new TimeSpan(hours, minutes, seconds);
+			return new TimeSpan(hours, minutes, 0).Add(TimeSpan.FromSeconds(seconds));
 		}
 
 		#region Methods related to writing Gedcom Dates (ConvertCustomDateToGedcomDate/Time)

@@ -170,12 +170,12 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("John /Smith/", line.Data);
 		}
 
-		// Date qualifiers, the end of a French month after AFT, day 31 of a Julian month and the
-		// calendar's first day.
+		// Date qualifiers, the end of a French month after AFT, day 31 of a Julian month, the
+		// calendar's first day and a Hebrew month after Tammuz.
 		[Fact]
 		public void ImportedDatesKeepQualifiersAndCalendarDays()
 		{
-			string[] dates = { "ABT 3 MAY 1900", "BEF 3 MAY 1900", "AFT 1900", "CAL 3 MAY 1900", "EST 3 MAY 1900", "INT 3 MAY 1900", "AFT @#DFRENCH R@ VEND 3", "@#DJULIAN@ 31 JAN 1700", "@#DFRENCH R@ 1 VEND 1" };
+			string[] dates = { "ABT 3 MAY 1900", "BEF 3 MAY 1900", "AFT 1900", "CAL 3 MAY 1900", "EST 3 MAY 1900", "INT 3 MAY 1900", "AFT @#DFRENCH R@ VEND 3", "@#DJULIAN@ 31 JAN 1700", "@#DFRENCH R@ 1 VEND 1", "@#DHEBREW@ 1 AV 5779" };
 			DataCollection family = ImportText(new[] { "0 HEAD" }
 				.Concat(dates.SelectMany((date, index) => new[] { "0 @I" + index + "@ INDI", "1 NAME P" + index + " /Dates/", "1 EVEN", "2 DATE " + date }))
 				.Concat(new[] { "0 TRLR" }).ToArray());
@@ -187,6 +187,19 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal(FrenchDateHelper.FrenchToDateTime(3, 1, 30), date(6).StartDate);
 			Assert.Equal(new DateTime(1700, 1, 31, new System.Globalization.JulianCalendar()), date(7).StartDate);
 			Assert.Equal(new DateTime(1792, 9, 22), date(8).StartDate);
+			Assert.Equal(new DateTime(2019, 8, 2), date(9).StartDate);
+		}
+
+		// A time may leave out the seconds or give them with a fraction.
+		[Fact]
+		public void ImportedTimesMayLeaveOutSecondsOrCarryAFraction()
+		{
+			DataCollection family = ImportText("0 HEAD", "0 @I1@ INDI", "1 NAME Ann /Times/", "1 EVEN", "2 DATE 3 MAY 1900", "2 TIME 10:20",
+				"0 @I2@ INDI", "1 NAME Bob /Times/", "1 EVEN", "2 DATE 3 MAY 1900", "2 TIME 10:20:30.5", "0 TRLR");
+			Func<string, DateTime?> time = name => Even(family.PeopleCollection.Single(p => p.PrimaryName.Names == name)).FactDate.StartDate;
+
+			Assert.Equal(new DateTime(1900, 5, 3, 10, 20, 0), time("Ann"));
+			Assert.Equal(new DateTime(1900, 5, 3, 10, 20, 30, 500), time("Bob"));
 		}
 
 		// A long value is cut into CONC parts at no space, and a blank line is kept as CONT.
