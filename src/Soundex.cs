@@ -64,7 +64,9 @@ namespace Telvozo.MyFamilyTree {
 
             soundexText = new StringBuilder();
 
-            previousCode = string.Empty;
+            // The first letter's digit is not written, but a letter of its group right after it
+            // is collapsed into it, e.g. "Pfister" gives P236.
+            previousCode = _SoundExTable.FirstOrDefault(keyValuePair => keyValuePair.Key.Contains(text[0])).Value;
 
             // At least the first character.
             soundexText.Append(text[0]);

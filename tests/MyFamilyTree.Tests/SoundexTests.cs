@@ -17,6 +17,12 @@ namespace Telvozo.MyFamilyTree.Tests
 		}
 
 		[Fact]
+		public void LetterAfterTheFirstInItsGroupCollapsesIntoIt()
+		{
+			Assert.Equal("P236", Soundex.GenerateSoundex("Pfister"));
+		}
+
+		[Fact]
 		public void CodeIsCutAtThreeDigitsAndPaddedWithZeros()
 		{
 			Assert.Equal("R163", Soundex.GenerateSoundex("robertson"));
