@@ -90,8 +90,9 @@ namespace Telvozo.MyFamilyTree
             foreach (string story in Directory.GetFiles(storiesFolder))
             {
                 // Compared against the full paths from Directory.GetFiles, so any story not in the
-                // kept list is deleted.
-                if (storiesFileList.Contains(story))
+                // kept list is deleted; the annotations the story viewer keeps beside a kept story
+                // (same name, .xml) stay with it.
+                if (storiesFileList.Contains(story) || storiesFileList.Any(kept => Path.ChangeExtension(kept, ".xml") == story))
                     continue;
                 FoldersManager.TryDeleteFile(story);
             }

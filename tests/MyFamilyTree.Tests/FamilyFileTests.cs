@@ -72,11 +72,17 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("photo", File.ReadAllText(Path.Combine(right, "Photos", "a b.jpg")));
 		}
 
-		// Save writes the data file that Merge reads from the package.
+		// Save writes the data file that Merge reads from the package, and keeps a story with the
+		// annotations the story viewer writes beside it.
 		[Fact]
 		public void SavedPackageHoldsTheDataFileMergeReads()
 		{
-			DataCollection family = NewFamily(new Person("Ann", "Smith"));
+			Person ann = new Person("Ann", "Smith");
+			ann.Story = new Story { RelativePath = "ann.txt" };
+			Directory.CreateDirectory(Path.GetDirectoryName(ann.Story.AbsolutePath));
+			File.WriteAllText(ann.Story.AbsolutePath, "Her story");
+			File.WriteAllText(Path.ChangeExtension(ann.Story.AbsolutePath, ".xml"), "<notes />");
+			DataCollection family = NewFamily(ann);
 			string file = Path.Combine(NewFolder(), "tree." + AllConstants.ZipFileExtension);
 
 			SaveAndWait(family, () => family.Save(file, false));
@@ -84,6 +90,8 @@ namespace Telvozo.MyFamilyTree.Tests
 			string extracted = NewFolder();
 			OPCUtility.ExtractPackage(file, extracted);
 			Assert.True(File.Exists(Path.Combine(extracted, DataCollection.OpcContentFileNameV3)));
+			Assert.True(File.Exists(Path.Combine(extracted, Story.StoriesFolderName, "ann.txt")));
+			Assert.True(File.Exists(Path.Combine(extracted, Story.StoriesFolderName, "ann.xml")));
 		}
 
 		// The plain data file an import leaves is not packed into the next save.
