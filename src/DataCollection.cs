@@ -212,8 +212,9 @@ namespace Telvozo.MyFamilyTree
                 MergeFiles(tempFolder, AudioVideoCollection.AudioVideoFolder);
                 MergeFiles(tempFolder, AttachmentCollection.AttachmentFolder);
 
-                // Restore selection.
-                this.FamilyProperties.CurrentPersonId = currentPerson.Id;
+                // Restore selection; a family that had none takes its first person.
+                currentPerson = currentPerson ?? this.PeopleCollection.FirstOrDefault();
+                this.FamilyProperties.CurrentPersonId = currentPerson?.Id;
                 this.PeopleCollection.Current = currentPerson;
 
                 // Delete temp folder.
@@ -346,7 +347,7 @@ namespace Telvozo.MyFamilyTree
             {
                 foreach (Relationship relationship in duplicate.NewPerson.Relationships)
                 {
-                    foreach (Relationship dup in relationship.RelationTo.Relationships.Where(r => r.RelationTo == duplicate.NewPerson))
+                    foreach (Relationship dup in relationship.RelationTo.Relationships.Where(r => r.RelationTo == duplicate.NewPerson).ToList())
                     {
                         relationship.RelationTo.Relationships.Remove(dup);
                     }
