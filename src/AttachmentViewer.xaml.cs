@@ -80,9 +80,9 @@ namespace Telvozo.MyFamilyTree
         {
             get
             {
-                // Read-only only applies in Person mode with a current person; family mode is
-                // never read-only here.
-                return (Data.Instance.People.Current != null && Mode == AttachmentView.Person && Data.Instance.People.Current.IsReadOnly);
+                // Read-only only applies in Person mode, when no person is current or that person
+                // is read-only; family mode is never read-only here.
+                return (Mode == AttachmentView.Person && (Data.Instance.People.Current == null || Data.Instance.People.Current.IsReadOnly));
             }
         }
 

@@ -97,9 +97,9 @@ namespace Telvozo.MyFamilyTree
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Only person mode can be read-only, and only when a current person is set; the
-                // family view is never read-only here.
-                return Data.Instance.People.Current != null && (Mode == PhotoView.Person && Data.Instance.People.Current.IsReadOnly);
+                // Only person mode can be read-only: with no current person or a read-only one;
+                // the family view is never read-only here.
+                return Mode == PhotoView.Person && (Data.Instance.People.Current == null || Data.Instance.People.Current.IsReadOnly);
             }
         }
 

@@ -106,9 +106,9 @@ namespace Telvozo.MyFamilyTree
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Read-only only when a current person exists, the view is in Person mode and that
-                // person is read-only.
-                return (Data.Instance.People.Current != null) && ((Mode == AudioVideoView.Person) && Data.Instance.People.Current.IsReadOnly);
+                // Read-only only in Person mode, when no person is current or that person is
+                // read-only.
+                return (Mode == AudioVideoView.Person) && (Data.Instance.People.Current == null || Data.Instance.People.Current.IsReadOnly);
             }
         }
 
