@@ -109,8 +109,8 @@ namespace Telvozo.MyFamilyTree
 
 			// Männer
 			m1020 = GetAgeWhenMarried(Gender.Male, 10d, 20d);
-			// The ranges share their edges. For example, a first marriage at exactly 20 counts in
-			// both the 10–20 and the 20–30 bar.
+			// Each range takes its lower edge only, so a first marriage at exactly 20 counts in
+			// the 20–30 bar.
 			m2030 = GetAgeWhenMarried(Gender.Male, 20d, 30d);
 			m3040 = GetAgeWhenMarried(Gender.Male, 30d, 40d);
 			m4050 = GetAgeWhenMarried(Gender.Male, 40d, 50d);
@@ -121,8 +121,8 @@ namespace Telvozo.MyFamilyTree
 			MarriagesAM3.UpdateBar(m3040, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_30_40Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
 			MarriagesAM4.UpdateBar(m4050, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_40_50Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
 			MarriagesAM5.UpdateBar(m5060, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_50_60Years, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
-			// m61PLUS uses >= 60 while the 50–60 range includes 60. A man who married at 60
-			// therefore appears in both of the last two bars.
+			// m61PLUS uses >= 60 and the 50–60 range stops below 60, so a man who married at 60
+			// appears in the last bar only.
 			MarriagesAM6Plus.UpdateBar(m61PLUS, mcount, 0.5, Telvozo.MyFamilyTreeLocalization.Properties.Resources.Statistics_Marriage_60PlusYears, Brushes.SteelBlue, MarriagesAMAverage.Margin.Left);
 
 			MarriagesAFAverage.Text = GetAverage(fcount, sf);
@@ -143,18 +143,18 @@ namespace Telvozo.MyFamilyTree
 		}
 
 		/// <summary>
-		/// Returns how many people of the given gender first married at an age from min to max,
-		/// with both bounds inclusive. People without an age are skipped.
+		/// Returns how many people of the given gender first married at an age from min up to,
+		/// but not including, max. People without an age are skipped.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static double GetAgeWhenMarried(Gender gender, double min, double max)
 		{
 			// The age is compared against double bounds. With min 10 and max 20, the ages 10
-			// through 20 all match.
+			// through 19 match.
 			return Data.Instance.People.Where(r => { return r.Biology.Gender == gender; })
 				.Where(r => { return r.AgeAtFirstMarriage.HasValue; })
 				.Where(r => { return r.AgeAtFirstMarriage.Value >= min; })
-				.Where(r => { return r.AgeAtFirstMarriage.Value <= max; })
+				.Where(r => { return r.AgeAtFirstMarriage.Value < max; })
 				.Count();
 		}
 		#endregion
