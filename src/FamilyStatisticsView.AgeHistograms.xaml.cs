@@ -46,11 +46,12 @@ namespace Telvozo.MyFamilyTree
 
             // InvariantCulture keeps the name the same in every locale, because
             // HistogramPanel_IsVisibleChanged matches it exactly against an item Key. Only {0} and
-            // {1} are in the pattern, so p1 and p2 get the same name.
-            var p1 = new StackPanel { Name = string.Format(CultureInfo.InvariantCulture, "Histogram_{0}_{1}", min, max, 0) };
+            // {1} are in the pattern, so p1 and p2 get the same name. The limits are written as
+            // whole numbers with "m" for a minus, as a name takes no '-', '.' or '+'.
+            var p1 = new StackPanel { Name = string.Format(CultureInfo.InvariantCulture, "Histogram_{0:0;m0}_{1:0;m0}", min, max, 0) };
             p1.IsVisibleChanged += HistogramPanel_IsVisibleChanged;
 
-            var p2 = new StackPanel { Name = string.Format(CultureInfo.InvariantCulture, "Histogram_{0}_{1}", min, max, 1) };
+            var p2 = new StackPanel { Name = string.Format(CultureInfo.InvariantCulture, "Histogram_{0:0;m0}_{1:0;m0}", min, max, 1) };
             p2.IsVisibleChanged += HistogramPanel_IsVisibleChanged;
 
             var gm = g(Strings.MALES_COLUMN_NAME);
