@@ -395,7 +395,7 @@ namespace Telvozo.MyFamilyTree
 			foreach (AncestorsColumn column in _columns)
 			{
 				// Generation numbers follow column order, so the primary column is generation 1.
-				FormattedText generationLabel = new FormattedText(("AncestorsChart_Generation" + generation), CultureInfo.CurrentUICulture, LocalizationManager.CurrentUIFlowDirection, new Typeface(fontFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, fontFamily), yMod, labelForeground);
+				FormattedText generationLabel = new FormattedText(string.Format(CultureInfo.CurrentCulture, MyFamilyTreeLocalization.Properties.Resources.Reports_Generation, generation), CultureInfo.CurrentUICulture, LocalizationManager.CurrentUIFlowDirection, new Typeface(fontFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal, fontFamily), yMod, labelForeground);
 
 				// DesiredSize includes the ColumnSpace margin, so it is removed here. A 1-unit
 				// inset on each side keeps the 0.5 pen inside the column, for example a width of
