@@ -256,9 +256,9 @@ namespace Telvozo.MyFamilyTree
                 }
             }
 
-            // The page text gets, in order, the 64-bit marker, the dotted four-part version and
-            // the language-pack part.
-            InternetHelper.SearchWeb(String.Format(CultureInfo.InvariantCulture, MyFamilyTreeLocalization.Properties.Resources.About_InfosAv, Is64BitInstall ? MyFamilyTreeLocalization.Properties.Resources.About_UpdateAvailable : string.Empty, versionNumber, LanguageUpdateURL));
+            // The page text gets, in order, the 64-bit marker ("1" on a 64-bit install), the
+            // dotted four-part version and the language-pack part.
+            InternetHelper.SearchWeb(String.Format(CultureInfo.InvariantCulture, MyFamilyTreeLocalization.Properties.Resources.About_InfosAv, Is64BitInstall ? "1" : string.Empty, versionNumber, LanguageUpdateURL));
         }
     }
 }
