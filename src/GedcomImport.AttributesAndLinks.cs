@@ -118,7 +118,7 @@ namespace Telvozo.MyFamilyTree
                 if (MoveNextItem(level))
                     break;
 
-                // Only a PEDI line under the family link sets the pedigree; a later ADOP line
+                // Only a PEDI line under the family link sets the pedigree; a later PEDI line
                 // replaces an earlier one, and everything else is logged as unsupported.
                 if (gedline.Tag == Tg.PEDI)
                     pedigree = gedline.Data;
