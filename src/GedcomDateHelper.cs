@@ -863,7 +863,7 @@ namespace Telvozo.MyFamilyTree
 
 			// Hours and minutes are required; seconds, with or without a fraction, may follow
 			// (hh:mm[:ss[.fs]]).
-			var parts = timeString.Replace(".000", string.Empty).Split(':');
+			var parts = timeString.Split(':');
 			var hours = int.Parse(parts[0], CultureInfo.InvariantCulture);
 			var minutes = int.Parse(parts[1], CultureInfo.InvariantCulture);
 			var seconds = parts.Length > 2 ? double.Parse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture) : 0d;
