@@ -194,7 +194,8 @@ namespace Telvozo.MyFamilyTree
             {
                 secondsText = array[0].Trim();
             }
-            string hemisphereText = string.Empty;
+            // Without a seconds mark the hemisphere letter ends the whole text.
+            string hemisphereText = s;
             if (array != null && array.Length >= 2)
             {
                 hemisphereText = array[1].Trim();
@@ -213,7 +214,7 @@ namespace Telvozo.MyFamilyTree
             // added unrounded.
             degrees = Math.Abs(degrees) + Math.Round(minutes + seconds, 4, MidpointRounding.AwayFromZero);
             string sign = degreesText.StartsWith("-", StringComparison.Ordinal) ? "-" : "+";
-            // A W or S after the seconds mark makes the value negative; a minus sign typed before
+            // A W or S at the end makes the value negative; a minus sign typed before
             // the degrees also makes it negative.
             if (hemisphereText.EndsWith("W", StringComparison.OrdinalIgnoreCase) || hemisphereText.EndsWith("S", StringComparison.OrdinalIgnoreCase))
             {

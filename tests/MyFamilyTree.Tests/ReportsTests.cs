@@ -32,7 +32,8 @@ namespace Telvozo.MyFamilyTree.Tests
 			john.Death.FactDate.StartDate = new DateTime(1970, 1, 1);
 			john.Death.PlaceDetails.Latitude = "48.8";
 			john.Death.PlaceDetails.Longitude = "2.3";
-			Person ann = PersonBornAt("Ann", "Smith", 1905, "51.5", "-0.1");
+			// The same place in degrees and minutes, with the hemisphere letters.
+			Person ann = PersonBornAt("Ann", "Smith", 1905, "51° 30' N", "0° 6' W");
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
 
 			Assert.Equal(2, PlacesReport.ExportPlaces(new[] { john, ann }, file, PlacesReportType.Places));
