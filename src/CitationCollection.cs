@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace Telvozo.MyFamilyTree
@@ -110,9 +111,9 @@ namespace Telvozo.MyFamilyTree
         public void DeleteCitation(Citation citation)
         {
             // The position is taken before removal so the selection can move to the preceding
-            // entry.
-            int index = _citations.IndexOf(citation);
-            Citations.Remove(citation);
+            // entry. Citations are found by reference, as equal Ids may stand for different ones.
+            int index = _citations.ToList().FindIndex(item => ReferenceEquals(item, citation));
+            Citations.RemoveAt(index);
 
             // Removing the first entry keeps the selection at the start; otherwise the previous
             // entry becomes selected.

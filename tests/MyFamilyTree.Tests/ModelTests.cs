@@ -18,6 +18,21 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.NotEqual(person.Id, new Person("Anna Maria", "Berg").Id);
 		}
 
+		// The citation editor's Remove deletes the selected citation, though another has the same Id.
+		[Fact]
+		public void DeletingACitationRemovesThatOneAndSelectsThePrevious()
+		{
+			var citations = new CitationCollection();
+			var kept = new Citation { Id = null, Page = "kept" };
+			citations.AddCitation(kept);
+			citations.AddCitation(new Citation { Id = null, Page = "deleted" });
+
+			citations.DeleteCitation(citations.Citations[1]);
+
+			Assert.Same(kept, Assert.Single(citations.Citations));
+			Assert.Equal(0, citations.Index);
+		}
+
 		[Fact]
 		public void AChildAddedToBothSpousesIsTheirFamilysChildAndTheModifierCanChange()
 		{
