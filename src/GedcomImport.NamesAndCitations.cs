@@ -152,6 +152,7 @@ namespace Telvozo.MyFamilyTree
 				// note sublines are read below.
 				citation.Source = source.Id;
 				source.Title = ImportNote();
+				family.SourceCollection.Add(source);
 			}
 			while (CanSeek())
 			{

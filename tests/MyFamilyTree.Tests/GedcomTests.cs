@@ -60,6 +60,8 @@ namespace Telvozo.MyFamilyTree.Tests
 				"0 @I1@ INDI",
 				"1 NAME John /Smith/",
 				"1 DEAT Y",
+				"1 EVEN Baptism",
+				"2 SOUR Church book",
 				"0 @I2@ INDI",
 				"1 NAME Mary /Jones/",
 				"0 @S1@ SOUR",
@@ -75,7 +77,10 @@ namespace Telvozo.MyFamilyTree.Tests
 			Assert.Equal("John", john.PrimaryName.Names);
 			Assert.False(john.IsLiving);
 			Assert.True(family.PeopleCollection.Single(person => person.PrimaryName.Names == "Mary").IsLiving);
-			Source source = family.SourceCollection.Single();
+			// A source given inline with the citation is kept as a source of its own.
+			string inlineSource = Even(john).Citations.Citations.Single().Source;
+			Assert.Equal("Church book", family.SourceCollection.Single(item => item.Id == inlineSource).Title);
+			Source source = family.SourceCollection.Single(item => item.Id != inlineSource);
 			Assert.Equal("Parish register", source.Title);
 			Assert.Equal("Parish clerk", source.Author);
 			Assert.Equal("Register", source.Abbreviation);
